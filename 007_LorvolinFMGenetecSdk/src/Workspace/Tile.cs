@@ -1,0 +1,7 @@
+using System.Windows;
+
+using Genetec.Sdk.Workspace;
+
+namespace Lorvolin.FMGenetec.Sdk.Workspace
+{
+}
