@@ -1,6 +1,6 @@
 namespace Face
 {
-    public class Detection : System.IDisposable
+    public partial class Detection : System.IDisposable
     {
         private string RunPath;
 

@@ -1,6 +1,6 @@
 namespace Face
 {
-    public class ImageProcess : System.IDisposable
+    public partial class ImageProcess : System.IDisposable
     {
         private string outputDir;
 

@@ -57,6 +57,7 @@ namespace Lorvolin.Bus.Asx.FW.APLogLib
             Warning = 1,
             Information = 2,
             Debug = 3,
+            Detail = 4,
         }
 
         #region 構築・破棄
@@ -480,8 +481,8 @@ namespace Lorvolin.Bus.Asx.FW.APLogLib
             string strExePath = myAssembly.Location;
 
             //ファイル名を除去
-            int separator = strExePath.LastIndexOf('\\');
-            // The path is cut at the last backslash, so it keeps no trailing separator.
+            int separator = strExePath.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
+            // The path is cut at the last separator, so it keeps no trailing separator.
             string strPath = strExePath.Substring(0, separator);
 
             return strPath;

@@ -179,9 +179,9 @@ namespace Lorvolin.Bus.Asx.FW.Common
         {
             Assembly myAssembly = Assembly.GetExecutingAssembly();
             String fileFullName = myAssembly.Location;
-            // This assumes a backslash-separated Windows path. With no backslash the index is -1
+            // The path is cut at the platform's directory separator. With no separator the index is -1
             // and Substring throws.
-            int index = fileFullName.LastIndexOf('\\');
+            int index = fileFullName.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
             string filePath = fileFullName.Substring(0, index);
 
             return filePath;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using LicenceKeyManage;
+using Lorvolin.Bus.Asx.FW.Common.LicenceKeyManage;
 using System.Windows.Forms;
 using System.IO;
 namespace Lorvolin.Bus.Asx.FW.Common
@@ -1379,11 +1379,11 @@ namespace Lorvolin.Bus.Asx.FW.Common
         /// <returns>実行パス(string)</returns>
         public static string GetAssemblyPath() {
             // This is the folder of the assembly holding this class, not the process working
-            // directory. The text after the last backslash is dropped, for example
+            // directory. The text after the last separator is dropped, for example
             // "C:\MyApp\fw.dll" becomes "C:\MyApp".
             System.Reflection.Assembly myAssembly = System.Reflection.Assembly.GetExecutingAssembly();
             string buf = myAssembly.Location;
-            int index = buf.LastIndexOf('\\');
+            int index = buf.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
             string result = buf.Substring(0, index);
             return result;
         }

@@ -186,7 +186,7 @@ namespace Lorvolin.Bus.Asx.FW.Common
             string fileDir = assemocly.Location;						// ファイル名部分を含めたカレントのアセンブリにあるディレクトリを取得
 
             // ファイル名部分を除くファイルディレクトリパス
-            int param = fileDir.LastIndexOf('\\');
+            int param = fileDir.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
             string formPath = fileDir.Substring(0, param);
 
             return formPath;					// 値を返す

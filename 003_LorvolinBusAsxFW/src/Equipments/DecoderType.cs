@@ -149,7 +149,7 @@ namespace Lorvolin.Bus.Asx.FW.Equipments
             string assyPath = myAssemblyInfo.Location;
 
             // フォルダを取得する
-            int indexassyPathSplit = assyPath.LastIndexOf('\\');
+            int indexassyPathSplit = assyPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
             // Cuts off the file name, e.g. C:\app\Fw.dll gives C:\app.
             string propertiesFileFolder = assyPath.Substring(0, indexassyPathSplit);
             return propertiesFileFolder;

@@ -175,7 +175,7 @@ namespace Lorvolin.Bus.Asx.FW.Equipments
             assembly = Assembly.GetExecutingAssembly();
             string result = assembly.Location;
             // Drops the file name, e.g. "dir\app.exe" gives "dir".
-            int index = result.LastIndexOf('\\');
+            int index = result.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
             string directoryName = result.Substring(0, index);
 
             return directoryName;

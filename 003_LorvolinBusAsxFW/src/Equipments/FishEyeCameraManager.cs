@@ -62,8 +62,8 @@ namespace Lorvolin.Bus.Asx.FW.Equipments
             System.Reflection.Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
             string assemblyPath = assembly.Location;
             // アセンブリファイルのみを削除
-            int index = assemblyPath.LastIndexOf('\\');
-            // For "C:\App\bin\x.dll" this gives "C:\App\bin". If the path has no backslash, the
+            int index = assemblyPath.LastIndexOf(System.IO.Path.DirectorySeparatorChar);
+            // For "C:\App\bin\x.dll" this gives "C:\App\bin". If the path has no separator, the
             // index is -1 and Substring throws.
             string appPath = assemblyPath.Substring(0, index);
             return appPath;
