@@ -2,12 +2,7 @@ using System.Windows.Threading;
 using System.Windows;
 using Genetec.Sdk;
 using Genetec.Sdk.Entities;
-using Genetec.Sdk.Enums;
-using Genetec.Sdk.Entities.Actions;
 using Genetec.Sdk.Media;
-using Genetec.Sdk.Diagnostics;
-using Genetec.Sdk.Diagnostics.Filters;
-using Genetec.Sdk.Workspace.Tasks;
 using Genetec.Sdk.Queries;
 
 namespace Lorvolin.FMGenetec.Sdk.Entities
@@ -37,7 +32,11 @@ namespace Lorvolin.FMGenetec.Sdk.Entities
         /// CUSTOMIZED FOR FMGENETEC
         /// Represent FM Unit
         /// </summary>
-        FmUnit = 53,
+        FMUnit = 53,
+        /// <summary>
+        /// Represents an area: a group of cameras.
+        /// </summary>
+        Area,
     }
 
     /// <summary>

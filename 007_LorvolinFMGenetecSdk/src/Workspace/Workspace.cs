@@ -3,11 +3,6 @@ using System.Windows.Controls;
 
 using Genetec.Sdk;
 using Genetec.Sdk.Entities;
-using Genetec.Sdk.Entities.Actions;
-using Genetec.Sdk.Diagnostics;
-using Genetec.Sdk.Diagnostics.Filters;
-using Genetec.Sdk.Workspace.Tasks;
-using Genetec.Sdk.Exceptions;
 using Genetec.Sdk.Media;
 using Genetec.Sdk.Queries;
 using WForm = System.Windows.Forms;

@@ -8,6 +8,7 @@ namespace Lorvolin.FMGenetec.Sdk.Workspace.Extensions
     public class CustomPageExtension : Genetec.Sdk.Workspace.Extensions.PageExtension
     {
         private readonly Type m_type;
+        private PageDescriptor m_descriptor;
 
         /// <summary>
         /// The descriptor is built only for a public Page subclass carrying exactly one Page
@@ -17,15 +18,15 @@ namespace Lorvolin.FMGenetec.Sdk.Workspace.Extensions
         public CustomPageExtension(Type type)
         {
             m_type = type;
-            if(type.IsSubclassOf(typeof(Lorvolin.FMGenetec.Sdk.Workspace.Pages.Page)) && (type.IsPublic == true))
+            if(type.IsSubclassOf(typeof(Page)) && (type.IsPublic == true))
             {
                 // Passing false skips inherited attributes, so the attribute must sit on the type
                 // itself.
-                Lorvolin.FMGenetec.Sdk.Workspace.Pages.Page[] attrInstances = (Lorvolin.FMGenetec.Sdk.Workspace.Pages.Page[])type.GetCustomAttributes(typeof(Lorvolin.FMGenetec.Sdk.Workspace.Pages.Page), false);
+                PageAttribute[] attrInstances = (PageAttribute[])type.GetCustomAttributes(typeof(PageAttribute), false);
                 if (attrInstances.Length == 1) 
                 {
                     Type descType = attrInstances[0].Descriptor;
-                    if (descType != null && descType.IsSubclassOf(typeof(Lorvolin.FMGenetec.Sdk.Workspace.Pages.PageDescriptor)))
+                    if (descType != null && descType.IsSubclassOf(typeof(PageDescriptor)))
                     {
                         // A descriptor that fails to construct is only logged, and the extension
                         // never executes.
