@@ -1,7 +1,7 @@
 // Stand-in for Codeplex.Data.DynamicJson, which is not served by any registry: a small dynamic JSON
 // object that hands parsing and writing to Newtonsoft.Json. Only the forms the project uses: new
-// DynamicJson() with member sets, Parse, IsDefined, member get/set, arrays (foreach, object[] cast)
-// and ToString. Numbers come back as double, objects and arrays as DynamicJson.
+// DynamicJson() with member sets, Parse, IsDefined, member get/set, arrays (foreach, index, object[]
+// cast) and ToString. Numbers come back as double, objects and arrays as DynamicJson.
 using System;
 using System.Collections;
 using System.Dynamic;
@@ -83,6 +83,12 @@ namespace Codeplex.Data
                 return false;
             }
             obj[binder.Name] = ToToken(value);
+            return true;
+        }
+
+        public override bool TryGetIndex(GetIndexBinder binder, object[] indexes, out object result)
+        {
+            result = ToValue(m_token[indexes[0]]);
             return true;
         }
 
