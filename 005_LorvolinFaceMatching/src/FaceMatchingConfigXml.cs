@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Serialization;
 
-namespace Lorvolin.FaceMatching.AlarmPlugin
+namespace Lorvolin.FaceMatching
 {
     /// <summary>
     /// Root element name is part of the stored format, so renaming it stops saved settings written

@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
+using Lorvolin.FaceMatching.Utilitys;
 
-namespace PersonRegist
+namespace Lorvolin.FaceMatching
 {
     /// <summary>
     /// 人物情報

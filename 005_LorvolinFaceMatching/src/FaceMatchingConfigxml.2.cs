@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
-namespace Lorvolin.FaceMatching.AlarmPlugin
+namespace Lorvolin.FaceMatching
 {
     /// <summary>
     /// Faceconfiguser.xml 情報取得クラス(旧仕様)

@@ -4,7 +4,7 @@ using Genetec.Sdk.Plugin;
 using Genetec.Sdk.Entities;
 using Genetec.Sdk.Protocols;
 
-namespace Lorvolin.FaceMatching.AlarmPlugin
+namespace Lorvolin.FaceMatching
 {
     /// <summary>
     /// Responsible for describing the plugin. needed for the runtime.

@@ -1,4 +1,4 @@
-namespace Lorvolin.FaceMatching.AlarmPlugin.Utilitys
+namespace Lorvolin.FaceMatching
 {
     /// <summary>
     /// All codes are strings because they are compared against text values, so compare with string
@@ -80,6 +80,15 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.Utilitys
         /// 結果：上限チェックエラー
         /// </summary>
         public static readonly string REG_MAX_CHK_ERROR = "-2";
+
+        /// <summary>
+        /// X-Error-Code values for certificate errors (negative, so that CheckServerAuthAndGetVer
+        /// never mistakes them for an interface version), and the code of a failed parameter check.
+        /// </summary>
+        public static readonly string REG_FACE_CERTIFICATION_ERROS = "-0603";
+        public static readonly string REG_FACE_EXPIRED_DATE = "-0604";
+        public static readonly string REG_FACE_NAME_MISMATCH = "-0605";
+        public static readonly string REG_FACE_PARAM_CHK_ERROR = "-3";
 
         /// <summary>
         /// 初期のポート

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Xml;
 using System.IO;
 
-namespace Lorvolin.FaceMatching.AlarmPlugin.Utilitys
+namespace Lorvolin.FaceMatching.Utilitys
 {
     public static class XmlConfig
     {
@@ -35,6 +35,12 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.Utilitys
             public static readonly string REQ_USERAGENT = @"request-useragent";
             public static readonly string REQ_TIMEOUT = @"request-timeout";
             public static readonly string SETTING_SIMILARITYVISIBLE = @"similarity_visible";
+            public static readonly string SETTING_DATETIMEAUTOCHANGE = @"datetime_auto_change";
+        }
+
+        public static class ConstantsXmlConst
+        {
+            public static readonly string SETTING_SIMILARITYVISIBLE = @"SimilarityVisible";
         }
 
         public static class RegistryLibXmlConst
@@ -52,12 +58,18 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.Utilitys
             public string Port;
             /// <summary>サーバID</summary>
             public string ServerId;
+            /// <summary>暗号化キー</summary>
+            public string EncryptionKey;
+            /// <summary>FMノード一覧</summary>
+            public List<string> FMNodeList;
 
             public ServerInfo(string ip, string port, string svId)
             {
                 this.IpAddr = ip;
                 this.Port = port;
                 this.ServerId = svId;
+                this.EncryptionKey = null;
+                this.FMNodeList = null;
             }
         }
 
@@ -73,9 +85,18 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.Utilitys
         /// <summary>
         /// ブローカーノード情報を設定
         /// </summary>
-        public static void SetBrokerNode(string addr)
+        public static void SetBrokerNode(string addr, string port = "80")
         {
             m_BrokerNodeAddr = addr;
+            m_BrokerNodePort = port;
+        }
+
+        /// <summary>
+        /// サーバー情報を設定 (キー：サーバID)
+        /// </summary>
+        public static void SetServer(ServerInfo svInfo)
+        {
+            m_hstServer[svInfo.ServerId] = svInfo;
         }
 
         /// <summary>
@@ -241,6 +262,18 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.Utilitys
             {
                 throw new FaceMatchingException(ex);
             }
+        }
+
+        /// <summary>
+        /// constants.xmlの全キーと値を取得する。
+        /// </summary>
+        public static Dictionary<string, string> GetConstantsDic()
+        {
+            if (_constants == null || _constants.Count == 0)
+            {
+                readConstantXmlFile();
+            }
+            return _constants;
         }
 
         /// <summary>

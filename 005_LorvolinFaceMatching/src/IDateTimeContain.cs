@@ -1,6 +1,6 @@
 using System;
 
-namespace PersonRegist
+namespace Lorvolin.FaceMatching
 {
     /// <summary>
     /// Values follow declaration order, so reordering or inserting members changes the number

@@ -1,0 +1,15 @@
+using System;
+
+namespace Lorvolin.FaceMatching.Utilitys
+{
+    /// <summary>
+    /// サーバー無応答例外: a face-matching server gave no answer. ExceptionAfterProc shows the
+    /// "no response" dialog for it.
+    /// </summary>
+    public class NoResponseException : Exception
+    {
+        public NoResponseException(string message) : base(message) { }
+
+        public NoResponseException(string message, Exception inner) : base(message, inner) { }
+    }
+}
