@@ -10,7 +10,6 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Codeplex.Data;
 using System.CodeDom.Compiler;
-using Lorvolin.FaceMatching.Utils;
 using System.Xml.Serialization;
 using Genetec.Sdk;
 using Lorvolin.FaceMatching;

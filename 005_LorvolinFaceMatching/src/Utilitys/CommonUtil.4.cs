@@ -2,15 +2,12 @@ using System;
 using System.Linq;
 
 using Lorvolin.FaceMatching;
-using Lorvolin.FaceMatching.Message;
 using Codeplex.Data;
 using System.Net.NetworkInformation;
 
 using Genetec.Sdk.Entities;
 using System.Windows;
 using System.Windows.Media.Effects;
-using Lorvolin.FaceMatching.Models;
-using Lorvolin.FaceMatching.Platform;
 
 namespace Lorvolin.FaceMatching.Utilitys
 {
@@ -38,7 +35,7 @@ namespace Lorvolin.FaceMatching.Utilitys
                 ParameterInfo.FixInitialize();
                 dynamic jsonParam = new DynamicJson();
 
-                jsonParam.check_key = Const.JsonUtil.GetCheckKey();
+                jsonParam.check_key = JsonUtil.GetCheckKey();
 
                 //====暗号化Keyはコード固定ではなく、アプリの画面で入力されたKeyより====
                 string key = json.createEncryptKey(encryptionKey);
@@ -49,7 +46,7 @@ namespace Lorvolin.FaceMatching.Utilitys
                 string jsonRequest = jsonParam.ToString();
                 string jsonResult = json.PostJson(GetInterfaceUrl(ParameterInfo.KEY2_CHECK_ENCRYPT_VALUE_5_0, svIp, port), jsonRequest, header);
                 // A non-OK status returns false before the body is parsed.
-                if (Const.FaceMatchingConst.RES_OK != header.XStatus[0])
+                if (FaceMatchingConst.RES_OK != header.XStatus[0])
                 {
                     return ret;
                 }
@@ -90,12 +87,12 @@ namespace Lorvolin.FaceMatching.Utilitys
                 dynamic jsonParam = new DynamicJson();
 
                 jsonParam.node_type = "0";
-                jsonParam.check_key = Const.JsonUtil.GetCheckKey();
+                jsonParam.check_key = JsonUtil.GetCheckKey();
 
                 string jsonRequest = jsonParam.ToString();
 
                 string jsonResult = json.PostJson(GetInterfaceUrl(ParameterInfo.KEY2_GET_SERVER_INFO_5_0, svIp, port), jsonRequest, header);
-                if (Const.FaceMatchingConst.RES_OK != header.XStatus[0])
+                if (FaceMatchingConst.RES_OK != header.XStatus[0])
                 {
                     return version;
                 }

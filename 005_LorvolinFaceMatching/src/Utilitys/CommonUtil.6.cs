@@ -3,12 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using Codeplex.Data;
 using Genetec.Sdk;
-using Genetec.Sdk.MapControl;
-using MapModule.Model;
-using Lorvolin.FaceMatching.Models;
-using Lorvolin.FaceMatching.Models.Event;
 using Lorvolin.FaceMatching.Pages;
-using ASM970.control.GUI.Fmpanel;
 
 namespace Lorvolin.FaceMatching.Utilitys
 {
@@ -23,6 +18,7 @@ namespace Lorvolin.FaceMatching.Utilitys
 		/// </summary>
 		public static bool IsKnowWhoServerEnabled { get; set; }
 
+#if WITH_PAGEVIEWS // licence gating of the page views: comes in with the pages (issue 8)
 		/// <summary>
 		/// ライセンス設定：L/M/Sによって画面の操作可能／不可を設定する(検証用途)
 		/// </summary>
@@ -155,6 +151,7 @@ namespace Lorvolin.FaceMatching.Utilitys
 				_arViewList = null;
 			}
 		}
+#endif
 		#endregion 動的インスタンスパラメータ
 
 		/// <summary>

@@ -1,9 +1,6 @@
 using Codeplex.Data;
 using Genetec.Sdk;
 using Genetec.Sdk.Queries;
-using Lorvolin.FaceMatching.Data;
-using Lorvolin.FaceMatching.Data.Event;
-using Lorvolin.FaceMatching.Plugin;
 using Lorvolin.FaceMatching.Utilitys;
 using System;
 using System.Collections.Generic;
@@ -12,13 +9,7 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using static ASM970.control.GUI.FMPanel.FMPanel2;
-using static Lorvolin.FaceMatching.Data.Common;
-using static Lorvolin.FaceMatching.FaceMatchingConst.EventConsts;
-using static Lorvolin.FaceMatching.FaceMatchingConst.FMCtrlConsts;
-using static Lorvolin.FaceMatching.FaceMatchingConst.TrackLiveConsts;
-using static Lorvolin.FaceMatching.Plugin.ParameterInfo;
-using static ASM970.control.GUI.FMPanel.FMControl;
+using static Lorvolin.FaceMatching.Utilitys.ParameterInfo;
 using System.Security.AccessControl;
 using System.Drawing.Imaging;
 

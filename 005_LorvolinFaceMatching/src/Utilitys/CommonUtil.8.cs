@@ -1,8 +1,7 @@
 namespace Lorvolin.FaceMatching.Utilitys
 {
-    using ASM970.control.GUI.FMPanel.AreaRegist.Entities;
-    using ASM970.control.GUI.FMPanel.Genetec.Sdk;
-    using ASM970.control.GUI.FMPanel.Genetec.Sdk.Workspace;
+    using Lorvolin.FMGenetec.Sdk;
+    using Lorvolin.FMGenetec.Sdk.Workspace;
     using Codeplex.Data;
     using Genetec.Sdk.Entities;
     using System;
@@ -166,13 +165,13 @@ namespace Lorvolin.FaceMatching.Utilitys
             // Each call replaces the workspace and engine, discarding entities from any earlier
             // call.
             m_objWork = new Workspace();
-            m_objWork.Sdk = new ASM970.control.GUI.FMPanel.Genetec.Sdk.clsEngine();
-            List<ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities.Entity> entitys = new List<ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities.Entity>();
+            m_objWork.Sdk = new Lorvolin.FMGenetec.Sdk.clsEngine();
+            List<Lorvolin.FMGenetec.Sdk.Entities.Entity> entitys = new List<Lorvolin.FMGenetec.Sdk.Entities.Entity>();
             List<FMUnit> fmUnitInfoList = GetFMUnits(Sdk);
             int num = 0;
             foreach (FMUnit unit in fmUnitInfoList)
             {
-                ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities.FMUnit item = new ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities.FMUnit();
+                Lorvolin.FMGenetec.Sdk.Entities.FMUnit item = new Lorvolin.FMGenetec.Sdk.Entities.FMUnit();
                 item.IPAddr = unit.IPAddr;
                 item.Port = unit.Port;
                 item.Name = unit.Name;
@@ -233,7 +232,7 @@ namespace Lorvolin.FaceMatching.Utilitys
                 foreach (Entity entity in cameraList)
                 {
                     item.HierarchicalChildren.Add(entity.Guid);
-                    ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities.Camera camera = new ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities.Camera();
+                    Lorvolin.FMGenetec.Sdk.Entities.Camera camera = new Lorvolin.FMGenetec.Sdk.Entities.Camera();
                     camera.Guid = entity.Guid;
                     camera.Name = entity.Name;
                     // Every camera gets the local standard UTC offset in minutes; BaseUtcOffset
@@ -246,7 +245,7 @@ namespace Lorvolin.FaceMatching.Utilitys
                     bool existCamera = false;
                     // A camera linked to several servers is added once, under the first server
                     // listing it, though each server still lists it as a child.
-                    foreach (ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities.Entity cmp in entitys)
+                    foreach (Lorvolin.FMGenetec.Sdk.Entities.Entity cmp in entitys)
                     {
                         if (cmp.Guid == camera.Guid)
                         {
@@ -263,7 +262,7 @@ namespace Lorvolin.FaceMatching.Utilitys
                 //値の復元を行う
                 SettingNotifyItem.FMUnitVersion = ver;
             }
-            ((ASM970.control.GUI.FMPanel.Genetec.Sdk.clsEngine)m_objWork.Sdk).SetupDataFromASM200(entitys);
+            ((Lorvolin.FMGenetec.Sdk.clsEngine)m_objWork.Sdk).SetupDataFromASM200(entitys);
 
             // FMバージョン情報を取得する。
             if (IsOverFMVer6_00())
@@ -280,8 +279,8 @@ namespace Lorvolin.FaceMatching.Utilitys
 
         private static bool GetAreaInfo()
         {
-            List<ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities.Entity> entities
-                = m_objWork.Sdk.GetEntity(ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities.EntityType.FMUnit);
+            List<Lorvolin.FMGenetec.Sdk.Entities.Entity> entities
+                = m_objWork.Sdk.GetEntity(Lorvolin.FMGenetec.Sdk.Entities.EntityType.FMUnit);
 
             if (entities.Count <= 0)
             {
@@ -291,11 +290,11 @@ namespace Lorvolin.FaceMatching.Utilitys
 
             // Areas are read from the first server only; the cast yields null if that entity is
             // not an FMUnit.
-            ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities.FMUnit unit
-                = entities[0] as ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities.FMUnit;
+            Lorvolin.FMGenetec.Sdk.Entities.FMUnit unit
+                = entities[0] as Lorvolin.FMGenetec.Sdk.Entities.FMUnit;
 
             // エリアリストを取得する
-            List<ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities.Entity> areaList
+            List<Lorvolin.FMGenetec.Sdk.Entities.Entity> areaList
                 = GetAreaList(unit.IPAddr, unit.Port);
 
             // Areas are set up only when the user may register them, yet finding areas still
@@ -306,7 +305,7 @@ namespace Lorvolin.FaceMatching.Utilitys
                 if (IsEnableArea(m_objWork.Sdk))
                 {
                     // エリア情報をセットアップする
-                    (m_objWork.Sdk as ASM970.control.GUI.FMPanel.Genetec.Sdk.clsEngine).SetupAreaData(areaList);
+                    (m_objWork.Sdk as Lorvolin.FMGenetec.Sdk.clsEngine).SetupAreaData(areaList);
                 }
             }
             else

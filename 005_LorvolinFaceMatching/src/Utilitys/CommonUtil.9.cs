@@ -1,12 +1,9 @@
-using Lorvolin.FaceMatching.RegisterParts;
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Windows.Forms;
 
-using ASM970.control.GUI.FMPanel.CFaceDetect.Service;
-using ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities;
-using Lorvolin.FaceMatching.Genetec;
+using Lorvolin.FMGenetec.Sdk.Entities;
 
 namespace Lorvolin.FaceMatching.Utilitys
 {
@@ -80,7 +77,7 @@ namespace Lorvolin.FaceMatching.Utilitys
             }
             else
             {
-              Log("CommonUtil", Level.Info, "GetAreaInfo() no match AreaID[" + linked_area_id.ToString() + "]");
+              Log("CommonUtil", Level.Information, "GetAreaInfo() no match AreaID[" + linked_area_id.ToString() + "]");
             }
           }
         }

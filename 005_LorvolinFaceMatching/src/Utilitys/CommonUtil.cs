@@ -3,7 +3,9 @@ using Genetec.Sdk;
 using Genetec.Sdk.Entities;
 using Genetec.Sdk.Queries;
 using Lorvolin.FaceMatching.UserControls;
+#if WITH_USERCONTROLS // the pop-up window and the camera tree come in with the user controls (issue 6)
 using Lorvolin.FaceMatching.UserControls.ThumbPopUp;
+#endif
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -158,6 +160,7 @@ namespace Lorvolin.FaceMatching.Utilitys
         }
         #endregion
 
+#if WITH_USERCONTROLS
         #region ShowThumbPopUpWindow
         /// <summary>
         /// 拡大顔画面表示
@@ -222,7 +225,9 @@ namespace Lorvolin.FaceMatching.Utilitys
             }
         }
         #endregion
+#endif
 
+#if WITH_USERCONTROLS
         #region Public Method GetCameraInfoList(IEngine sdk, FMUnit unit)
         /// <summary>
         /// カメラ情報リスト取得
@@ -271,6 +276,7 @@ namespace Lorvolin.FaceMatching.Utilitys
             return list;
         }
         #endregion
+#endif
         #region Public Method GetCameraInfoList(IEngine sdk, List<FMUnit> unitList)
         /// <summary>
         /// カメラ情報リスト取得

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Lib_CFaceDetect;
-using Lib_Common;
+using Lorvolin.Bus.Asx.FW.Common;
 using Lib_FaceTracking;
 
 namespace Lorvolin.FaceMatching.Utilitys
