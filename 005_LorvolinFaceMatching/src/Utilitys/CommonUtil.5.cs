@@ -6,7 +6,6 @@ using System.Windows;
 using Genetec.Sdk.Workspace;
 using System.Runtime.InteropServices;
 using Lorvolin.FaceMatching.Properties;
-using Lorvolin.FaceMatching.UserControls.Filters;
 using System.Reflection;
 using System.Linq;
 

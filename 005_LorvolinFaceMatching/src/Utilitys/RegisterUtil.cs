@@ -4,12 +4,7 @@ using System.Collections;
 using System.Resources;
 using Newtonsoft.Json;
 using System.Security.Cryptography;
-using Lorvolin.FaceMatching.Classes;
-using Lorvolin.FaceMatching.Classes.MainConst;
 using Newtonsoft.Json.Linq;
-using Lorvolin.FaceMatching.Attributes;
-using Lorvolin.FaceMatching.Classes.Config;
-using static Lorvolin.FaceMatching.FacesView;
 
 namespace Lorvolin.FaceMatching.Utilitys
 {
