@@ -2,7 +2,6 @@ using System;
 using Genetec.Sdk;
 using Genetec.Sdk.Plugin;
 using Genetec.Sdk.Entities;
-using Genetec.Sdk.Protocols;
 
 namespace Lorvolin.FaceMatching
 {

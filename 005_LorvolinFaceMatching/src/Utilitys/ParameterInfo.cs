@@ -87,7 +87,8 @@ namespace Lorvolin.FaceMatching.Utilitys
                 }
                 var sections = new Dictionary<string, Hashtable>();
                 Hashtable current = null;
-                string dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                // CodeBase: the folder the assembly was loaded from, also when a host shadow-copies it.
+                string dir = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath);
                 foreach (string raw in File.ReadAllLines(Path.Combine(dir, INI_FILE_NAME)))
                 {
                     string line = raw.Trim();

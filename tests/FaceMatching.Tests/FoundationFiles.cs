@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+
+namespace FaceMatching.Tests
+{
+    /// <summary>
+    /// Installs the data files that ship with part 005 (LorvolinASE231\*.xml beside the test
+    /// output) into %ProgramData%\LorvolinASE231, as the installer would.
+    /// </summary>
+    internal static class FoundationFiles
+    {
+        private static readonly object Lock = new object();
+        private static bool _installed;
+
+        public static string DataDir
+        {
+            get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "LorvolinASE231"); }
+        }
+
+        public static void Install()
+        {
+            lock (Lock)
+            {
+                if (_installed)
+                {
+                    return;
+                }
+                Directory.CreateDirectory(DataDir);
+                foreach (string file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LorvolinASE231"), "*.xml"))
+                {
+                    File.Copy(file, Path.Combine(DataDir, Path.GetFileName(file)), true);
+                }
+                _installed = true;
+            }
+        }
+    }
+}
