@@ -18,15 +18,15 @@ namespace Lorvolin.FaceMatching
         /// <summary>
         /// Name of the plugin.
         /// </summary>
-        private static readonly string _Name = Properties.Resources.STR_PLUGIN_NAME;
+        private static string _Name { get { return Properties.Resources.STR_PLUGIN_NAME; } }
 
         /// <summary>
         /// Description of the plugin.
         /// </summary>
-        private static readonly string _Description = Properties.Resources.STR_PLUGIN_DESCRIPTION;
+        private static string _Description { get { return Properties.Resources.STR_PLUGIN_DESCRIPTION; } }
 
         /// <summary>
-        /// Name and description are read once from resources when the type is first used.
+        /// Name and description are read from resources when the host asks for them.
         /// </summary>
         public override string Name
         {

@@ -17,6 +17,14 @@ namespace FaceMatching.Tests
             get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "LorvolinASE231"); }
         }
 
+        /// <summary>
+        /// The test output folder (where the referenced projects' files are copied).
+        /// </summary>
+        public static string OutputDir
+        {
+            get { return Path.GetDirectoryName(typeof(FoundationFiles).Assembly.Location); }
+        }
+
         public static void Install()
         {
             lock (Lock)
@@ -26,7 +34,7 @@ namespace FaceMatching.Tests
                     return;
                 }
                 Directory.CreateDirectory(DataDir);
-                foreach (string file in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LorvolinASE231"), "*.xml"))
+                foreach (string file in Directory.GetFiles(Path.Combine(OutputDir, "LorvolinASE231"), "*.xml"))
                 {
                     File.Copy(file, Path.Combine(DataDir, Path.GetFileName(file)), true);
                 }

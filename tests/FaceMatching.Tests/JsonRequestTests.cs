@@ -9,6 +9,7 @@ namespace FaceMatching.Tests
     /// The JSON bodies that JsonUtil builds for the face-matching server, and the parsing of its
     /// answers.
     /// </summary>
+    [Collection("Foundation")]
     public class JsonRequestTests
     {
         public JsonRequestTests()

@@ -7,6 +7,7 @@ namespace FaceMatching.Tests
     /// The server's interface version (X-IFVersion), the version predicates, and the interface
     /// URL chosen by version from the shipped parameter table.
     /// </summary>
+    [Collection("Foundation")]
     public class VersionAndUrlTests
     {
         public VersionAndUrlTests()

@@ -404,6 +404,8 @@ namespace Lorvolin.FaceMatching.Utilitys
                 XmlElement xeRoot = xd.CreateElement("config");
                 foreach (string key in xmlConfig.Keys)
                 {
+                    // Initialize also records the root element; it is the root here, not a child.
+                    if (key == xeRoot.Name) continue;
                     string value = (string)xmlConfig[key];
                     XmlElement xeFirst = xd.CreateElement(key);
                     xeFirst.InnerText = value;

@@ -1,0 +1,134 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using Genetec.Sdk;
+using Genetec.Sdk.Entities;
+using Lorvolin.FaceMatching;
+using Lorvolin.FaceMatching.Utilitys;
+using Xunit;
+
+namespace FaceMatching.Tests
+{
+    /// <summary>
+    /// A host engine holding the plug-in's role (and a stopped one that must be passed over), and a
+    /// face-matching server stand-in on loopback that the role's configuration points at.
+    /// CommonUtil keeps the role's configuration for the whole process, so one fixture serves all.
+    /// </summary>
+    public class PluginRoleFixture : IDisposable
+    {
+        public readonly Engine Engine = new Engine();
+        public readonly FaceMatchingServer.Server Server;
+        public readonly string Port;
+
+        public PluginRoleFixture()
+        {
+            FoundationFiles.Install();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
+            listener.Stop();
+
+            var store = new FaceMatchingServer.Store { InterfaceVersion = "6.1", ServerVersion = "WV-ASF950 V2.00" };
+            store.Nodes.Add("127.0.0.1");
+            store.Cameras.Add(new FaceMatchingServer.Camera { Guid = Guid.NewGuid().ToString() });
+            store.Areas.Add(new FaceMatchingServer.Area { Id = 1, Name = "Entrance", DetectStatus = 2 });
+            Server = new FaceMatchingServer.Server(store, Path.Combine(FoundationFiles.OutputDir, "ParameterInfo.ini"));
+            Server.Start(int.Parse(Port));
+
+            Engine.AddEntity(new Role { SubType = FaceMatchingPluginDescriptor.PluginIdentifier, RunningState = State.Stopped, SpecificConfiguration = Config("stopped.invalid", "80") });
+            Engine.AddEntity(new Role { SubType = FaceMatchingPluginDescriptor.PluginIdentifier, RunningState = State.Running, SpecificConfiguration = Config("127.0.0.1", Port) });
+        }
+
+        private static string Config(string ip, string port)
+        {
+            return "<ASE231ConfigV6><FDConfigs><FDConfig ServerID=\"1\"><ServerIPAddress>" + ip + "</ServerIPAddress><ServerPort>" + port +
+                "</ServerPort><ServerName>Broker</ServerName><KnowWhoServerName>People</KnowWhoServerName></FDConfig></FDConfigs>" +
+                "<FDCategories><FDCategory CateID=\"3\"><CateName>VIP</CateName><CateColor>-16776961</CateColor></FDCategory></FDCategories>" +
+                "<CertValidation>1</CertValidation></ASE231ConfigV6>";
+        }
+
+        public void Dispose()
+        {
+            Server.Dispose();
+        }
+    }
+
+    [Collection("Foundation")]
+    public class PluginConfigurationTests : IClassFixture<PluginRoleFixture>
+    {
+        private readonly PluginRoleFixture _role;
+
+        public PluginConfigurationTests(PluginRoleFixture role)
+        {
+            _role = role;
+        }
+
+        [Fact]
+        public void RunningRoleConfigurationGivesTheFaceMatchingUnits()
+        {
+            FMUnit unit = CommonUtil.GetFMUnits(_role.Engine).Single();
+
+            Assert.Equal("127.0.0.1", unit.IPAddr);
+            Assert.Equal(_role.Port, unit.Port);
+            Assert.Equal(1, unit.SvrID);
+            Assert.Equal(new Guid("00000000-0000-0000-0000-000000000001"), unit.Guid);
+            Assert.Equal("People", unit.KnowWhoServerName);
+            Assert.Equal(new[] { "127.0.0.1" }, unit.FMNodeList);
+            Assert.Equal(601, unit.InterfaceVersion);
+            Assert.Equal("VIP", CommonUtil.CategoryList[3]);
+            Assert.True(CommonUtil.IsKnowWhoServerEnabled);
+        }
+
+        [Fact]
+        public void InitialProcessFillsTheServerTableAndTheBroker()
+        {
+            InitialProcess.Initialize(_role.Engine);
+
+            XmlConfig.ServerInfo server = XmlConfig.GetAllServer().Single();
+            Assert.Equal("127.0.0.1", server.IpAddr);
+            Assert.Equal(_role.Port, server.Port);
+            Assert.Equal(_role.Port, XmlConfig.GetBrokerNode().Port);
+            Assert.Equal(601, CommonUtil.SettingNotifyItem.FMUnitVersion);
+            Assert.True(CommonUtil.GetCertValidation());
+            Assert.True(CommonUtil.IsEnableArea(CommonUtil.GetAsmSDK()));
+            Assert.Single(CommonUtil.GetAsmSDK().GetEntity(Lorvolin.FMGenetec.Sdk.Entities.EntityType.Area));
+        }
+
+        [Fact]
+        public void LicenceIsReportedUnregisteredWhenNothingIsRegistered()
+        {
+            RegistKeyInfoMain info = LicenceKeyManage.Instance.RegistKeyInfoMainRegisted;
+
+            Assert.Equal(CompatModelCategory.Unregistered, info.Category);
+            Assert.Equal(0, info.RegistrationExistence);
+            Assert.True(string.IsNullOrEmpty(info.RegistKey));
+        }
+
+        [Fact]
+        public void XmlConfigReadsConstantsAndWritesTheClientConfiguration()
+        {
+            Assert.Equal(90, CommonUtil.GetAsInt("JpegQuality"));
+            Assert.Equal(1.0f, CommonUtil.GetAsFloat("SimSrhDefValue"));
+            Assert.False(CommonUtil.CheckXMLInDataExist("SimSrhDefValue"));
+            Assert.Equal("", XmlConfig.GetConstantXmlInfo("NoSuchKey"));
+            Assert.Equal("http", XmlConfig.GetXmlConfigInfo(XmlConfig.FaceMatchingConfigXmlConst.SRV_PROTCOL));
+
+            string timeout = XmlConfig.GetXmlConfigInfo(XmlConfig.FaceMatchingConfigXmlConst.REQ_TIMEOUT);
+            try
+            {
+                XmlConfig.SetXmlConfigInfo(XmlConfig.FaceMatchingConfigXmlConst.REQ_TIMEOUT, "5000");
+                XmlConfig.XmlWrite();
+                XmlConfig.Clear();
+                Assert.Equal("5000", XmlConfig.GetXmlConfigInfo(XmlConfig.FaceMatchingConfigXmlConst.REQ_TIMEOUT));
+                Assert.Equal("http", XmlConfig.GetXmlConfigInfo(XmlConfig.FaceMatchingConfigXmlConst.SRV_PROTCOL));
+            }
+            finally
+            {
+                XmlConfig.SetXmlConfigInfo(XmlConfig.FaceMatchingConfigXmlConst.REQ_TIMEOUT, timeout);
+                XmlConfig.XmlWrite();
+            }
+        }
+    }
+}
