@@ -78,6 +78,7 @@ namespace FaceMatching.Tests
             Assert.Equal(new[] { "127.0.0.1" }, unit.FMNodeList);
             Assert.Equal(601, unit.InterfaceVersion);
             Assert.Equal("VIP", CommonUtil.CategoryList[3]);
+            Assert.Equal("-16776961", CommonUtil.GetCategory(_role.Engine).Single().CateColor);
             Assert.True(CommonUtil.IsKnowWhoServerEnabled);
         }
 

@@ -7,6 +7,10 @@ using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;
 using Codeplex.Data;
+using Genetec.Sdk.Entities;
+using Genetec.Sdk.Queries;
+using System.Data;
+using System.Xml.Serialization;
 #if WITH_PAGEVIEWS
 using Lorvolin.FaceMatching.Pages;
 #endif
@@ -281,6 +285,48 @@ namespace Lorvolin.FaceMatching.Utilitys
             }
             url = sFacePath.Substring(0, 1) == "/" ? "http://{0}:{1}{2}" : "http://{0}:{1}/{2}";
             return string.Format(url, sIPaddr, sPort, sFacePath);
+        }
+
+        /// <summary>
+        /// Categoryを取得する: the categories of the running plug-in role, read on every call.
+        /// </summary>
+        public static List<FaceCategoryDetail> GetCategory(IEngine Sdk)
+        {
+            try
+            {
+                EntityConfigurationQuery query = Sdk.ReportManager.CreateReportQuery(ReportType.EntityConfiguration) as EntityConfigurationQuery;
+                query.EntityTypes.Add(EntityType.Role);
+                QueryCompletedEventArgs result = query.Query();
+                if (result.Success)
+                {
+                    foreach (DataRow row in result.Data.Rows)
+                    {
+                        Role role = Sdk.GetEntity((Guid)row[0]) as Role;
+                        if (role != null && role.SubType == FaceMatchingPluginDescriptor.PluginIdentifier && role.RunningState == State.Running)
+                        {
+                            // Categories exist from the V2 format on; each format keeps them in FDCategories.
+                            foreach (Type type in new[] { typeof(FaceMatchingConfigV6Xml), typeof(FaceMatchingConfigV5Xml), typeof(FaceMatchingConfigV4Xml), typeof(FaceMatchingConfigV3Xml), typeof(FaceMatchingConfigV2Xml) })
+                            {
+                                XmlRootAttribute root = (XmlRootAttribute)Attribute.GetCustomAttribute(type, typeof(XmlRootAttribute));
+                                if (role.SpecificConfiguration.Contains(root.ElementName))
+                                {
+                                    using (StringReader sr = new StringReader(role.SpecificConfiguration))
+                                    {
+                                        object config = new XmlSerializer(type).Deserialize(sr);
+                                        return new List<FaceCategoryDetail>((List<FaceCategoryDetail>)type.GetProperty("FaceCategoryXmls").GetValue(config));
+                                    }
+                                }
+                            }
+                            return new List<FaceCategoryDetail>();
+                        }
+                    }
+                }
+                throw new FaceMatchingException("Roleの取得に失敗\r\n");
+            }
+            catch (Exception ex)
+            {
+                throw new FaceMatchingException(ex);
+            }
         }
 
         /// <summary>
