@@ -6,7 +6,6 @@ using System.Windows;
 using Genetec.Sdk.Workspace;
 using System.Runtime.InteropServices;
 using Lorvolin.FaceMatching.Properties;
-using Lorvolin.FaceMatching.UserControls.Filters;
 using System.Reflection;
 using System.Linq;
 
@@ -672,6 +671,7 @@ namespace Lorvolin.FaceMatching.Utilitys
             return pageName + "_" + strTime;
         }
 
+#if WITH_PAGEVIEWS // licence gating of the page views: comes in with the pages (issue 8)
         /// <summary>
         /// 追加view
         /// </summary>
@@ -768,6 +768,7 @@ namespace Lorvolin.FaceMatching.Utilitys
 
             _kwViewList.Add(pageName, view);
         }
+#endif
         #endregion
     }
 }
