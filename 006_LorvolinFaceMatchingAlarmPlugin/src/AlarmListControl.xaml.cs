@@ -15,21 +15,18 @@ using Genetec.Sdk;
 using Genetec.Sdk.Maps;
 using Genetec.Sdk.Entities;
 using Genetec.Sdk.Workspace;
-using Genetec.Sdk.Workspace.Tasks;
 
 using Lorvolin.FaceMatching.AlarmPlugin.Utilitys;
+using Lorvolin.FaceMatching.Utilitys;
 using Lorvolin.FaceMatching.AlarmPlugin.UserControls;
 using System.ComponentModel;
 
-using Genetec.Sdk.Workspace.Services;
 
 
 using System.Security.Cryptography;
-using System.Reflection;
 using System.Resources;
 using System.Windows.Threading;
 
-using Metadata.BusinessEntities;
 
 using System.Windows.Documents;
 
@@ -95,7 +92,7 @@ namespace Lorvolin.FaceMatching.AlarmPlugin
 
 
                 //オーバーライド実装
-                Lorvolin.FaceMatching.AlarmPlugin.Utilitys.InitialProcess.Initialize( Sdk );
+                Lorvolin.FaceMatching.Utilitys.InitialProcess.Initialize( Sdk );
 
                 CommonUtil.Log( "AlarmPlugin", CommonUtil.Level.Debug, "Initialize SDK OK" );
 
@@ -246,7 +243,7 @@ namespace Lorvolin.FaceMatching.AlarmPlugin
                 string outAlarmId = null;
                 // 端末最終アクセス日時初期化
                 string outlastModifiedStr = null;
-                int Result = FaceMatchingConst.RES_OK;
+                string Result = FaceMatchingConst.RES_OK;
 
                 // [ディスク]を取得する。
                 List<FMUnit> fmList = CommonUtil.GetFMUnits( Sdk );

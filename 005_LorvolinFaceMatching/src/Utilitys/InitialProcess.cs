@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Lorvolin.FaceMatching.AlarmPlugin.Utilitys;
 
 namespace Lorvolin.FaceMatching.Utilitys
 {
@@ -13,9 +14,14 @@ namespace Lorvolin.FaceMatching.Utilitys
         /// Reads the plug-in role's server list, makes the check key for the first server's network,
         /// asks every server for its details, builds the ASM-style SDK, and fills XmlConfig's server
         /// table and broker (the first server). Throws when a server could not be reached.
+        /// First it loads the alarm plug-in settings into the flags the alarm delete window binds.
         /// </summary>
         public static void Initialize(Genetec.Sdk.IEngine sdk)
         {
+            AlarmPluginSettings.LoadSetting();
+            CommonUtil.SettingNotifyItem.IsAlarmDeleteCheckWindowNoDisp = AlarmPluginSettings.Data.AlarmDeleteCheckWindowNoDisp == 1;
+            CommonUtil.SettingNotifyItem.IsAlarmDeletePerfectry = AlarmPluginSettings.Data.AlarmDeletePerfectry == 1;
+
             FaceMatchingConfigV6Xml config = CommonUtil.GetBrokerInfo(sdk);
             CommonUtil.SettingNotifyItem.IsCertValidation = config.CertValidation == "1";
             foreach (FaceMatchingConfigDetailV4 server in config.FaceMatchingConfigXmls)

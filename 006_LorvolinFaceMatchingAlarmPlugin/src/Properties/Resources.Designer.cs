@@ -148,6 +148,15 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.Properties {
         }
         
         /// <summary>
+        ///   Could not delete the alarm (status {0}, error {1}). に類似しているローカライズされた文字列を検索します。
+        /// </summary>
+        public static string STR_05_076 {
+            get {
+                return ResourceManager.GetString("STR_05_076", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   ローカライズされた文字列を検索します。 に類似しているローカライズされた文字列を検索します。
         /// </summary>
         public static string STR_06_001 {

@@ -49,7 +49,7 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.UserControls
             }
             catch (Exception ex)
             {
-                Lorvolin.FaceMatching.AlarmPlugin.Utilitys.ExceptionAfterProc.AfterProc(ex);
+                Lorvolin.FaceMatching.Utilitys.ExceptionAfterProc.AfterProc(ex);
             }
         }
     }

@@ -7,6 +7,8 @@ using Genetec.Sdk;
 using Genetec.Sdk.Entities;
 using System.Threading;
 using Lorvolin.FaceMatching.AlarmPlugin.Utilitys;
+using Lorvolin.FaceMatching.Utilitys;
+using Lorvolin.FaceMatching.UserControls;
 using Lorvolin.FaceMatching.AlarmPlugin.Properties;
 using Genetec.Sdk.Workspace;
 
@@ -51,7 +53,7 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.UserControls
         /// コンストラクタ
         /// </summary>
         /// <param name="item">アラームアイコン情報を格納したインスタンス</param>
-        public RTAlarmDeleteCheckWindowForPlugin(AlarmIcon item)
+        public RTAlarmDeleteCheckWindowForPlugin(RTAlarmDataList item)
         {
             //　UIの初期化
             InitializeComponent();
@@ -69,7 +71,7 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.UserControls
         /// 顔枠ガッタを表示します。
         /// </summary>
         /// <param name="item"></param>
-        private void DispFaceRect(AlarmIcon item)
+        private void DispFaceRect(RTAlarmDataList item)
         {
             try
             {
@@ -167,7 +169,7 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.UserControls
             _isBeforeWindowNoDisp = CommonUtil.SettingNotifyItem.IsAlarmDeleteCheckWindowNoDisp;
             // Area mode hides category and camera name; the other branch shows every row, so both
             // branches must set every field.
-            if (CommonUtil.IsEnableArea(Sdk))
+            if (CommonUtil.IsEnableArea(CommonUtil.GetAsmSDK()))
             {
                 // 「カテゴリ、抽出パラメータ」を表示しない。
                 CategoryHeader.Visibility = Visibility.Collapsed;
@@ -309,7 +311,7 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.UserControls
         {
             string errmsg = string.Empty;
 
-            AlarmIcon item = (AlarmIcon)((object[])prm)[0];
+            RTAlarmDataList item = (RTAlarmDataList)((object[])prm)[0];
             bool isDeletePerfectry = (bool)((object[])prm)[1];
 
             try

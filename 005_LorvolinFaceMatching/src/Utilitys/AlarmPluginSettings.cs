@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Xml.Serialization;
+using Lorvolin.FaceMatching.Utilitys;
 
 namespace Lorvolin.FaceMatching.AlarmPlugin.Utilitys
 {
