@@ -14,12 +14,14 @@ namespace FaceMatching.Tests
     /// <summary>
     /// A host engine holding the plug-in's role (and a stopped one that must be passed over), and a
     /// face-matching server stand-in on loopback that the role's configuration points at.
-    /// CommonUtil keeps the role's configuration for the whole process, so one fixture serves all.
+    /// CommonUtil keeps the role's configuration for the whole process, so one fixture serves all
+    /// the tests of the "Foundation" collection.
     /// </summary>
     public class PluginRoleFixture : IDisposable
     {
         public readonly Engine Engine = new Engine();
         public readonly FaceMatchingServer.Server Server;
+        public readonly FaceMatchingServer.Store Store;
         public readonly string Port;
 
         public PluginRoleFixture()
@@ -30,7 +32,7 @@ namespace FaceMatching.Tests
             Port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
             listener.Stop();
 
-            var store = new FaceMatchingServer.Store { InterfaceVersion = "6.1", ServerVersion = "WV-ASF950 V2.00" };
+            var store = Store = new FaceMatchingServer.Store { InterfaceVersion = "6.1", ServerVersion = "WV-ASF950 V2.00" };
             store.Nodes.Add("127.0.0.1");
             store.Cameras.Add(new FaceMatchingServer.Camera { Guid = Guid.NewGuid().ToString() });
             store.Areas.Add(new FaceMatchingServer.Area { Id = 1, Name = "Entrance", DetectStatus = 2 });
@@ -55,8 +57,13 @@ namespace FaceMatching.Tests
         }
     }
 
+    [CollectionDefinition("Foundation")]
+    public class FoundationCollection : ICollectionFixture<PluginRoleFixture>
+    {
+    }
+
     [Collection("Foundation")]
-    public class PluginConfigurationTests : IClassFixture<PluginRoleFixture>
+    public class PluginConfigurationTests
     {
         private readonly PluginRoleFixture _role;
 
