@@ -30,6 +30,31 @@ namespace Lorvolin.FaceMatching.UserControls
         {
         }
 
+        /// <summary>言語型</summary>
+        public int LangType
+        {
+            get { return m_intLangtype; }
+            set { m_intLangtype = value; }
+        }
+
+        /// <summary>
+        /// プロパティ設定
+        /// </summary>
+        public void SetCulture(int langType)
+        {
+            m_intLangtype = langType;
+        }
+
+        /// <summary>
+        /// フォーマット指定処理
+        /// </summary>
+        public void SetDayFormat(int dayType, int timeType)
+        {
+            m_intDayType = dayType;
+            m_intTimeType = timeType;
+            m_strDayFormat = GetDateFormat() + " " + GetTimeFormat();
+        }
+
         /// <summary>
         /// サマータイムを考慮した日時文字列を時刻型へ変換する。
         /// </summary>
