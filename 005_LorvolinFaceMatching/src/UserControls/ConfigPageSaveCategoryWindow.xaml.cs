@@ -13,15 +13,7 @@ using WinMedia = System.Windows.Media;
 using HRESULT = System.Int32;
 
 using Lorvolin.FaceMatching.Utilitys;
-using Lorvolin.FaceMatching.Pages.Management;
-using Lorvolin.FaceMatching.Pages.DashBoars;
-using Lorvolin.FaceMatching.Pages.Configuration;
-using Lorvolin.FaceMatching.Pages.Historical;
-using Lorvolin.FaceMatching.Pages.Realtime;
-using Lorvolin.FaceMatching.Pages.Remoteview;
 using System.Collections.Concurrent;
-using Lorvolin.FaceMatching.Models;
-using ASM.FacePlugin.Lib;
 
 namespace Lorvolin.FaceMatching.UserControls
 {

@@ -163,10 +163,10 @@ namespace Lorvolin.FaceMatching.UserControls
             {
                 if (ifVer == -1)
                 {
-                    labelStatus.Text = Resources.STR_09_037;
+                    labelStatus.Text = Properties.Resources.STR_09_037;
 
-                    string cert_text = Resources.STR_09_041;
-                    string close_text = Resources.STR_01_045;
+                    string cert_text = Properties.Resources.STR_09_041;
+                    string close_text = Properties.Resources.STR_01_045;
                     UCDialog dialog = new UCDialog();
                     dialog.AddMessage(cert_text, false);
                     dialog.SetBtnName(close_text);
@@ -181,25 +181,25 @@ namespace Lorvolin.FaceMatching.UserControls
 
                     if (ifVer == CommonUtil.GetInt(FaceMatchingConst.REG_FACE_CERTIFICATION_ERROS, 0))
                     {
-                        cert_text = Resources.STR_FAILED_FOR_RESULT_CERTIFICATE;
-                        cert_text_s = Resources.STR_FAILED_FOR_RESULT_CERTIFICATE_S;
+                        cert_text = Properties.Resources.STR_FAILED_FOR_RESULT_CERTIFICATE;
+                        cert_text_s = Properties.Resources.STR_FAILED_FOR_RESULT_CERTIFICATE_S;
                     }
                     else if (ifVer == CommonUtil.GetInt(FaceMatchingConst.REG_FACE_EXPIRED_DATE, 0))
                     {
-                        cert_text = Resources.STR_FAILED_FOR_RESULT_CERTIFICATE_EXPIRED_DATE;
-                        cert_text_s = Resources.STR_FAILED_FOR_RESULT_CERTIFICATE_EXPIRED_DATE_S;
+                        cert_text = Properties.Resources.STR_FAILED_FOR_RESULT_CERTIFICATE_EXPIRED_DATE;
+                        cert_text_s = Properties.Resources.STR_FAILED_FOR_RESULT_CERTIFICATE_EXPIRED_DATE_S;
                     }
                     else if (ifVer == CommonUtil.GetInt(FaceMatchingConst.REG_FACE_NAME_MISMATCH, 0))
                     {
-                        cert_text = Resources.STR_FAILED_FOR_RESULT_CERTIFICATE_NAME_MISMATCH;
-                        cert_text_s = Resources.STR_FAILED_FOR_RESULT_CERTIFICATE_NAME_MISMATCH_S;
+                        cert_text = Properties.Resources.STR_FAILED_FOR_RESULT_CERTIFICATE_NAME_MISMATCH;
+                        cert_text_s = Properties.Resources.STR_FAILED_FOR_RESULT_CERTIFICATE_NAME_MISMATCH_S;
                     }
 
                     if (!string.IsNullOrEmpty(cert_text))
                     {
                         labelStatus.Text = cert_text_s;
 
-                        string close_text = Resources.STR_01_045;
+                        string close_text = Properties.Resources.STR_01_045;
                         UCDialog dialog = new UCDialog();
                         dialog.AddMessage(cert_text, false);
                         dialog.SetBtnName(close_text);
@@ -209,13 +209,13 @@ namespace Lorvolin.FaceMatching.UserControls
                     }
                     else
                     {
-                        labelStatus.Text = Resources.STR_09_037;
+                        labelStatus.Text = Properties.Resources.STR_09_037;
                         return false;
                     }
                 }
                 else
                 {
-                    labelStatus.Text = Resources.STR_09_037;
+                    labelStatus.Text = Properties.Resources.STR_09_037;
                     return false;
                 }
             }
@@ -224,7 +224,7 @@ namespace Lorvolin.FaceMatching.UserControls
             // queries below, which may read it.
             CommonUtil.SettingNotifyItem.FMUnitVersion = ifVer;
 
-            labelStatus.Text = Resources.STR_09_036;
+            labelStatus.Text = Properties.Resources.STR_09_036;
             this.DispServerModel = string.Empty;
             this.DispOperationMode = string.Empty;
             this.DispServerVersion = string.Empty;
@@ -270,7 +270,7 @@ namespace Lorvolin.FaceMatching.UserControls
                     // The flag stops the TextChanged handler from disabling OK for this text,
                     // which is set by code.
                     changeByCode = true;
-                    KnowWhoServerName.Text = Resources.STR_09_112;
+                    KnowWhoServerName.Text = Properties.Resources.STR_09_112;
                     changeByCode = false;
                 }
                 int knowWhoServerNameMaxLength = 32;
@@ -278,8 +278,8 @@ namespace Lorvolin.FaceMatching.UserControls
                 // first when the box is empty, so an empty name never reaches this check.
                 if (KnowWhoServerName.Text.Length > knowWhoServerNameMaxLength)
                 {
-                    string info = string.Format(Resources.STR_09_040, knowWhoServerNameMaxLength);
-                    string dialog_exit = Resources.STR_01_045;
+                    string info = string.Format(Properties.Resources.STR_09_040, knowWhoServerNameMaxLength);
+                    string dialog_exit = Properties.Resources.STR_01_045;
 
                     UCDialog dialog = new UCDialog();
                     dialog.AddMessage(info, false);
@@ -341,8 +341,8 @@ namespace Lorvolin.FaceMatching.UserControls
                 // about the key.
                 if (false == CheckInputEncryptionKey(EncryptionKeyTextBox.Password))
                 {
-                    string cert_text = Resources.STR_09_039;
-                    string close_text = Resources.STR_01_045;
+                    string cert_text = Properties.Resources.STR_09_039;
+                    string close_text = Properties.Resources.STR_01_045;
                     UCDialog dialog = new UCDialog();
                     dialog.AddMessage(cert_text, false);
                     dialog.SetBtnName(close_text);
@@ -354,12 +354,12 @@ namespace Lorvolin.FaceMatching.UserControls
                 // 暗号処理
                 if (CommonUtil.CheckEncryptionKey(ServerIPAddress1.Text, ServerPort1.Text, EncryptionKeyTextBox.Password))
                 {
-                    labelStatus.Text = Resources.STR_09_033;
+                    labelStatus.Text = Properties.Resources.STR_09_033;
                     exportButton.IsEnabled = true;
                 }
                 else
                 {
-                    labelStatus.Text = Resources.STR_09_034;
+                    labelStatus.Text = Properties.Resources.STR_09_034;
                     exportButton.IsEnabled = false;
                 }
                 return true;
@@ -473,10 +473,10 @@ namespace Lorvolin.FaceMatching.UserControls
                         // answered with a version below 500. Either way, registration stops.
                         if (string.IsNullOrEmpty(serverModel))
                         {
-                            labelStatus.Text = Resources.STR_09_037;
+                            labelStatus.Text = Properties.Resources.STR_09_037;
                             UCDialog dialog = new UCDialog();
-                            dialog.AddMessage(Resources.STR_01_084, false);
-                            dialog.SetBtnName(Resources.STR_01_045);
+                            dialog.AddMessage(Properties.Resources.STR_01_084, false);
+                            dialog.SetBtnName(Properties.Resources.STR_01_045);
                             dialog.ExcIconVisibility(Visibility.Visible);
                             dialog.ShowDialog();
                             return false;
@@ -500,10 +500,10 @@ namespace Lorvolin.FaceMatching.UserControls
                     FaceMatchingConfigDetailV4 v7 = serverList.Where(x => x.ServerModel == MODELTYPE_ASF950).FirstOrDefault();
                     if (v7 != null)
                     {
-                        labelStatus.Text = Resources.STR_09_037;
+                        labelStatus.Text = Properties.Resources.STR_09_037;
                         UCDialog dialog = new UCDialog();
-                        dialog.AddMessage(Resources.COM_MSG_TEXT_FACESERVER_COLLISION, false);
-                        dialog.SetBtnName(Resources.STR_01_045);
+                        dialog.AddMessage(Properties.Resources.COM_MSG_TEXT_FACESERVER_COLLISION, false);
+                        dialog.SetBtnName(Properties.Resources.STR_01_045);
                         dialog.ExcIconVisibility(Visibility.Visible);
                         dialog.ShowDialog();
                         return false;
@@ -521,10 +521,10 @@ namespace Lorvolin.FaceMatching.UserControls
                         if (this.DispOperationMode == "1")
                         {
                             //参照バージョン情報のデータ種別が"A9EK-S"は登録できない
-                            labelStatus.Text = Resources.STR_09_037;
+                            labelStatus.Text = Properties.Resources.STR_09_037;
                             UCDialog dialog = new UCDialog();
-                            dialog.AddMessage(Resources.COM_MSG_TEXT_FACESERVER_COLLISION_BMODE, false);
-                            dialog.SetBtnName(Resources.STR_01_045);
+                            dialog.AddMessage(Properties.Resources.COM_MSG_TEXT_FACESERVER_COLLISION_BMODE, false);
+                            dialog.SetBtnName(Properties.Resources.STR_01_045);
                             dialog.ExcIconVisibility(Visibility.Visible);
                             dialog.ShowDialog();
                             return false;
@@ -539,10 +539,10 @@ namespace Lorvolin.FaceMatching.UserControls
                             if (this.DispOperationMode != "1")
                             {
                                 //参照バージョン情報のデータ種別が"A9EK-M"は登録できない
-                                labelStatus.Text = Resources.STR_09_037;
+                                labelStatus.Text = Properties.Resources.STR_09_037;
                                 UCDialog dialog = new UCDialog();
-                                dialog.AddMessage(Resources.COM_MSG_TEXT_FACESERVER_COLLISION_AMODE, false);
-                                dialog.SetBtnName(Resources.STR_01_045);
+                                dialog.AddMessage(Properties.Resources.COM_MSG_TEXT_FACESERVER_COLLISION_AMODE, false);
+                                dialog.SetBtnName(Properties.Resources.STR_01_045);
                                 dialog.ExcIconVisibility(Visibility.Visible);
                                 dialog.ShowDialog();
                                 return false;
@@ -555,10 +555,10 @@ namespace Lorvolin.FaceMatching.UserControls
                                 //登録予定の ASFデータ種別が"A9EK-M"の場合
                                 //参照バージョン情報のファイル情報取得時に失敗している場合は登録できない
 
-                                labelStatus.Text = Resources.STR_09_037;
+                                labelStatus.Text = Properties.Resources.STR_09_037;
                                 UCDialog dialog = new UCDialog();
-                                dialog.AddMessage(Resources.COM_MSG_TEXT_FACESERVER_COLLISION_BMODE, false);
-                                dialog.SetBtnName(Resources.STR_01_045);
+                                dialog.AddMessage(Properties.Resources.COM_MSG_TEXT_FACESERVER_COLLISION_BMODE, false);
+                                dialog.SetBtnName(Properties.Resources.STR_01_045);
                                 dialog.ExcIconVisibility(Visibility.Visible);
                                 dialog.ShowDialog();
                                 return false;
@@ -772,8 +772,8 @@ namespace Lorvolin.FaceMatching.UserControls
             //名称の文字数チェック（17文字以上はNG）
             if (name.Length > 16)
             {
-                string info = Resources.STR_09_040;
-                string dialog_exit = Resources.STR_01_045;
+                string info = Properties.Resources.STR_09_040;
+                string dialog_exit = Properties.Resources.STR_01_045;
 
                 UCDialog dialog = new UCDialog();
                 dialog.AddMessage(info, false);
@@ -787,8 +787,8 @@ namespace Lorvolin.FaceMatching.UserControls
             //IPアドレスの入力必須チェック
             if (string.IsNullOrEmpty(ipAddress))
             {
-                string dialog_info = Resources.COM_MSG_CAPTION_INPUTERR;
-                string dialog_exit = Resources.STR_01_045;
+                string dialog_info = Properties.Resources.COM_MSG_CAPTION_INPUTERR;
+                string dialog_exit = Properties.Resources.STR_01_045;
 
                 UCDialog dialog = new UCDialog();
                 dialog.AddMessage(dialog_info, false);
@@ -807,8 +807,8 @@ namespace Lorvolin.FaceMatching.UserControls
             // through port <= 0. For example, "70000" is rejected as above 65535.
             if (string.IsNullOrEmpty(tmpPort) || port <= 0 || port > 65535)
             {
-                string dialog_info = Resources.COM_MSG_CAPTION_INPUTERR;
-                string dialog_exit = Resources.STR_01_045;
+                string dialog_info = Properties.Resources.COM_MSG_CAPTION_INPUTERR;
+                string dialog_exit = Properties.Resources.STR_01_045;
 
                 UCDialog dialog = new UCDialog();
                 dialog.AddMessage(dialog_info, false);

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Controls;
 using Lorvolin.FaceMatching.Utilitys;
-using Lorvolin.FaceMatching.Models;
 
 namespace Lorvolin.FaceMatching.UserControls
 {

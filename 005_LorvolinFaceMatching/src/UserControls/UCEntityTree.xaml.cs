@@ -12,9 +12,9 @@ using System.Windows.Media.Imaging;
 using Lorvolin.FaceMatching.Utilitys;
 
 using EntityType = Genetec.Sdk.EntityType;
-using FMUnit = Lorvolin.FaceMatching.Utilitys.FMUnit;
+using FMUnit = Lorvolin.FaceMatching.FMUnit;
 using Resources = Lorvolin.FaceMatching.Properties.Resources;
-using ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities;
+using Lorvolin.FMGenetec.Sdk.Entities;
 
 namespace Lorvolin.FaceMatching.UserControls
 {
@@ -126,13 +126,13 @@ namespace Lorvolin.FaceMatching.UserControls
         /// <summary>
         /// UCEntityTreeで使用しているDBより登録してあるFMUnitサーバー情報を返す
         /// </summary>
-        public Utilitys.FMUnit SelectedServerItem
+        public FMUnit SelectedServerItem
         {
             get
             {
                 // A face unit must be selected. With no selection, the cast yields null and the
                 // property access throws.
-                Utilitys.FMUnit fmUnit = ((clsFmUnitComboItem)cmb_FaceUnit.SelectedItem).FMUnitItem;
+                FMUnit fmUnit = ((clsFmUnitComboItem)cmb_FaceUnit.SelectedItem).FMUnitItem;
                 return fmUnit;
             }
         }
@@ -268,8 +268,8 @@ namespace Lorvolin.FaceMatching.UserControls
                     // The first area entry is a stand-alone Entity typed Camera rather than Area.
                     // UpdateTree filters only when the type is Area, so choosing this entry shows
                     // every camera of the unit.
-                    this.cmb_Area.Items.Add(new clsAreaComboItem(new Entity { Name = Lorvolin.FaceMatching.Properties.Resources.STR_01_0901, EntityType = ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities.EntityType.Camera }, this.cItem_Base.Style));
-                    List<Entity> areaEntity = CommonUtil.GetAsmSDK().GetEntity(ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities.EntityType.Area);
+                    this.cmb_Area.Items.Add(new clsAreaComboItem(new Entity { Name = Lorvolin.FaceMatching.Properties.Resources.STR_01_0901, EntityType = Lorvolin.FMGenetec.Sdk.Entities.EntityType.Camera }, this.cItem_Base.Style));
+                    List<Entity> areaEntity = CommonUtil.GetAsmSDK().GetEntity(Lorvolin.FMGenetec.Sdk.Entities.EntityType.Area);
                     foreach (Entity entity in areaEntity)
                     {
                         this.cmb_Area.Items.Add(new clsAreaComboItem(entity, this.cItem_Base.Style));
@@ -312,13 +312,13 @@ namespace Lorvolin.FaceMatching.UserControls
                     if (fmUnit != null &&
                         areaItem != null)
                     {
-                        ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities.FMUnit selectedUnit = null;
+                        Lorvolin.FMGenetec.Sdk.Entities.FMUnit selectedUnit = null;
                         bool blnRet = false;
-                        List<Entity> asmEntPoolList = CommonUtil.GetAsmSDK().GetEntity(ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities.EntityType.FMUnit);
+                        List<Entity> asmEntPoolList = CommonUtil.GetAsmSDK().GetEntity(Lorvolin.FMGenetec.Sdk.Entities.EntityType.FMUnit);
 
                         for (int nCnt = 0; nCnt < asmEntPoolList.Count; nCnt++)
                         {
-                            selectedUnit = asmEntPoolList[nCnt] as ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities.FMUnit;
+                            selectedUnit = asmEntPoolList[nCnt] as Lorvolin.FMGenetec.Sdk.Entities.FMUnit;
                             // A unit matches only when IP address, port and Guid all equal those
                             // of the selected FMUnit. If none match, blnRet stays false and no
                             // roots are added.
@@ -337,7 +337,7 @@ namespace Lorvolin.FaceMatching.UserControls
 
                                 // Cameras are compared by their string forms. Any non-Area entry,
                                 // such as the first combo entry, skips this filter.
-                                if (areaItem.EntityType == ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities.EntityType.Area &&
+                                if (areaItem.EntityType == Lorvolin.FMGenetec.Sdk.Entities.EntityType.Area &&
                                     areaItem.HierarchicalChildren.FindIndex(child => child.ToString() == guid.ToString()) < 0)
                                 {
                                     continue;
@@ -1229,14 +1229,14 @@ namespace Lorvolin.FaceMatching.UserControls
             /// <summary>
             /// FMUnitサーバー情報
             /// </summary>
-            public Utilitys.FMUnit FMUnitItem { get { return m_objUnit; } }
+            public FMUnit FMUnitItem { get { return m_objUnit; } }
 
             public Genetec.Sdk.Entities.Entity FMUnitEntity { get { return m_objEntity; } }
 
             /// <summary>
             /// FMUnitサーバー情報
             /// </summary>
-            private Utilitys.FMUnit m_objUnit = null;
+            private FMUnit m_objUnit = null;
 
             private Genetec.Sdk.Entities.Entity m_objEntity = null;
 

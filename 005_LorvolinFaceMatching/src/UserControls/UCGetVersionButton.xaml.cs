@@ -1,6 +1,5 @@
-using ASM970.control.GUI.FMPanel.Genetec;
-using ASM970.control.GUI.FMPanel.Genetec.Sdk;
-using ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities;
+using Lorvolin.FMGenetec.Sdk;
+using Lorvolin.FMGenetec.Sdk.Entities;
 using System;
 using System.Windows.Media.Imaging;
 using System.Windows;
@@ -78,7 +77,7 @@ namespace Lorvolin.FaceMatching.UserControls
 
         public void SetLogo(IEngine asmsdk)
         {
-            foreach (FMUnit unit in asmsdk.GetEntity(EntityType.Unit))
+            foreach (Lorvolin.FMGenetec.Sdk.Entities.FMUnit unit in asmsdk.GetEntity(EntityType.FMUnit))
             {
                 // Converts the server version string to an integer compared against 200; only
                 // units at 200 or above change the logo.

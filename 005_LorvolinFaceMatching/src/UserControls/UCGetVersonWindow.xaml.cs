@@ -1,4 +1,3 @@
-using Lorvolin.FaceMatching.FaceMatching.Pages;
 using Lorvolin.FaceMatching.Utilitys;
 using System;
 using System.Reflection;
@@ -44,7 +43,7 @@ namespace Lorvolin.FaceMatching.UserControls
             this.version_label.Content = this.version;
 
             // 無償登録かどうか
-            LicenceKeyManage.RegistKeyInfo info = LicenceKeyManage.Instance.RegistKeyInfoMainRegisted;
+            RegistKeyInfoMain info = LicenceKeyManage.Instance.RegistKeyInfoMainRegisted;
             // The licence link is collapsed in the XAML, so any other category leaves it hidden.
             if (info.Category == 1)
             {

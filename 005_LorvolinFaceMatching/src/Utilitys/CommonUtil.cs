@@ -227,7 +227,6 @@ namespace Lorvolin.FaceMatching.Utilitys
         #endregion
 #endif
 
-#if WITH_USERCONTROLS
         #region Public Method GetCameraInfoList(IEngine sdk, FMUnit unit)
         /// <summary>
         /// カメラ情報リスト取得
@@ -276,7 +275,6 @@ namespace Lorvolin.FaceMatching.Utilitys
             return list;
         }
         #endregion
-#endif
         #region Public Method GetCameraInfoList(IEngine sdk, List<FMUnit> unitList)
         /// <summary>
         /// カメラ情報リスト取得

@@ -1,5 +1,4 @@
 using System.Windows.Forms.DataVisualization.Charting;
-using Utility.Logs;
 
 namespace Lorvolin.FaceMatching.Utilitys
 {
