@@ -35,6 +35,9 @@ using System.Windows.Markup;
 [assembly: AssemblyVersion("4.1.0.0")]
 [assembly: AssemblyFileVersion("4.1.0.0")]
 
+// 人物登録 (PersonRegist.exe) uses the face data list and the certificate check
+[assembly: InternalsVisibleTo("PersonRegist")]
+
 // XAMLリソースディクショナリで使用されるデフォルトのテーマスタイルを定義します。
 [assembly: ThemeInfo(
     //テーマ固有のリソースディクショナリが配置される場所

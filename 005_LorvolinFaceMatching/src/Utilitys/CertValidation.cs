@@ -8,7 +8,7 @@ namespace Lorvolin.FaceMatching.Utilitys
     /// <summary>
     /// SSLサーバ証明書の利用
     /// </summary>
-    class CertValidation
+    partial class CertValidation
     {
         public enum SslPolicyErrorsJsonCustom
         {

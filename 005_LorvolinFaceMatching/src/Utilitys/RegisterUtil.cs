@@ -261,6 +261,14 @@ namespace Lorvolin.FaceMatching.Utilitys
         /// delete_type_flg
         /// </summary>
         public String delete_type_flg { get; set; }
+        /// <summary>
+        /// area_group (エリアID)
+        /// </summary>
+        public System.Collections.Generic.List<int> areagroup { get; set; }
+        /// <summary>
+        /// misinfo_flg
+        /// </summary>
+        public string misinfo_flg { get; set; }
     }
 
 }
