@@ -1,0 +1,22 @@
+namespace Lorvolin.FaceMatching.UserControls
+{
+    /// <summary>
+    /// 見送りリスト(来訪者)登録ボタン: 個人登録ボタンと同じボタンで、押下を RegistVisitorButtonClickEvent で通知する
+    /// (個人登録の連続起動防止も同じ)。
+    /// </summary>
+    public class UCVisitorRegistButton : UCFaceRegistButton
+    {
+        public event RegistButtonClickEventHandler RegistVisitorButtonClickEvent;
+
+        public UCVisitorRegistButton()
+        {
+            RegistButtonClickEvent += sender =>
+            {
+                if (RegistVisitorButtonClickEvent != null)
+                {
+                    RegistVisitorButtonClickEvent(sender);
+                }
+            };
+        }
+    }
+}
