@@ -405,11 +405,11 @@ namespace Lorvolin.FaceMatching.UserControls
                         // This assumes SelectDate is exactly "yyyy/MM/dd". Otherwise ParseExact
                         // throws and the title update fails.
                         DateTime temp = DateTime.ParseExact(selectDate, "yyyy/MM/dd", null);
-                        this.PercentageLeft.Content = string.Format(Resources.STR_07_028, temp.ToString(GetDateFormat()));
+                        this.PercentageLeft.Content = string.Format(Properties.Resources.STR_07_028, temp.ToString(GetDateFormat()));
                         break;
 
                     case 3: // 1日別
-                        this.PercentageLeft.Content = string.Format(Resources.STR_07_028, Resources.STR_07_036);
+                        this.PercentageLeft.Content = string.Format(Properties.Resources.STR_07_028, Properties.Resources.STR_07_036);
                         break;
 
                     case 4: // 曜日別
@@ -421,32 +421,32 @@ namespace Lorvolin.FaceMatching.UserControls
                         switch (temp2.DayOfWeek)
                         {
                             case System.DayOfWeek.Monday:
-                                dayOfWeek = Resources.STR_07_029;
+                                dayOfWeek = Properties.Resources.STR_07_029;
                                 break;
                             case System.DayOfWeek.Tuesday:
-                                dayOfWeek = Resources.STR_07_030;
+                                dayOfWeek = Properties.Resources.STR_07_030;
                                 break;
                             case System.DayOfWeek.Wednesday:
-                                dayOfWeek = Resources.STR_07_031;
+                                dayOfWeek = Properties.Resources.STR_07_031;
                                 break;
                             case System.DayOfWeek.Thursday:
-                                dayOfWeek = Resources.STR_07_032;
+                                dayOfWeek = Properties.Resources.STR_07_032;
                                 break;
                             case System.DayOfWeek.Friday:
-                                dayOfWeek = Resources.STR_07_033;
+                                dayOfWeek = Properties.Resources.STR_07_033;
                                 break;
                             case System.DayOfWeek.Saturday:
-                                dayOfWeek = Resources.STR_07_034;
+                                dayOfWeek = Properties.Resources.STR_07_034;
                                 break;
                             case System.DayOfWeek.Sunday:
-                                dayOfWeek = Resources.STR_07_035;
+                                dayOfWeek = Properties.Resources.STR_07_035;
                                 break;
                         }
-                        this.PercentageLeft.Content = string.Format(Resources.STR_07_028, dayOfWeek);
+                        this.PercentageLeft.Content = string.Format(Properties.Resources.STR_07_028, dayOfWeek);
                         break;
 
                     case 5: // 1ヶ月別
-                        this.PercentageLeft.Content = string.Format(Resources.STR_07_028, Resources.STR_07_037);
+                        this.PercentageLeft.Content = string.Format(Properties.Resources.STR_07_028, Properties.Resources.STR_07_037);
                         break;
                 }
 
@@ -499,7 +499,7 @@ namespace Lorvolin.FaceMatching.UserControls
                                 TotalXValue = temp1.ToString(GetDateFormat_WithoutDay());
                                 break;
                         }
-                        this.PercentageRight.Content = string.Format(Resources.STR_07_028, TotalXValue);
+                        this.PercentageRight.Content = string.Format(Properties.Resources.STR_07_028, TotalXValue);
                     }
                 }
             }
