@@ -129,6 +129,13 @@ namespace Genetec.Sdk.Media
         ThirdSlowSpeed,
         QuarterSlowSpeed,
         EighthSlowSpeed,
+        // older names of the same speeds, which UCVideoPanel still uses
+        Play = Normal,
+        HalfSpeedFf = HalfSlowSpeed,
+        FastForward2 = DoubleSpeed,
+        FastForward3 = FourTimesFastSpeed,
+        FastForward4 = EightTimesFastSpeed,
+        FastBackward,
     }
 
     public class FrameRenderedEventArgs : EventArgs

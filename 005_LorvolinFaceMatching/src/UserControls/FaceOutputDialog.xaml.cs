@@ -19,7 +19,6 @@ namespace Lorvolin.FaceMatching.UserControls {
     using Lorvolin.FaceMatching.Utilitys;
     using Genetec.Sdk.Entities;
     using Genetec.Sdk;
-    using Genetec.Sdk.Enumerations;
     using Genetec.Sdk.Queries;
 
     public partial class FaceOutputDialog : Window {

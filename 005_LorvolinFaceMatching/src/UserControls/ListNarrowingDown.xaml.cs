@@ -8,8 +8,8 @@ using System.Linq;
 
 using Lorvolin.FaceMatching.Properties;
 using Lorvolin.FaceMatching.Utilitys;
-using ASM970.control.GUI.FMPanel.Genetec.Sdk;
-using ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities;
+using Lorvolin.FMGenetec.Sdk;
+using Lorvolin.FMGenetec.Sdk.Entities;
 
 namespace Lorvolin.FaceMatching.UserControls
 {
@@ -254,10 +254,10 @@ namespace Lorvolin.FaceMatching.UserControls
                     // STR_03_013 is the default when a gender is chosen and is used unless the
                     // woman button is checked. Matching uses Contains, so the item text only has
                     // to include the resource string.
-                    var strGender = Resources.STR_03_013;
+                    var strGender = Properties.Resources.STR_03_013;
                     if (this.rdo_GenderWoman.IsChecked.Value)
                     {
-                        strGender = Resources.STR_03_014;
+                        strGender = Properties.Resources.STR_03_014;
                     }
                     lstDisplay = ((from item in lstDisplay.Cast<Lorvolin.FaceMatching.RefferPersonData>()
                                    where item.gender.Contains(strGender)
@@ -413,10 +413,10 @@ namespace Lorvolin.FaceMatching.UserControls
                 {
                     // Same gender rule as the live list. The chosen string is also stored for
                     // NarrowingDown_AddReg.
-                    var strGender = Resources.STR_03_013;
+                    var strGender = Properties.Resources.STR_03_013;
                     if (this.rdo_GenderWoman.IsChecked.Value)
                     {
-                        strGender = Resources.STR_03_014;
+                        strGender = Properties.Resources.STR_03_014;
                     }
                     lstDisplay = ((from item in lstDisplay.Cast<Lorvolin.FaceMatching.PersonData>()
                                    where item.sex.Contains(strGender)

@@ -14,7 +14,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 using System.Windows.Media.Animation;
-using Lorvolin.FaceMatching.GUIControl;
 using System.Net;
 using System.Runtime.Serialization.Json;
 using Lorvolin.FaceMatching.Utilitys;

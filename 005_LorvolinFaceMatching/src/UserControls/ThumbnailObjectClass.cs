@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Media.Imaging;
 
 namespace Lorvolin.FaceMatching.UserControls
 {
@@ -36,6 +37,8 @@ namespace Lorvolin.FaceMatching.UserControls
         public string face_y { get; set; }
         public string face_w { get; set; }
         public string face_h { get; set; }
+        public BitmapImage ThumbnailImage { get; set; }
+        public BitmapImage DropImage { get; set; }
 
         /// <summary>
         /// 撮影日時のソートキー (yyyyMMddHHmmss)

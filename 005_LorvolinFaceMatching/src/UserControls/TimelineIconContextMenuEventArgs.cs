@@ -1,4 +1,3 @@
-using Lorvolin.FaceMatching.ClassHelpers;
 using Lorvolin.FaceMatching.Utilitys;
 using System;
 using System.Windows;
@@ -59,7 +58,7 @@ namespace Lorvolin.FaceMatching.UserControls
         /// This overload never calls the base constructor with e, so RoutedEvent stays unset until
         /// the sender assigns it before raising.
         /// </summary>
-        public TimelineIconContextMenuEventArgs(RoutedEvent e, BitmapImage thumbnail, string thumbnailUri, DateTime playDateTime, string playGuid, string face_x, string face_y, string face_w, string face_h)
+        public TimelineIconContextMenuEventArgs(RoutedEvent e, BitmapImage thumbnail, string thumbnailUri, DateTime playDateTime, string playGuid = null, string face_x = null, string face_y = null, string face_w = null, string face_h = null)
         {
             try
             {

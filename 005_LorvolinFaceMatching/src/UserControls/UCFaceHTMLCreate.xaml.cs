@@ -1,11 +1,9 @@
 using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
-using Common_NameSpace;
 using Genetec.Sdk;
 using Lorvolin.FaceMatching.Pages;
 using Lorvolin.FaceMatching.Utilitys;
-using Lorvolin.FaceMatching.SettingDialogs;
 using Lorvolin.FaceMatching.Properties;
 
 namespace Lorvolin.FaceMatching.UserControls
@@ -46,7 +44,7 @@ namespace Lorvolin.FaceMatching.UserControls
         private string _strDayFormat = "yyyy/MM/dd HH:mm:ss";
 
         /// ユニット情報
-        private Utilitys.FMUnit _server;
+        private FMUnit _server;
         /// SDKへの参照
         private IEngine _sdk;
 

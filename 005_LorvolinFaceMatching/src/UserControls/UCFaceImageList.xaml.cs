@@ -12,9 +12,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
-using Lorvolin.FaceMatching.Common;
 using Lorvolin.FaceMatching.Properties;
-using Lorvolin.FaceMatching.UserForms;
 using Lorvolin.FaceMatching.Utilitys;
 
 namespace Lorvolin.FaceMatching.UserControls
@@ -199,17 +197,17 @@ namespace Lorvolin.FaceMatching.UserControls
                             if (resInfoDt.sex == FaceMatchingConst.MAN)
                             {
                                 //男性sの場合
-                                sex = Resources.STR_03_013;
+                                sex = Properties.Resources.STR_03_013;
                             }
                             else if (resInfoDt.sex == FaceMatchingConst.WOMAN)
                             {
                                 //女性sの場合
-                                sex = Resources.STR_03_014;
+                                sex = Properties.Resources.STR_03_014;
                             }
                             else if (resInfoDt.sex == FaceMatchingConst.UNKNOWN)
                             {
                                 //未定義の場合
-                                sex = Resources.STR_03_015;
+                                sex = Properties.Resources.STR_03_015;
                             }
                             else
                             {
@@ -379,9 +377,9 @@ namespace Lorvolin.FaceMatching.UserControls
             if (cmd == ListComand.ListEnd & isErr)
             {
                 var dialog = new UCDialog();
-                dialog.AddMessage(Resources.STR_01_056, false);
-                dialog.AddMessage(Resources.STR_01_057, false);
-                dialog.SetBtnName(Resources.STR_01_045);
+                dialog.AddMessage(Properties.Resources.STR_01_056, false);
+                dialog.AddMessage(Properties.Resources.STR_01_057, false);
+                dialog.SetBtnName(Properties.Resources.STR_01_045);
 
                 dialog.ShowDialog();
             }

@@ -24,7 +24,7 @@ namespace Lorvolin.FaceMatching.UserControls
         public bool _blackListAlarm = true;
         public bool _unregisteredAlarm = true;
 
-        private Utilitys.FMUnit _server;
+        private FMUnit _server;
         private ArrayList _cameraList;                                                                          //カメラリスト
         private string _areaName;                                                                               //エリア名
         private string _cameraName;                                                                             //カメラ名

@@ -154,7 +154,7 @@ namespace Lorvolin.FaceMatching.UserControls
                     // them, which keeps recorders from getting only part of the changes.
                     if (CheckConnectionServer())
                     {
-                        XmlConfig.ServerInfo[] allServer = XmlConfig.GetAllServer();
+                        var allServer = XmlConfig.GetAllServer();
                         foreach (XmlConfig.ServerInfo server in allServer)
                         {
                             InterfaceHeader result = new InterfaceHeader();
@@ -211,7 +211,7 @@ namespace Lorvolin.FaceMatching.UserControls
             JsonUtil httpUtil = new JsonUtil();
             bool result = true;
             // 選択された機器をループ
-            XmlConfig.ServerInfo[] allServer = XmlConfig.GetAllServer();
+            var allServer = XmlConfig.GetAllServer();
             foreach (XmlConfig.ServerInfo server in allServer)
             {
                 string url = CommonUtil.GetInterfaceUrl(ParameterInfo.KEY2_GET_REGISTERED_IMG2, server.IpAddr, server.Port);

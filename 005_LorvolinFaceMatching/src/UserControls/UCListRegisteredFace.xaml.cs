@@ -174,15 +174,15 @@ namespace Lorvolin.FaceMatching.UserControls
                             // the three constants is shown blank.
                             if (jo.sex == FaceMatchingConst.MAN)
                             {
-                                sex = Resources.STR_03_013;
+                                sex = Properties.Resources.STR_03_013;
                             }
                             else if (jo.sex == FaceMatchingConst.WOMAN)
                             {
-                                sex = Resources.STR_03_014;
+                                sex = Properties.Resources.STR_03_014;
                             }
                             else if (jo.sex == FaceMatchingConst.UNKNOWN)
                             {
-                                sex = Resources.STR_03_015;
+                                sex = Properties.Resources.STR_03_015;
                             }
                             else
                             {
@@ -240,9 +240,9 @@ namespace Lorvolin.FaceMatching.UserControls
                 if (isError)
                 {
                     UCDialog info = new UCDialog();
-                    info.AddMessage(Resources.STR_01_056, false);
-                    info.AddMessage(Resources.STR_01_057, false);
-                    info.SetBtnName(Resources.STR_01_045);
+                    info.AddMessage(Properties.Resources.STR_01_056, false);
+                    info.AddMessage(Properties.Resources.STR_01_057, false);
+                    info.SetBtnName(Properties.Resources.STR_01_045);
                     info.ShowDialog();
                 }
             }

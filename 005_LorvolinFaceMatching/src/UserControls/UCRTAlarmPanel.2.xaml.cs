@@ -4,7 +4,7 @@ using System.Windows.Controls;
 
 namespace Lorvolin.FaceMatching.UserControls
 {
-    public partial class UCRTAlarmPanel : Lorvolin.ASM.GUI.ucDateTimeContain
+    public partial class UCRTAlarmPanel : ucDateTimeContain
     {
         /// <summary>
         /// Returns data_count as a string, or an empty string if the member is missing or can't be

@@ -5,16 +5,7 @@ using System.Linq;
 using System.Windows;
 using Lorvolin.FaceMatching.Properties;
 using Lorvolin.FaceMatching.Utilitys;
-using Lorvolin.FaceMatching.Interfaces;
-using Lorvolin.FaceMatching.UserControls.Model;
-using Lorvolin.FaceMatching.UserControls.Interface;
 using Genetec.Sdk.Entities;
-using Lorvolin.FaceMatching.Utilitys.CustomFont;
-using Lorvolin.FaceMatching.ServerConnect.FmSys;
-using Lorvolin.FaceMatching.ServerConnect.Alarm;
-using Lorvolin.FaceMatching.UserControls.UC_GUI;
-using Lorvolin.FaceMatching.Entities.Alarm;
-using Lorvolin.FaceMatching.API.LibFacePlugin.Sdk;
 
 namespace Lorvolin.FaceMatching.UserControls
 {
@@ -89,7 +80,7 @@ namespace Lorvolin.FaceMatching.UserControls
                     {
                         bool dispSecond = false;
                         DateTime localTime = DateTimeUtil.ConvUTCToLocalDateTime(e.event_timestamp);
-                        RTAlarmDataList data1 = new Model.RTAlarmDataList(
+                        RTAlarmDataList data1 = new RTAlarmDataList(
                             e.guid,
                             "0",                                //検知カメラ画像表示処理でNGだった場合ここに"5"が入る
                             GetFormatedDate(localTime, dispSecond ? 1 : 0),

@@ -1,6 +1,3 @@
-using Lorvolin.FaceMatching.Enums;
-using Lorvolin.FaceMatching.Interfaces;
-using Lorvolin.FaceMatching.Logs;
 using Lorvolin.FaceMatching.Utilitys;
 using System;
 using System.Collections.Concurrent;
@@ -9,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using static Lorvolin.FaceMatching.Utilitys.TrackingManage;
 
 namespace Lorvolin.FaceMatching.UserControls
 {

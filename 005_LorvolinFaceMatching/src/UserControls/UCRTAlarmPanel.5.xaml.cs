@@ -1,6 +1,4 @@
-using ASM970.control.GUI.FMPanel.Genetec.Sdk;
-using Lib_Common.util;
-using Microsoft.Expression.Interactivity.Core;
+using Lorvolin.FMGenetec.Sdk;
 using Lorvolin.FaceMatching.Properties;
 using Lorvolin.FaceMatching.UserControls;
 using Lorvolin.FaceMatching.Utilitys;
@@ -11,7 +9,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using System.Windows.Interactivity;
 
 namespace Lorvolin.FaceMatching.UserControls
 {

@@ -559,10 +559,10 @@ namespace Lorvolin.FaceMatching.UserControls
         /// The match compares each Guid's ToString() with the camera string, so the camera must use
         /// the same Guid text format. It returns an empty string when no area contains the camera.
         /// </summary>
-        private string GetAreaName(ASM970.control.GUI.FMPanel.Genetec.Sdk.IEngine sdk, string camera)
+        private string GetAreaName(Lorvolin.FMGenetec.Sdk.IEngine sdk, string camera)
         {
             //エリアネーム = Genetecのエリアで使われているラベル
-            var area = sdk.GetEntity(ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities.EntityType.Area).Find(x =>
+            var area = sdk.GetEntity(Lorvolin.FMGenetec.Sdk.Entities.EntityType.Area).Find(x =>
                 x.HierarchicalChildren.FindIndex(guid => guid.ToString() == camera) >= 0);
             return area != null ? area.Name : "";
         }

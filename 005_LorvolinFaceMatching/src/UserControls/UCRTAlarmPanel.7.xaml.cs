@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Input;
-using Lorvolin.FaceMatching.Uc.Timeline;
 
 namespace Lorvolin.FaceMatching.UserControls
 {
@@ -12,11 +11,6 @@ namespace Lorvolin.FaceMatching.UserControls
         #region " Delegate "
 
         public delegate void ContextMenuSelection(object sender, TimelineIconContextMenuEventArgs e);
-
-        /// <summary>
-        /// This event is used to inform to timeline to update the cache data again
-        /// </summary>
-        public delegate void PageChangeClick(object sender, System.EventArgs e);
 
         /// <summary>
         /// Handlers get WPF mouse data such as the pressed button and click count.

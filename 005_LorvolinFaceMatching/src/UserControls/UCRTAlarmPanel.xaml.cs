@@ -2,27 +2,18 @@ using System;
 using System.Collections;
 using System.Windows;
 using System.Windows.Controls;
-using Microsoft.Expression.Interactivity.Core;
 
 using System.Windows.Forms;
 using System.Linq;
 
 using Lorvolin.FaceMatching.Utilitys;
-using Lorvolin.FaceMatching.WEBSync;
 using System.Runtime.Serialization.Json;
-using FaceDetection;
 
-using Lorvolin.FaceMatching.DataAccess;
 using Genetec.Sdk.Entities;
-using ASM970.control.GUI.FMPanel.Genetec.Workspace;
 using System.Reflection;
-using Lorvolin.FaceMatching.Classes;
 using System.Windows.Interop;
 using Lorvolin.FaceMatching.Properties;
-using DPFP;
-using ASM970.control.GUI.FMPanel.Genetec.Sdk;
-using ASM970.control.GUI.FMPanel.Genetec.Media;
-using LIBRARY_API = Lorvolin.FaceMatching.LIBRARY;
+using Lorvolin.FMGenetec.Sdk;
 namespace Lorvolin.FaceMatching.UserControls
 {
     /// <summary>

@@ -11,7 +11,6 @@ using System.Windows.Media.Imaging;
 using Lib_CFaceDetect;
 using Lorvolin.FaceMatching.Utilitys;
 using System.Windows.Media;
-using Lorvolin.FaceMatching.ViewModel;
 using Lorvolin.FaceMatching.Properties;
 using System.Windows.Threading;
 using System.Diagnostics;
@@ -689,9 +688,9 @@ namespace Lorvolin.FaceMatching.UserControls
 			{
 				// 登録顔が最大に達している場合、メッセージを表示
 				UCDialog dialog = new UCDialog();
-				dialog.AddMessage(Resources.STR_03_035, false);
-				dialog.AddMessage(Resources.STR_03_036, false);
-				dialog.SetBtnName(Resources.STR_03_037);
+				dialog.AddMessage(Properties.Resources.STR_03_035, false);
+				dialog.AddMessage(Properties.Resources.STR_03_036, false);
+				dialog.SetBtnName(Properties.Resources.STR_03_037);
 				dialog.Owner = this;
 				dialog.ShowDialog();
 				return;

@@ -1,6 +1,5 @@
 #region Using Directives
 
-using System.Deployment.Application;
 using System.Resources;
 using System.Windows;
 using System.Windows.Controls;
@@ -21,14 +20,6 @@ namespace Lorvolin.FaceMatching.UserControls
         /// it at run time instead of compiling it in.
         /// </summary>
         public static readonly int MAX_FACE_REGIST = 10;
-
-        private enum SERVER_STATUS
-        {
-            SERVER_OK,
-            DISCONNECT,
-            REGIST_MAX,
-            DISPLAY_MAX,
-        }
 
         public static string processName = "PersonRegist.exe";
         public static string processDetailOption = null;

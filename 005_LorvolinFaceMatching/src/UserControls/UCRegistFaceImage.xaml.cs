@@ -12,17 +12,11 @@ using System.Xml.Serialization;
 using System.Reflection;
 using Genetec.Sdk;
 using Genetec.Sdk.Media;
-using HttpServer;
-using Lib_Common;
 using System.ComponentModel;
 using Lorvolin.FaceMatching.Properties;
 using Lorvolin.FaceMatching.Utilitys;
 using Rectangle = System.Drawing.Rectangle;
 using Image = System.Windows.Controls.Image;
-using stRECT = Lorvolin.FaceMatching.Utilitys.stRECT;
-using Lorvolin.FaceMatching.Windows;
-using Lorvolin.FaceMatching.FaceManage;
-using ASM970.control.GUI.FMPanel.AreaRegist;
 using A9EKM_SME_XT02;
 
 
@@ -58,7 +52,7 @@ namespace Lorvolin.FaceMatching.UserControls
         private bool isNewFaceAdd = false;
         private int registListSelectedIndex = -1;
         private int pictureListIndex = -1;
-        private Lib_Common.CMultiCameraTrackingAsm _multiCameraTracking;
+        private Lorvolin.Bus.Asx.FW.Common.CMultiCameraTrackingAsm _multiCameraTracking;
         private const int FACE_LIST_SIZE = 88;
         private const int FACE_REGIST_SIZE = 88;       
         private int mainFaceIndex = 0;
@@ -114,12 +108,6 @@ namespace Lorvolin.FaceMatching.UserControls
 #region 2016-04-12 Scenario25 RT照合結果一時保存機能の追加
         private int _rtFinalMatchingInfoId;
 #endregion
-
-        /// <summary>
-        /// processName and processDetailOption are static, so every instance shares them.
-        /// </summary>
-        public static string processName;
-        public static string processDetailOption;
 
         #region メンバー変数
         public PersonData personData { set; get; }

@@ -3,11 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using ASM970.control.GUI.FMPanel.Genetec.DtoEntity;
 using System.Linq;
 using Lorvolin.FaceMatching.Utilitys;
 using Lorvolin.FaceMatching.Properties;
-using ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities;
+using Lorvolin.FMGenetec.Sdk.Entities;
 
 namespace Lorvolin.FaceMatching.UserControls
 {
@@ -190,15 +189,15 @@ namespace Lorvolin.FaceMatching.UserControls
                                 String gender;
                                 if (r.sex == FaceMatchingConst.MAN)
                                 {
-                                    gender = Resources.STR_03_013;
+                                    gender = Properties.Resources.STR_03_013;
                                 }
                                 else if (r.sex == FaceMatchingConst.WOMAN)
                                 {
-                                    gender = Resources.STR_03_014;
+                                    gender = Properties.Resources.STR_03_014;
                                 }
                                 else if (r.sex == FaceMatchingConst.UNKNOWN)
                                 {
-                                    gender = Resources.STR_03_015;
+                                    gender = Properties.Resources.STR_03_015;
                                 }
                                 else
                                 {
@@ -260,7 +259,7 @@ namespace Lorvolin.FaceMatching.UserControls
                                         GetFormatedDate(DateTimeUtil.ConvUTCToLocalDateTime(r.registration_date), 0),
                                         DateTimeUtil.ConvUTCToLocalDateTime(r.registration_date),
                                         r.first_name + " " + r.last_name,
-                                        String.Format(Resources.STR_05_012, string.IsNullOrEmpty(r.age) ? "-" : r.age),
+                                        String.Format(Properties.Resources.STR_05_012, string.IsNullOrEmpty(r.age) ? "-" : r.age),
                                         r.age,
                                         gender,
                                         r.sex,
@@ -306,9 +305,9 @@ namespace Lorvolin.FaceMatching.UserControls
                 if (isInterfaceError)
                 {
                     UCDialog _ucDialog = new UCDialog();
-                    _ucDialog.AddMessage(Resources.STR_01_056, false);
-                    _ucDialog.AddMessage(Resources.STR_01_057, false);
-                    _ucDialog.SetBtnName(Resources.STR_01_045);
+                    _ucDialog.AddMessage(Properties.Resources.STR_01_056, false);
+                    _ucDialog.AddMessage(Properties.Resources.STR_01_057, false);
+                    _ucDialog.SetBtnName(Properties.Resources.STR_01_045);
                     _ucDialog.ShowDialog();
                 }
                 people = null;

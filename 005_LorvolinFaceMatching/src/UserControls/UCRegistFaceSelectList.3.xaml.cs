@@ -9,13 +9,10 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 
-using LibCommon;
 
 using Lorvolin.FaceMatching.Utilitys;
-using Lorvolin.FaceMatching.Common;
-using Lorvolin.FaceMatching.WebApiAccess;
 
-namespace Lorvolin.FaceMatching.UserControls
+namespace Lorvolin.FaceMatching
 {
     public sealed class RefferPersonData
     {
@@ -92,7 +89,10 @@ namespace Lorvolin.FaceMatching.UserControls
         }
         #endregion
     }
+}
 
+namespace Lorvolin.FaceMatching.UserControls
+{
     #region メインクラス
     /// <summary>
     /// UCRegistFaceSelectList.xaml の相互作用ロジック

@@ -1,8 +1,6 @@
-using ASM970.control.GUI.FMPanel.Genetec.Sdk;
-using ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities;
+using Lorvolin.FMGenetec.Sdk;
+using Lorvolin.FMGenetec.Sdk.Entities;
 using Genetec.Sdk;
-using Lorvolin.FaceMatching.DataBases;
-using Lorvolin.FaceMatching.MasterRecords;
 using Lorvolin.FaceMatching.Utilitys;
 using System;
 using System.Collections;

@@ -1,11 +1,7 @@
 using Genetec.Sdk;
-using Lib_FaceDetection;
 
-using Lorvolin.FaceMatching.Common.Dialog;
 using Lorvolin.FaceMatching.Properties;
-using Lorvolin.FaceMatching.UCs.ucs;
 using Lorvolin.FaceMatching.Utilitys;
-using Lorvolin.FaceMatching.ViewModel.DataRetriever.ViewDataModels;
 
 using System;
 using System.ComponentModel;
@@ -357,8 +353,8 @@ namespace Lorvolin.FaceMatching.UserControls
                     {
                         // validation error
                         UCDialog dlg = new UCDialog();
-                        dlg.AddMessage(Resources.STR_04_031, false);
-                        dlg.SetBtnName(Resources.STR_01_045);
+                        dlg.AddMessage(Properties.Resources.STR_04_031, false);
+                        dlg.SetBtnName(Properties.Resources.STR_01_045);
                         dlg.Owner = this;
                         dlg.ShowDialog();
                     }

@@ -1,4 +1,3 @@
-using Lorvolin.FaceMatching.Models;
 using Lorvolin.FaceMatching.Utilitys;
 using System;
 using System.Windows;

@@ -1,6 +1,4 @@
 using Genetec.Sdk;
-using Lorvolin.FaceMatching.Dialog;
-using Lorvolin.FaceMatching.Models;
 using Lorvolin.FaceMatching.Utilitys;
 using System;
 using System.Windows;

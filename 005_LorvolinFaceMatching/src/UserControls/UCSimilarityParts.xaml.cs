@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Lorvolin.FaceMatching.HttpEventAdapter;
 using Lorvolin.FaceMatching.Utilitys;
 
 namespace Lorvolin.FaceMatching.UserControls

@@ -271,9 +271,9 @@ namespace Lorvolin.FaceMatching.UserControls
                     // Sex code "0" and "1" map to their own labels, and any other value, null
                     // included, gets the third label. Ethnicity works the same way with codes "0"
                     // to "2" and a fallback. EthnicityCode keeps the raw code for filtering.
-                    imageObject.Gender = data.s_sex == "0" ? Resources.STR_01_046 : data.s_sex == "1" ? Resources.STR_01_047 : Resources.STR_01_048;
-                    imageObject.Age = string.Format(Resources.STR_01_049, data.s_age);
-                    imageObject.Ethnicity = data.s_ethnicity == "0" ? Resources.STR_05_067 : data.s_ethnicity == "1" ? Resources.STR_05_068 : data.s_ethnicity == "2" ? Resources.STR_05_069 : Resources.STR_05_066;
+                    imageObject.Gender = data.s_sex == "0" ? Properties.Resources.STR_01_046 : data.s_sex == "1" ? Properties.Resources.STR_01_047 : Properties.Resources.STR_01_048;
+                    imageObject.Age = string.Format(Properties.Resources.STR_01_049, data.s_age);
+                    imageObject.Ethnicity = data.s_ethnicity == "0" ? Properties.Resources.STR_05_067 : data.s_ethnicity == "1" ? Properties.Resources.STR_05_068 : data.s_ethnicity == "2" ? Properties.Resources.STR_05_069 : Properties.Resources.STR_05_066;
                     imageObject.EthnicityCode = data.s_ethnicity;
                     imageObject.Similarity = data.s_degree_of_similarity;
                     imageObject.GetDate = data.d_shot_date.ToString(GetDateFormat());

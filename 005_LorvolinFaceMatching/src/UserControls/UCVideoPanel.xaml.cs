@@ -10,14 +10,8 @@ using System.Runtime.Serialization.Json;
 
 using Genetec.Sdk;
 using Genetec.Sdk.Media;
-using Genetec.Sdk.Entities.Video;
 using Genetec.Sdk.Entities;
 using Genetec.Sdk.Queries;
-using Genetec.Sdk.Persistence;
-using Genetec.Sdk.Core.Exception;
-using Genetec.Sdk.Entities.Maps;
-using Genetec.Sdk.Entities.Carpark;
-using Genetec.Sdk.Entities.Vehicles;
 
 using Lorvolin.FaceMatching.Utilitys;
 

@@ -4,29 +4,20 @@ using System.Drawing.Imaging;
 using Lorvolin.FaceMatching.Utilitys;
 
 using Genetec.Sdk.Workspace;
-using Genetec.Sdk.Workspace.Tasks;
-using Genetec.Sdk.Workspace.Controls;
 using Genetec.Sdk.Queries;
 using Genetec.Sdk.Entities;
 using Genetec.Sdk.Plugin;
-using Genetec.Sdk.Plugin.Controls;
-using Genetec.Sdk.Plugin.Tasks;
-using Genetec.Sdk.Plugin.Tiles;
 using Genetec.Sdk.Media;
 using Genetec.Sdk;
 
-using CFaceDetect.Identif;
-using ASM;
 
 using System.Windows;
 using System.Windows.Media.Animation;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
-using Lorvolin.FaceMatching.UserControls.Enum;
 using System.Windows.Threading;
 using System.Windows.Interop;
-using Lib_Common;
 
 namespace Lorvolin.FaceMatching.UserControls
 {

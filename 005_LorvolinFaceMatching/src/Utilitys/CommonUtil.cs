@@ -3,9 +3,7 @@ using Genetec.Sdk;
 using Genetec.Sdk.Entities;
 using Genetec.Sdk.Queries;
 using Lorvolin.FaceMatching.UserControls;
-#if WITH_USERCONTROLS // the pop-up window and the camera tree come in with the user controls (issue 6)
 using Lorvolin.FaceMatching.UserControls.ThumbPopUp;
-#endif
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -160,7 +158,6 @@ namespace Lorvolin.FaceMatching.Utilitys
         }
         #endregion
 
-#if WITH_USERCONTROLS
         #region ShowThumbPopUpWindow
         /// <summary>
         /// 拡大顔画面表示
@@ -225,7 +222,6 @@ namespace Lorvolin.FaceMatching.Utilitys
             }
         }
         #endregion
-#endif
 
         #region Public Method GetCameraInfoList(IEngine sdk, FMUnit unit)
         /// <summary>

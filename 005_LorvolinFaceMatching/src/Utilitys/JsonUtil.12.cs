@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Net;
+using System.Windows.Media.Imaging;
 using Codeplex.Data;
 
 namespace Lorvolin.FaceMatching.Utilitys
@@ -63,6 +66,69 @@ namespace Lorvolin.FaceMatching.Utilitys
             {
                 throw new FaceMatchingException(e);
             }
+        }
+
+        /// <summary>
+        /// 画像を取得し、元画像の幅と高さも返す (on failure ImageLoadError is raised, an empty image returned and the size is 0)
+        /// </summary>
+        public BitmapImage ConvUriToImage(string value, out int width, out int height)
+        {
+            BitmapImage image = ConvUriToImage(value);
+            width = image.StreamSource == null ? 0 : image.PixelWidth;
+            height = image.StreamSource == null ? 0 : image.PixelHeight;
+            return image;
+        }
+
+        /// <summary>
+        /// 拡大表示用に画像を元のサイズで取得する (unlike ConvUriToImage a failure throws, and no retry is signalled)
+        /// </summary>
+        public BitmapImage ConvUriToImage2(string value)
+        {
+            try
+            {
+                using (WebClient cl = new WebClient())
+                {
+                    cl.Proxy = null;
+                    return ToBitmapImage(cl.DownloadData(value), 0);
+                }
+            }
+            catch (Exception e)
+            {
+                throw new FaceMatchingException(e);
+            }
+        }
+
+        /// <summary>
+        /// 登録画像URIから小さい画像 (ブローカーのサムネイル) のURIを作る: same server and query, on the broker's
+        /// thumbnail path. A URI that is not absolute is returned as is.
+        /// </summary>
+        public string GetSmallImageUri(string uri)
+        {
+            Uri source;
+            if (!Uri.TryCreate(uri, UriKind.Absolute, out source))
+            {
+                return uri;
+            }
+            return source.GetLeftPart(UriPartial.Authority)
+                + ParameterInfo.GetParameterSelectKey(ParameterInfo.KEY1_IF_URL, ParameterInfo.KEY2_GET_THUMBNAIL_BROKER) + source.Query;
+        }
+
+        /// <summary>
+        /// 人物検索の顔画像をサーバーが送るままファイルに保存する (callers pass size 0, the original image)。成功時は null。
+        /// </summary>
+        public ErrResult SaveThumbnailPersonSearch(string url, string searchInfoId, string id, string savePath, int size)
+        {
+            dynamic req_json = new DynamicJson();
+            req_json.search_info_id = searchInfoId;
+            req_json.id_no = id;
+            req_json.check_key = GetCheckKey();
+            ErrResult err;
+            byte[] data = GetImageBytesByJson(url, req_json.ToString(), CommonUtil.GetSessionId(), out err);
+            if (data != null)
+            {
+                File.WriteAllBytes(savePath, data);
+            }
+            return err;
         }
 
         /// <summary>

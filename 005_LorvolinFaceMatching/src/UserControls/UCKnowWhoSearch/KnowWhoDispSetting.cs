@@ -101,6 +101,16 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
             catch { }
         }
 
+        public KnowWhoDispSetting_PlusType(dynamic item)
+          : base((object)item)
+        {
+            try
+            {
+                this._strDispType = item.IsDefined("type") ? (string)item.type : "string";
+            }
+            catch { }
+        }
+
     }
 
     public class KnowWhoDispSetting_PlusValue : KnowWhoDispSetting
@@ -120,6 +130,26 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
             try
             {
                 this._colDispValue = new ObservableCollection<KnowWhoDispValue>();
+            }
+            catch { }
+        }
+
+        /// <summary>
+        /// Fills DispValue from the item's "values" list of "code: text" strings.
+        /// </summary>
+        public KnowWhoDispSetting_PlusValue(dynamic item)
+          : base((object)item)
+        {
+            this._colDispValue = new ObservableCollection<KnowWhoDispValue>();
+            try
+            {
+                if (item.IsDefined("values"))
+                {
+                    foreach (var value in item.values)
+                    {
+                        this._colDispValue.Add(new KnowWhoDispValue((string)value));
+                    }
+                }
             }
             catch { }
         }
@@ -342,6 +372,28 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
             return null;
         }
 
+    }
+
+    [ValueConversion(typeof(int[]), typeof(Visibility))]
+    public class NameVisibilityConverter : IMultiValueConverter
+    {
+        /// <summary>
+        /// values[0] is the visibility of the whole name block, the rest are the name parts'
+        /// states: visible when the block and at least one part are shown.
+        /// </summary>
+        public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
+        {
+            if (values[0].Equals(KnowWhoDispSetting.DISP_STATE_FALSE))
+            {
+                return Visibility.Collapsed;
+            }
+            return values.Skip(1).Any(v => !v.Equals(KnowWhoDispSetting.DISP_STATE_FALSE)) ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
+        {
+            return null;
+        }
     }
 
     [ValueConversion(typeof(object[]), typeof(string))]

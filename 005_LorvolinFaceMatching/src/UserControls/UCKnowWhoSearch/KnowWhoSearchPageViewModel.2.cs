@@ -5,9 +5,8 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using static Lorvolin.FaceMatching.Utilitys.ParameterInfo;
-using static Lorvolin.FaceMatching.Utilitys.FaceMatchingConst;
+using static Lorvolin.FaceMatching.FaceMatchingConst;
 using Lorvolin.FaceMatching.Utilitys;
-using Lorvolin.FaceMatching.UserControls.DataGridViewEx;
 
 
 namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch

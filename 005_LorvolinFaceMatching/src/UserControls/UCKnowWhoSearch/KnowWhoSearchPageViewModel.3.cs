@@ -1,12 +1,7 @@
 using System;
 using System.Windows;
 
-using Lorvolin.FaceMatching.OprUtils;
-using Lorvolin.FaceMatching.OprUtils.Statistics;
-using Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch.Const;
-using Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch.EventArgs;
 using Lorvolin.FaceMatching.Utilitys;
-using Lorvolin.FaceMatching.Views.Windows;
 using System.Dynamic;
 
 namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch

@@ -9,10 +9,7 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
     using System.Windows.Documents;
     using Lorvolin.FaceMatching.Utilitys;
     using Lorvolin.FaceMatching.Properties;
-    using Lorvolin.FaceMatching.Common;
-    using Lorvolin.FaceMatching.MasterController;
     using System.Data.SqlTypes;
-    using Lorvolin.FaceMatching.Dialogs;
     using static Lorvolin.FaceMatching.Utilitys.BetweenThreadVariable;
     
     /// <summary>

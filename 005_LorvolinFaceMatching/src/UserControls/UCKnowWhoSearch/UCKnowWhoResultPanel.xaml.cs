@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Lorvolin.FaceMatching.Classes;
 
 namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
 {

@@ -1,4 +1,3 @@
-using Lorvolin.FaceMatching.Classes.KnowWhoSearch;
 using System.Windows.Controls;
 
 namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
