@@ -49,12 +49,13 @@ namespace FaceMatchingServer
             handlers = Handlers();
         }
 
-        public void Start(int port)
+        /// <summary>Listens on <paramref name="address"/>, a loopback address (127.x.x.x).</summary>
+        public void Start(int port, string address = "127.0.0.1")
         {
             listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Prefixes.Add("http://" + address + ":" + port + "/");
             listener.Start();
-            Host = "127.0.0.1:" + port;
+            Host = address + ":" + port;
             new Thread(Listen) { IsBackground = true }.Start();
         }
 

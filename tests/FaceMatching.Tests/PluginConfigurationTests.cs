@@ -20,25 +20,42 @@ namespace FaceMatching.Tests
     {
         public readonly Engine Engine = new Engine();
         public readonly FaceMatchingServer.Server Server;
+        public readonly FaceMatchingServer.Store Store;
         public readonly string Port;
+        /// <summary>A camera of the host that the server lists and links to its area.</summary>
+        public readonly Guid CameraId = Guid.NewGuid();
 
         public PluginRoleFixture()
         {
             FoundationFiles.Install();
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
-            listener.Stop();
+            Port = FreePort("127.0.0.1").ToString();
 
-            var store = new FaceMatchingServer.Store { InterfaceVersion = "6.1", ServerVersion = "WV-ASF950 V2.00" };
+            var store = Store = new FaceMatchingServer.Store { InterfaceVersion = "6.1", ServerVersion = "WV-ASF950 V2.00" };
             store.Nodes.Add("127.0.0.1");
-            store.Cameras.Add(new FaceMatchingServer.Camera { Guid = Guid.NewGuid().ToString() });
+            store.Cameras.Add(new FaceMatchingServer.Camera { Guid = CameraId.ToString() });
             store.Areas.Add(new FaceMatchingServer.Area { Id = 1, Name = "Entrance", DetectStatus = 2 });
-            Server = new FaceMatchingServer.Server(store, Path.Combine(FoundationFiles.OutputDir, "ParameterInfo.ini"));
+            store.Areas[0].Cameras.Add(CameraId.ToString());
+            Engine.AddEntity(new Camera { Guid = CameraId, Name = "Gate" });
+            Server = new FaceMatchingServer.Server(store, IniPath);
             Server.Start(int.Parse(Port));
 
             Engine.AddEntity(new Role { SubType = FaceMatchingPluginDescriptor.PluginIdentifier, RunningState = State.Stopped, SpecificConfiguration = Config("stopped.invalid", "80") });
             Engine.AddEntity(new Role { SubType = FaceMatchingPluginDescriptor.PluginIdentifier, RunningState = State.Running, SpecificConfiguration = Config("127.0.0.1", Port) });
+        }
+
+        public static string IniPath
+        {
+            get { return Path.Combine(FoundationFiles.OutputDir, "ParameterInfo.ini"); }
+        }
+
+        /// <summary>A port that is free on the loopback address given.</summary>
+        public static int FreePort(string address)
+        {
+            var listener = new TcpListener(IPAddress.Parse(address), 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         private static string Config(string ip, string port)
@@ -55,8 +72,14 @@ namespace FaceMatching.Tests
         }
     }
 
+    /// <summary>The tests that share CommonUtil's per-process state share one role fixture.</summary>
+    [CollectionDefinition("Foundation")]
+    public class FoundationCollection : ICollectionFixture<PluginRoleFixture>
+    {
+    }
+
     [Collection("Foundation")]
-    public class PluginConfigurationTests : IClassFixture<PluginRoleFixture>
+    public class PluginConfigurationTests
     {
         private readonly PluginRoleFixture _role;
 
@@ -95,6 +118,7 @@ namespace FaceMatching.Tests
             Assert.True(CommonUtil.GetCertValidation());
             Assert.True(CommonUtil.IsEnableArea(CommonUtil.GetAsmSDK()));
             Assert.Single(CommonUtil.GetAsmSDK().GetEntity(Lorvolin.FMGenetec.Sdk.Entities.EntityType.Area));
+            Assert.Equal(_role.CameraId, CommonUtil.GetAsmSDK().GetEntity(Lorvolin.FMGenetec.Sdk.Entities.EntityType.Camera).Single().Guid);
         }
 
         [Fact]
