@@ -16,15 +16,17 @@ namespace FaceMatchingServer
         }
 
         /// <summary>
-        /// data_count = the registered people that match the conditions (last_name, first_name, remarks contained;
+        /// data_count = the registered people that match the conditions (last_name or first_name, remarks contained;
         /// sex, matching_status, category equal; age_min..age_max; area among the person's areas). kind "1" and "4"
         /// also list them, 100 rows from the offset page; other kinds (probe "2", count "3") send the count only.
         /// </summary>
         private Reply RegisteredList(JObject req, string session)
         {
             int? ageMin = Number(Text(req, "age_min")), ageMax = Number(Text(req, "age_max")), area = Number(Text(req, "area"));
-            List<Person> people = store.People.Where(p => Contains(p.LastName, Text(req, "last_name"))
-                && Contains(p.FirstName, Text(req, "first_name")) && Contains(p.Remarks, Text(req, "remarks"))
+            string lastName = Text(req, "last_name"), firstName = Text(req, "first_name");
+            List<Person> people = store.People.Where(p => (lastName == null && firstName == null
+                    || lastName != null && Contains(p.LastName, lastName) || firstName != null && Contains(p.FirstName, firstName))
+                && Contains(p.Remarks, Text(req, "remarks"))
                 && Equal(p.Sex, Text(req, "sex")) && Equal(p.MatchingStatus, Text(req, "matching_status"))
                 && Equal(p.Category, Text(req, "category")) && (area == null || p.AreaIds.Contains(area.Value))
                 && (ageMin == null || Number(p.Age) >= ageMin) && (ageMax == null || Number(p.Age) <= ageMax)).ToList();
