@@ -30,29 +30,25 @@ namespace FaceMatching.Tests
         [Fact]
         public void AlarmFetchAsksTheUnitForTheKnownCamerasAndGetsTheirAlarmsNewestFirst()
         {
-            string onServer = _role.Store.Cameras[0].Guid;
-            var known = new Camera { Guid = new Guid(onServer), Name = "Gate" };
             var hostOnly = new Camera { Name = "Lobby" };
             Entity system = _role.Engine.GetEntity(SdkGuids.SystemConfiguration);
-            var time = new DateTime(2026, 1, 1, 9, 0, 0);
+            var time = new DateTime(2030, 1, 1, 9, 0, 0);
             var alarms = new[]
             {
-                new FaceMatchingServer.Alarm { Guid = onServer, EventTime = time, ImgMatchingId = "older" },
-                new FaceMatchingServer.Alarm { Guid = onServer, EventTime = time.AddMinutes(5), ImgMatchingId = "newer" },
+                new FaceMatchingServer.Alarm { Guid = _role.CameraId.ToString(), EventTime = time, ImgMatchingId = "older" },
+                new FaceMatchingServer.Alarm { Guid = _role.CameraId.ToString(), EventTime = time.AddMinutes(5), ImgMatchingId = "newer" },
                 new FaceMatchingServer.Alarm { Guid = hostOnly.Guid.ToString(), EventTime = time.AddMinutes(9), ImgMatchingId = "unknown camera" },
             };
-            foreach (Camera camera in new[] { known, hostOnly })
-            {
-                _role.Engine.AddEntity(camera);
-                system.HierarchicalChildren.Add(camera.Guid);
-            }
+            _role.Engine.AddEntity(hostOnly);
+            system.HierarchicalChildren.Add(_role.CameraId);
+            system.HierarchicalChildren.Add(hostOnly.Guid);
             _role.Store.Alarms.AddRange(alarms);
             try
             {
                 // as AlarmListControl.DispData: the units, the known cameras, one search per unit
                 List<FMUnit> units = CommonUtil.GetFMUnits(_role.Engine);
                 List<Entity> cameras = CommonUtil.GetCameraInfoList(_role.Engine, units);
-                Assert.Equal(new[] { known.Guid }, cameras.Select(c => c.Guid));
+                Assert.Equal(new[] { _role.CameraId }, cameras.Select(c => c.Guid));
 
                 var json = new JsonUtil();
                 var header = new InterfaceHeader();
@@ -62,13 +58,14 @@ namespace FaceMatching.Tests
 
                 Assert.Equal(FaceMatchingConst.RES_OK, header.XStatus[0]);
                 dynamic[] rows = ((object[])reply.sect_result).Cast<dynamic>().ToArray();
-                Assert.Equal(new[] { "newer", "older" }, rows.Select(r => (string)r.img_matching_id));
+                Assert.Equal(new[] { "newer", "older" }, rows.Take(2).Select(r => (string)r.img_matching_id));
+                Assert.All(rows, r => Assert.Equal(_role.CameraId.ToString(), (string)r.guid));
                 // the list sorts on this time, taken as UTC
                 Assert.Equal(time.AddMinutes(5).ToLocalTime(), DateTimeUtil.ConvUTCToLocalDateTime((string)rows[0].event_timestamp));
             }
             finally
             {
-                system.HierarchicalChildren.Remove(known.Guid);
+                system.HierarchicalChildren.Remove(_role.CameraId);
                 system.HierarchicalChildren.Remove(hostOnly.Guid);
                 _role.Store.Alarms.RemoveAll(a => alarms.Contains(a));
             }
