@@ -200,11 +200,8 @@ namespace Lorvolin.FaceMatching.UserControls
                                 ResetStatistics();
                                 ChangeStatusToConverting();
 
-                                // Each flag is read from the other checkbox's name; the values
-                                // line up with the converter's parameters only through this
-                                // cross-over.
-                                bool isDateTimeOverlayEnabled = exportAudio.IsChecked.HasValue ? (bool)exportAudio.IsChecked : false;
-                                bool isAudioEnabled = displayDateAndTime.IsChecked.HasValue ? (bool)displayDateAndTime.IsChecked : false;
+                                bool isDateTimeOverlayEnabled = displayDateAndTime.IsChecked.HasValue ? (bool)displayDateAndTime.IsChecked : false;
+                                bool isAudioEnabled = exportAudio.IsChecked.HasValue ? (bool)exportAudio.IsChecked : false;
                                 m_converter.Initialize(exportPath[0], isAudioEnabled, true, isDateTimeOverlayEnabled, asfPath, FindGuidForProfileName(this.ASF_FORMAT_TYPE));
                                 m_converter.BeginConversion();
                             }

@@ -352,7 +352,6 @@ namespace Lorvolin.FaceMatching.UserControls
                     model.FaceImageData = resInfo.faceImage;
                     model.Category = resInfo.category;
                     model.SubInfo = resInfo.name + "\n" + resInfo.remarks;
-                    if(i++ % 5 == 0) model.IsMatching = true;
                     model.RTImgMatchingID = resInfo.rt_alarm_matching_info_id;
 
                     _fList.Add(model);

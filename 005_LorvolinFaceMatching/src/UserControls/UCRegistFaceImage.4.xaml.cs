@@ -414,7 +414,7 @@ namespace Lorvolin.FaceMatching.UserControls
 			}
 			finally
 			{
-				this._multiCameraTracking.Dispose();
+				this._multiCameraTracking?.Dispose();
 			}
 
 			return true;
