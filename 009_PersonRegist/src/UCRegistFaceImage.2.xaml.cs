@@ -5,14 +5,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using Lib_CFaceDetect;
-using System.Windows.Interactivity;
 using System.Drawing;
 using PersonRegist.Properties;
 using System.Dynamic;
 using System.Linq;
 using System.Globalization;
-using static PersonRegist.CommonUtil;
-using Microsoft.Expression.Interactivity.Core;
 
 
 namespace PersonRegist
@@ -40,7 +37,7 @@ namespace PersonRegist
                     // and is rejected, while an empty age passes.
                     if (age < 0 || 150 < age)
                     {
-                        MessageBox.Show(Resources.STR_03_024, Resources.STR_03_001, MessageBoxButton.OK, MessageBoxImage.Hand);
+                        MessageBox.Show(Properties.Resources.STR_03_024, Properties.Resources.STR_03_001, MessageBoxButton.OK, MessageBoxImage.Hand);
                         return;
                     }
                 }
@@ -51,7 +48,7 @@ namespace PersonRegist
                     if (checkboxExpireDate.IsChecked == true &&
                         calendorExpireDate.GetDateTime() < DateTime.Now)
                     {
-                        System.Windows.MessageBox.Show(Resources.STR_03_044, Resources.STR_03_001, MessageBoxButton.OK, MessageBoxImage.Hand);
+                        System.Windows.MessageBox.Show(Properties.Resources.STR_03_044, Properties.Resources.STR_03_001, MessageBoxButton.OK, MessageBoxImage.Hand);
                         return;
                     }
                 }
@@ -283,88 +280,19 @@ namespace PersonRegist
                     JsonUtil js = new JsonUtil();
 
                     bool error = false;
-                    string jsonStr = "";
                     string responseJsonStr = "";
                     InterfaceHeader header = new InterfaceHeader();
-                    // Servers are contacted only when the check returns CONNECT. Otherwise
+                    // Servers are contacted only when the check returns SERVER_OK. Otherwise
                     // responseJsonStr stays empty and the else branch below reports the status.
                     var apiExit = CheckConnectionServer(header);
-                    if (apiExit == SERVER_STATUS.CONNECT)
+                    if (apiExit == SERVER_STATUS.SERVER_OK)
                     {
-                        string str = null;
-                        string json2Str = js.CreateJsonForRegistImg2(saveCount.ToString(), retList);
+                        // The older request numbers a new face with the slot that ends newRtAlarmMatchingInfoId.
+                        string json2Str = js.CreateJsonForRegistImg2(saveCount.ToString(), retList, int.Parse(newRtAlarmMatchingInfoId.Substring(newRtAlarmMatchingInfoId.LastIndexOf(':') + 1)));
                         string json4Str = js.CreateJsonForRegistImg4(saveCount.ToString(), retList);
                         string json5Str = js.CreateJsonForRegistImg5(saveCount.ToString(), retList);
                         string json6Str = js.CreateJsonForRegistImg6(saveCount.ToString(), retList);
-                        // FMUnitVersion is overwritten with each server's version while posting,
-                        // so the value from before the loop is saved here and restored after the
-                        // last server.
-                        int backup = CommonUtil.FMUnitVersion;
-                        error = false;
-                        jsonStr = "";
-                        responseJsonStr = "";
-                        foreach (XmlConfig.ServerInfo si in XmlConfig.GetAllServer())
-                        {
-                            // A server that reports version 0 is skipped and receives no request.
-                            int version = CommonUtil.GetServerVersion(si.IpAddr, si.Port);
-                            if (version != 0)
-                            {
-                                CommonUtil.FMUnitVersion = version;
-                                // The payload is chosen by version band: 650 gets json6Str, 550
-                                // gets json5Str, 450 gets json4Str and 399 gets json2Str. All four
-                                // are built once from the same retList before the loop.
-                                if (version >= 600)
-                                {
-                                    str = json6Str;
-                                }
-                                else if (version >= 500)
-                                {
-                                    str = json5Str;
-                                }
-                                else if (version >= 400)
-                                {
-                                    str = json4Str;
-                                }
-                                else
-                                {
-                                    str = json2Str;
-                                }
-
-                                string url = CommonUtil.GetInterfaceUrl(ParameterInfo.KEY2_REGISTER_IMG2, si.IpAddr, si.Port);
-                                InterfaceHeader header2 = new InterfaceHeader();
-                                jsonStr = js.PostJson(url, str, header2);
-                                if (FaceMatchingConst.RES_NG == header2.XStatus[0])
-                                {
-                                    // A rejecting server sets error and copies its status and
-                                    // error code into header. A later rejection overwrites an
-                                    // earlier one, so only the last is shown.
-                                    error = true;
-                                    try
-                                    {
-                                        if (header2.XStatus != null)
-                                        {
-                                            header.XStatus = new string[] { header2.XStatus[0] };
-                                        }
-                                        if (header2.XErrorCode != null)
-                                        {
-                                            header.XErrorCode = new string[] { header2.XErrorCode[0] };
-                                        }
-                                    }
-                                    catch { }
-                                }
-                                else
-                                {
-                                    // Only the first successful response is kept. It supplies the
-                                    // id and registration date used to rebuild personData below,
-                                    // and later successful responses are dropped.
-                                    if (responseJsonStr == "")
-                                    {
-                                        responseJsonStr = jsonStr;
-                                    }
-                                }
-                            }
-                        }
-                        CommonUtil.FMUnitVersion = backup;
+                        responseJsonStr = RegistServers.Post(json2Str, json4Str, json5Str, json6Str, header, out error);
                     }
 
                     // A non-empty response means at least one server accepted. Even if others
@@ -411,15 +339,15 @@ namespace PersonRegist
 
                         if (cond.sex == FaceMatchingConst.MAN)
                         {
-                            personData.sex = Resources.STR_03_013;
+                            personData.sex = Properties.Resources.STR_03_013;
                         }
                         else if (cond.sex == FaceMatchingConst.WOMAN)
                         {
-                            personData.sex = Resources.STR_03_014;
+                            personData.sex = Properties.Resources.STR_03_014;
                         }
                         else if (cond.sex == FaceMatchingConst.UNKNOWN)
                         {
-                            personData.sex = Resources.STR_03_015;
+                            personData.sex = Properties.Resources.STR_03_015;
                         }
                         else
                         {
@@ -478,7 +406,7 @@ namespace PersonRegist
                         UCDialog dialogWindow = new UCDialog();
                         if(apiExit == SERVER_STATUS.REGIST_MAX || apiExit == SERVER_STATUS.DISPLAY_MAX)
                         {
-                            CommonUtil.ShowErrorDialog(new ErrResult(apiExit), this);
+                            CommonUtil.ShowErrorDialog(new ErrResult(apiExit == SERVER_STATUS.REGIST_MAX ? FaceMatchingConst.REG_MAX_CHK_OVER : FaceMatchingConst.REG_MAX_CHK_ERROR), this);
                         }
                         else
                         {

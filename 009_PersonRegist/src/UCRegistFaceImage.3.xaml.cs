@@ -5,8 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using PersonRegist.Properties;
-using ClearFaceLib.Util;
-using ClearFaceLib.Custom.Message;
 
 namespace PersonRegist
 {
@@ -105,15 +103,15 @@ namespace PersonRegist
                     // Any other sex value, including null, maps to STR_03_015.
                     if (sex == FaceMatchingConst.MAN)
                     {
-                        personData.sex = Resources.STR_03_013;
+                        personData.sex = Properties.Resources.STR_03_013;
                     }
                     else if (sex == FaceMatchingConst.WOMAN)
                     {
-                        personData.sex = Resources.STR_03_014;
+                        personData.sex = Properties.Resources.STR_03_014;
                     }
                     else
                     {
-                        personData.sex = Resources.STR_03_015;
+                        personData.sex = Properties.Resources.STR_03_015;
                     }
                     // カテゴリーを設定
                     string category = (string) response.category;
@@ -195,7 +193,7 @@ namespace PersonRegist
                         }
                         // The loaded eye positions go into orgEye, and eye receives a copy of
                         // them.
-                        DynamicToPosion(orgEye[faces],data);
+                        orgEye[faces].DynamicToPosion(data);
                         // 目の位置情報
                         eye[faces].Copy(orgEye[faces]);
 

@@ -21,6 +21,7 @@ using Lib_CFaceDetect;
 using Brushes = System.Windows.Media.Brushes;
 using Image = System.Windows.Controls.Image;
 using Point = System.Drawing.Point;
+using ParameterInfo = Lorvolin.FaceMatching.Utilitys.ParameterInfo;
 
 namespace PersonRegist {
     /// <summary>
@@ -379,13 +380,6 @@ namespace PersonRegist {
             return rtn;
         }
 
-        private enum SERVER_STATUS {
-            SERVER_OK,
-            DISCONNECT,
-            REGIST_MAX,
-            DISPLAY_MAX,
-        }
-
         /// <summary>
         /// フォーム追加,接続過多をチェックして必要ならエラーダイアログ表示。
         /// 同Serverが複数指定された場合など正確でない場合がある。
@@ -396,10 +390,10 @@ namespace PersonRegist {
             JsonUtil json = new JsonUtil();
             // FMUnitVersion is global and is switched per server for the version checks below. It
             // is restored at the end, including after a break.
-            int buffVer = CommonUtil.FMUnitVersion;
+            int buffVer = CommonUtil.SettingNotifyItem.FMUnitVersion;
             SERVER_STATUS status = SERVER_STATUS.SERVER_OK;
             foreach (var server in XmlConfig.GetAllServer()) {
-                CommonUtil.FMUnitVersion = CommonUtil.GetServerVersion(server.IpAddr, server.Port);
+                CommonUtil.SettingNotifyItem.FMUnitVersion = CommonUtil.GetServerVersion(server.IpAddr, server.Port);
                 String url = CommonUtil.GetInterfaceUrl(ParameterInfo.KEY2_GET_REGISTERED_IMG2, server.IpAddr, server.Port);
                 // select_area_type becomes 4 on version 5.00 or later and 1 on older versions when
                 // the display box is checked. It stays 2 otherwise.
@@ -453,7 +447,7 @@ namespace PersonRegist {
                     }
                 }
             }
-            CommonUtil.FMUnitVersion = buffVer;
+            CommonUtil.SettingNotifyItem.FMUnitVersion = buffVer;
             return status;
 
         }

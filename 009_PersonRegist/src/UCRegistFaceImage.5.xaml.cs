@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using FaceDetectLibrary;
 using System.Windows.Controls.Primitives;
 using System.Windows.Resources;
 using PersonRegist.Properties;

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using Microsoft.Win32;
 using System.IO;
 
-using CLRLib_FaceCommonTool;
 
 namespace PersonRegist
 {

@@ -1,4 +1,3 @@
-using PersonRegist.Views;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
