@@ -93,6 +93,8 @@ namespace Lorvolin.FaceMatching.AlarmPlugin
 
                 //オーバーライド実装
                 Lorvolin.FaceMatching.Utilitys.InitialProcess.Initialize( Sdk );
+                // 005's per-unit camera list keeps to the cameras the camera tree shows
+                Lorvolin.FaceMatching.UserControls.UCCameraTreeView.SetDisplayItem( Sdk );
 
                 CommonUtil.Log( "AlarmPlugin", CommonUtil.Level.Debug, "Initialize SDK OK" );
 

@@ -48,16 +48,7 @@ namespace Lorvolin.FaceMatching.UserControls
             try
             {
                 // the tree asks GetCameraInfoList for each server's cameras, which reads DisplayItem
-                Dictionary<string, string> items = new Dictionary<string, string>();
-                foreach (Guid guid in sdk.GetEntity(SdkGuids.SystemConfiguration).HierarchicalChildren)
-                {
-                    Entity entity = sdk.GetEntity(guid);
-                    if (entity != null && entity.EntityType == EntityType.Camera && !items.ContainsKey(guid.ToString()))
-                    {
-                        items.Add(guid.ToString(), entity.Name);
-                    }
-                }
-                DisplayItem = items;
+                SetDisplayItem(sdk);
                 _tree.EntityFilter = new List<EntityType> { EntityType.Camera };
                 _tree.Initialize(sdk, null, mode == MODE_NORMAL && CommonUtil.IsEnableArea(CommonUtil.GetAsmSDK()));
             }
@@ -65,6 +56,23 @@ namespace Lorvolin.FaceMatching.UserControls
             {
                 throw new FaceMatchingException(ex);
             }
+        }
+
+        /// <summary>
+        /// 表示するカメラ(DisplayItem)をシステム構成のカメラから作る。アラームプラグインもこれでカメラを得る。
+        /// </summary>
+        public static void SetDisplayItem(IEngine sdk)
+        {
+            Dictionary<string, string> items = new Dictionary<string, string>();
+            foreach (Guid guid in sdk.GetEntity(SdkGuids.SystemConfiguration).HierarchicalChildren)
+            {
+                Entity entity = sdk.GetEntity(guid);
+                if (entity != null && entity.EntityType == EntityType.Camera && !items.ContainsKey(guid.ToString()))
+                {
+                    items.Add(guid.ToString(), entity.Name);
+                }
+            }
+            DisplayItem = items;
         }
 
         /// <summary>
