@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows;
 using ASM970.control.GUI.FMPanel.AreaRegist;
-using ASM970.control.GUI.FMPanel.Genetec.Sdk;
-using ASM970.control.GUI.FMPanel.Genetec.Sdk.Entities;
+using Lorvolin.FMGenetec.Sdk;
+using Lorvolin.FMGenetec.Sdk.Entities;
 using Lorvolin.FaceMatching.UserControls;
 using Lorvolin.FaceMatching.Utilitys;
 using Codeplex.Data;
@@ -234,7 +234,7 @@ namespace Lorvolin.FaceMatching.Dialogs
                     List<Entity> unitList = _sdk.GetEntity(EntityType.FMUnit);
                     for (int unitIndex = 0; unitIndex < unitList.Count; unitIndex++)
                     {
-                        FMUnit ptr = unitList[unitIndex] as FMUnit;
+                        Lorvolin.FMGenetec.Sdk.Entities.FMUnit ptr = unitList[unitIndex] as Lorvolin.FMGenetec.Sdk.Entities.FMUnit;
                         string jsonTextStatus = json.PostJson(CommonUtil.GetInterfaceUrl(ParameterInfo.KEY2_REGISTER_AREA_INFO, ptr.IPAddr, ptr.Port), jsonText, header);
                         // 接続成功
                         bool succeeded = true;
@@ -318,8 +318,8 @@ namespace Lorvolin.FaceMatching.Dialogs
                         // This assumes the engine passed to the constructor is a clsEngine; any
                         // other IEngine makes the cast null and the call throws, which lands in
                         // the catch as Cancel.
-                        var clsEngine = _sdk as clsEngine;
-                        clsEngine.SetupAreaData(areaList);
+                        var engine = _sdk as clsEngine;
+                        engine.SetupAreaData(areaList);
                     }
                 }
                 catch (Exception Ex)

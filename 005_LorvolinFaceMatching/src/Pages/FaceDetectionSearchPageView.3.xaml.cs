@@ -1,5 +1,4 @@
 using Genetec.Sdk;
-using Lib_Common;
 using Lorvolin.FaceMatching.UserControls;
 using Lorvolin.FaceMatching.Utilitys;
 using System;

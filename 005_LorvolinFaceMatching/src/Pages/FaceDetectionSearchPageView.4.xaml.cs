@@ -1,18 +1,11 @@
 using Genetec.Sdk.Entities;
-using OBC = ASM970.control.GUI.OutlookBarControl;
-using Lorvolin.FaceMatching.Explorer;
 using Lorvolin.FaceMatching.Properties;
-using Lorvolin.FaceMatching.Reporting;
 using Lorvolin.FaceMatching.UserControls;
 using Lorvolin.FaceMatching.Utilitys;
-using Lorvolin.FaceMatching.Windows;
-using Lorvolin.FaceMatching.Windows.AreaRegist;
-using Lorvolin.FaceMatching.WorkSpace;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Timers;
@@ -335,7 +328,7 @@ namespace Lorvolin.FaceMatching.Pages
                                 if (curPageContMgr != null) curPageContMgr.fLastZeroRecv = false;
                                 DisplayV61NextPrev();
                                 DBGWrite("Error Ans:header.XStatus[0]=" + header1.XStatus[0]);
-                                object[] objs = { Resources.STR_01_075 + ":" + fmu.Name };
+                                object[] objs = { Properties.Resources.STR_01_075 + ":" + fmu.Name };
                                 dispatcher.Invoke(new VoidDelegateParaStr(SetMyFMUnitName), objs);
                                 object[] objsb = { false };
                                 dispatcher.Invoke(new VoidDelegateParaBool(SetUCSliderbarEnabled), objsb);
@@ -420,7 +413,7 @@ namespace Lorvolin.FaceMatching.Pages
                         if (curPageContMgr != null) curPageContMgr.fLastZeroRecv = false;
                         DisplayV61NextPrev();
                         ERRWrite("Error Ans:header.XStatus[0]=" + header.XStatus[0]);
-                        object[] objs = { Resources.STR_01_075 + ":" + fmu.Name };
+                        object[] objs = { Properties.Resources.STR_01_075 + ":" + fmu.Name };
                         dispatcher.Invoke(new VoidDelegateParaStr(SetMyFMUnitName), objs);
                         object[] objsb = { false };
                         dispatcher.Invoke(new VoidDelegateParaBool(SetUCSliderbarEnabled), objsb);
@@ -624,7 +617,7 @@ namespace Lorvolin.FaceMatching.Pages
                 BetweenThreadVariable.CheckException();
             }
             DispFaceSearchCountV61();
-            object[] objs2 = { Resources.STR_01_075 + ":" + fmu.Name };
+            object[] objs2 = { Properties.Resources.STR_01_075 + ":" + fmu.Name };
             dispatcher.Invoke(new VoidDelegateParaStr(SetMyFMUnitName), objs2);
             object[] objs2b = { sim };
             dispatcher.Invoke(new VoidDelegateParaStr(SetSimilarityMinValue), objs2b);

@@ -1,7 +1,5 @@
-using Microsoft.Expression.Interactivity.Core;
 using Lorvolin.FaceMatching.UserControls;
 using Lorvolin.FaceMatching.Utilitys;
-using Lorvolin.FaceMatching.Controls;
 using System;
 using System.Collections;
 using System.Diagnostics;
@@ -9,16 +7,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
-using Lorvolin.FaceMatching.Statuses.Status;
-using Lorvolin.FaceMatching.Statuses;
-using Lorvolin.FaceMatching.Utilitys.MtaFace;
 using Lorvolin.FaceMatching.Pages;
 using Lorvolin.FaceMatching.Dialogs;
 using static Lorvolin.FaceMatching.UserControls.UCCameraTreeView;
-using Lorvolin.FaceMatching.Windows;
-using Lorvolin.FaceMatching.Models;
-using Lorvolin.FaceMatching.SqlLog;
-using Lorvolin.FaceMatching.Entity;
 
 namespace Lorvolin.FaceMatching.Pages
 {

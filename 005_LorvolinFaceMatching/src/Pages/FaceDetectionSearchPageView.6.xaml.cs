@@ -6,13 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Media.Effects;
 using Lorvolin.FaceMatching.UserControls;
-using Lorvolin.FaceMatching.Camera;
-using Lorvolin.FaceMatching.Logic;
-using Lorvolin.FaceMatching.Entitys;
 using Lorvolin.FaceMatching.Utilitys;
-using Lib_CFaceDetection;
-using Lib_Common;
-using Lib_Common.ErrorMessage;
 
 namespace Lorvolin.FaceMatching.Pages
 {

@@ -1,13 +1,10 @@
 using A9EKM_SME_XT02;
 using Genetec.Sdk.Entities;
-using Genetec.Sdk.Entities.Cameras;
-using Genetec.Sdk.FluentAPI.Builders;
-using Genetec.Sdk.FluentAPI.Tasks;
 using Genetec.Sdk.Media;
 using Genetec.Sdk.Workspace.Pages;
 using Lorvolin.FaceMatching.UserControls;
+using UCKnowWhoSearch = Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch;
 using Lorvolin.FaceMatching.Utilitys;
-using Lorvolin.FaceMatching.Web;
 using System;
 using System.Collections;
 using System.Collections.Generic;

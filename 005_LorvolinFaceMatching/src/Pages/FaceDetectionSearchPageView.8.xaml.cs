@@ -1,8 +1,5 @@
 #pragma warning disable CS0105
 
-using Lorvolin.FaceMatching.ConstData;
-using Lorvolin.FaceMatching.DataMakerSlave;
-using Lorvolin.FaceMatching.SettingStatus;
 using System;
 using System.Collections.Concurrent;
 using System.Collections;
@@ -15,14 +12,10 @@ using Lorvolin.FaceMatching.Utilitys;
 using Lorvolin.FaceMatching;
 using System.Xml.Serialization;
 using System.Windows.Threading;
-using LIBFacePlugin;
 using System.Windows.Interop;
 
-using Lorvolin.FaceMatching.DataMaker;
-using AreaRegist.Utilitys;
 using System.Diagnostics.Eventing;
 using System.Diagnostics.Eventing.Reader;
-using Lorvolin.FaceMatching.Property;
 using static Lorvolin.FaceMatching.Utilitys.CommonUtil;
 using System.Windows.Resources;
 

@@ -14,19 +14,13 @@ using Genetec.Sdk.Workspace;
 
 using Lorvolin.FaceMatching.Utilitys;
 using Lorvolin.FaceMatching.UserControls;
-using Lorvolin.FaceMatching.UserControls.UCRTAlarmParts;
-using HttpServer;
-using Lorvolin.FaceMatching.Entities;
-using Lorvolin.FaceMatching.Entities.RtAlarmQuery;
-using Lorvolin.FaceMatching.Entities.eventlog;
+using static Lorvolin.FaceMatching.UserControls.UCRTAlarmParts;
 using System.IO.Pipes;
 using System.Security.Principal;
 
 
-using Lorvolin.FaceMatching.ReceiveAlarm.Enums;
 using Drawing = System.Drawing;
 using Timer = System.Threading.Timer;
-using Lorvolin.FaceMatching.Pages.Interface;
 
 
 namespace Lorvolin.FaceMatching.Pages

@@ -1,4 +1,3 @@
-using Lorvolin.FaceMatching.Models;
 using Lorvolin.FaceMatching.UserControls;
 using Lorvolin.FaceMatching.Utilitys;
 using System;
@@ -8,21 +7,11 @@ using System.Runtime.CompilerServices;
 using System.ComponentModel;
 using System.Collections;
 using System.Linq;
-using Lorvolin.FaceMatching.UserControls.ChildWindows;
-using Lorvolin.FaceMatching.Forms;
-using Lorvolin.FaceMatching.Resources;
 using Lorvolin.FaceMatching.Properties;
 using System.Xml.Serialization;
 using TextBox = System.Windows.Controls.TextBox;
 using Lorvolin.FaceMatching.Pages;
-using Lorvolin.FaceMatching.UserControls.RepresenceChildWindows;
-using Lorvolin.FaceMatching.UserControls.AreaClasses;
-using Lorvolin.FaceMatching.UserControls.PastRecognition;
-using Lorvolin.FaceMatching.UserControls.Realtime;
-using Lorvolin.FaceMatching.UserControls.EventSearch;
 using System.Windows.Interop;
-using Lorvolin.FaceMatching.UserControls.RepresenceList;
-using Lorvolin.FaceMatching.UserControls.ModelessChildWindows;
 
 namespace Lorvolin.FaceMatching.Pages
 {

@@ -11,6 +11,7 @@ using System.Windows.Documents;
 using Genetec.Sdk.Workspace.Pages;
 
 using Lorvolin.FaceMatching.UserControls;
+using UCKnowWhoSearch = Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch;
 using Lorvolin.FaceMatching.Utilitys;
 
 namespace Lorvolin.FaceMatching.Pages

@@ -5,14 +5,11 @@ using System.IO;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using System.Windows;
-using HttpServer;
 using Lorvolin.FaceMatching.UserControls;
-using Lorvolin.FaceMatching.ViewModels;
 using System.Text.RegularExpressions;
 using A9EKM_SME_XT02;
 using Lorvolin.FaceMatching.Properties;
 using System.Windows.Controls.Primitives;
-using LIB_CFaceDetect;
 using System.Diagnostics;
 using Microsoft.Win32;
 using System.Reflection;
@@ -101,8 +98,8 @@ namespace Lorvolin.FaceMatching.Pages
                     // This dialog only appears when the registration program could not be started.
                     UCDialog dlg = new UCDialog();
 
-                    string strDlgMsg = Resources.STR_PERSON_REGISTRATION_ERR_EXECUTED;
-                    string strDlgButton = Resources.STR_01_045;
+                    string strDlgMsg = Properties.Resources.STR_PERSON_REGISTRATION_ERR_EXECUTED;
+                    string strDlgButton = Properties.Resources.STR_01_045;
 
                     dlg.AddMessage(strDlgMsg, false);
                     dlg.SetBtnName(strDlgButton);

@@ -9,10 +9,9 @@ using Lorvolin.FaceMatching.UserControls;
 using Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch;
 using System.Collections.Generic;
 using System.Windows.Media.Imaging;
-using Lorvolin.FaceMatching.UserControls.UCRTAlarmParts;
+using static Lorvolin.FaceMatching.UserControls.UCRTAlarmParts;
 using Genetec.Sdk.Workspace.Pages;
 using Lorvolin.FaceMatching.Properties;
-using Lorvolin.FaceMatching.Utilitys.ASFMServerCommunicate;
 using System.Threading;
 using System.Globalization;
 using System.Reflection;
@@ -899,7 +898,7 @@ namespace Lorvolin.FaceMatching.Pages
                         }
 
                         //タブを移動する
-                        Page BackPage = GenetecSdkUtil.MoveTargetPage(Workspace, CommonUtil.GetFaceDetectionSearchGuid());
+                        Genetec.Sdk.Workspace.Pages.Page BackPage = GenetecSdkUtil.MoveTargetPage(Workspace, CommonUtil.GetFaceDetectionSearchGuid());
                         if (BackPage != null)
                         {
                             //表示内容を更新する

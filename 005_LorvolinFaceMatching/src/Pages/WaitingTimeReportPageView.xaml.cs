@@ -6,11 +6,9 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Genetec.Sdk;
 using Genetec.Sdk.Workspace;
-using Lorvolin.FaceMatching.Log;
 using Lorvolin.FaceMatching.UserControls;
 using Lorvolin.FaceMatching.Utilitys;
 using Lorvolin.FaceMatching.Properties;
-using Lorvolin.FaceMatching.FMApplication;
 
 namespace Lorvolin.FaceMatching.Pages
 {

@@ -11,9 +11,7 @@ using Genetec.Sdk.Entities;
 using Genetec.Sdk.Queries;
 using System.Data;
 using System.Xml.Serialization;
-#if WITH_PAGEVIEWS
 using Lorvolin.FaceMatching.Pages;
-#endif
 
 namespace Lorvolin.FaceMatching.Utilitys
 {
@@ -100,12 +98,22 @@ namespace Lorvolin.FaceMatching.Utilitys
         /// <summary>カテゴリ色 (キー：カテゴリID、値：ARGB)</summary>
         private static Dictionary<int, int> _categoryColors = new Dictionary<int, int>();
 
-#if WITH_PAGEVIEWS
-        private static Dictionary<string, FaceMatchingEventSearchPageView> _fmViewList;
-        private static Dictionary<string, FaceDetectionSearchPageView> _fdViewList;
-        private static Dictionary<string, AgeReportPageView> _arViewList;
-        private static Dictionary<string, KnowWhoSearchPageView> _kwViewList;
-#endif
+        /// <summary>
+        /// 追加viewの一覧: their fields stand in a nested class, since the runtime lays out the
+        /// static fields of CommonUtil when it loads it, and a field of a view type stops that where
+        /// WPF is absent (the logic tests run there).
+        /// </summary>
+        private static class PageViewLists
+        {
+            public static Dictionary<string, FaceMatchingEventSearchPageView> fm;
+            public static Dictionary<string, FaceDetectionSearchPageView> fd;
+            public static Dictionary<string, AgeReportPageView> ar;
+            public static Dictionary<string, KnowWhoSearchPageView> kw;
+        }
+        private static Dictionary<string, FaceMatchingEventSearchPageView> _fmViewList { get { return PageViewLists.fm; } set { PageViewLists.fm = value; } }
+        private static Dictionary<string, FaceDetectionSearchPageView> _fdViewList { get { return PageViewLists.fd; } set { PageViewLists.fd = value; } }
+        private static Dictionary<string, AgeReportPageView> _arViewList { get { return PageViewLists.ar; } set { PageViewLists.ar = value; } }
+        private static Dictionary<string, KnowWhoSearchPageView> _kwViewList { get { return PageViewLists.kw; } set { PageViewLists.kw = value; } }
 
         /// <summary>
         /// ログを出力する

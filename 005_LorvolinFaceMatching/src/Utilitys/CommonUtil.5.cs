@@ -671,7 +671,6 @@ namespace Lorvolin.FaceMatching.Utilitys
             return pageName + "_" + strTime;
         }
 
-#if WITH_PAGEVIEWS // licence gating of the page views: comes in with the pages (issue 8)
         /// <summary>
         /// 追加view
         /// </summary>
@@ -768,7 +767,6 @@ namespace Lorvolin.FaceMatching.Utilitys
 
             _kwViewList.Add(pageName, view);
         }
-#endif
         #endregion
     }
 }

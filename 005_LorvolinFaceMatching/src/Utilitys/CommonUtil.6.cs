@@ -18,7 +18,6 @@ namespace Lorvolin.FaceMatching.Utilitys
 		/// </summary>
 		public static bool IsKnowWhoServerEnabled { get; set; }
 
-#if WITH_PAGEVIEWS // licence gating of the page views: comes in with the pages (issue 8)
 		/// <summary>
 		/// ライセンス設定：L/M/Sによって画面の操作可能／不可を設定する(検証用途)
 		/// </summary>
@@ -151,7 +150,6 @@ namespace Lorvolin.FaceMatching.Utilitys
 				_arViewList = null;
 			}
 		}
-#endif
 		#endregion 動的インスタンスパラメータ
 
 		/// <summary>
