@@ -779,6 +779,7 @@ namespace Lorvolin.FaceMatching.Pages
             uCSimilarityPanel1.uCPageControlerV61.btnPageNext.Click += new RoutedEventHandler(SimilarityPanel_BtnPageNext_Click);
             uCSimilarityPanel1.uCPageControlerV61.btnPagePrev.Click += new RoutedEventHandler(SimilarityPanel_BtnPagePrev_Click);
             uCCameraTreeView1._tree.cmb_FaceUnit.SelectionChanged += new SelectionChangedEventHandler(Cmb_FaceUnit_SelectionChanged);
+            uCCameraTreeView1._tree.CameraDoubleClickEvent += TreeCamera_CameraDoubleClickEvent;
         }
 
         // 選択された顔認証サーバのバージョンに応じてページャを切り替える
