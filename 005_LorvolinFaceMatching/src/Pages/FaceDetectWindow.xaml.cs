@@ -3,11 +3,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Lorvolin.FaceMatching.Dto;
 using Lorvolin.FaceMatching.Pages;
-using LIBFacePlugin;
-using Lorvolin.FaceMatching.DataMaker;
-using Lorvolin.FaceMatching.Property;
 using System.ComponentModel;
 using Lorvolin.FaceMatching.Utilitys;
 

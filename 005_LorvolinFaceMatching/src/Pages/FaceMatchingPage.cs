@@ -1,6 +1,5 @@
 using Genetec.Sdk.Workspace;
 using Genetec.Sdk.Workspace.Pages;
-using Genetec.Sdk.Workspace.Services;
 using Genetec.Sdk.Plugin;
 using Genetec.Sdk;
 using System.Windows;
