@@ -3,16 +3,12 @@
 using Genetec.Sdk.Entities;
 using Genetec.Sdk.Queries;
 using Genetec.Sdk.Workspace.Pages;
-using Lorvolin.FaceMatching.ConstData;
-using Lorvolin.FaceMatching.Property;
 using Lorvolin.FaceMatching.UserControls;
 using Lorvolin.FaceMatching.Utilitys;
 using System;
 using System.Windows;
 using System.Windows.Interop;
 
-using Lorvolin.FaceMatching.DataMaker;
-using AreaRegist.Utilitys;
 
 namespace Lorvolin.FaceMatching.Pages
 {

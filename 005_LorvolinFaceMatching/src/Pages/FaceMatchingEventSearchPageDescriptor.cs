@@ -3,19 +3,9 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 using Genetec.Sdk;
-using Genetec.Sdk.ActionsLogic;
 using Genetec.Sdk.Entities;
-using Genetec.Sdk.Credentials;
-using Genetec.Sdk.Enums;
-using Genetec.Sdk.Events;
-using Genetec.Sdk.Exceptions;
 using Genetec.Sdk.Queries;
-using Genetec.Sdk.Administration;
-using Genetec.Sdk.Diagnostics;
 using Genetec.Sdk.Media;
-using Genetec.Sdk.Media.Exceptions;
-using Genetec.Sdk.Reporting;
-using Lorvolin.FaceMatching.Dto;
 using Genetec.Sdk.Workspace.Pages;
 
 namespace Lorvolin.FaceMatching.Pages

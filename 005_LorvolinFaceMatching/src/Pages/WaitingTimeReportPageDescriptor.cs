@@ -3,7 +3,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 using Genetec.Sdk.Entities;
-using Genetec.Sdk.Security;
 using Genetec.Sdk.Workspace;
 using Genetec.Sdk.Workspace.Pages;
 using Lorvolin.FaceMatching.Utilitys;
