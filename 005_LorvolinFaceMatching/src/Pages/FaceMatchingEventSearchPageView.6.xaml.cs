@@ -107,11 +107,14 @@ namespace Lorvolin.FaceMatching.Pages
                 uCAreaRegistButton1.Initialize(Sdk);
                 this.PlaceTimeTab.IsSelected = true;
 
+                // エリア登録ボタンはエリア利用時で、エリア登録の権限があるときのみ
                 if (!CommonUtil.IsEnableArea(CommonUtil.GetAsmSDK()) || !CommonUtil.FaceAreaRegistPermission())
                 {
                     uCAreaRegistButton1.Visibility = Visibility.Collapsed;
                 }
-                if (!CommonUtil.IsEnableArea(CommonUtil.GetAsmSDK()))
+                // 簡易登録ボタンはエリア利用時のみ（constants.xmlにShowSimpleRegistButtonがあれば1のときのみ）
+                if (!CommonUtil.IsEnableArea(CommonUtil.GetAsmSDK()) ||
+                    (CommonUtil.CheckXMLInDataExist("ShowSimpleRegistButton") && CommonUtil.GetAsInt("ShowSimpleRegistButton") != 1))
                 {
                     uCVisitorRegistButton1.Visibility = Visibility.Collapsed;
                 }
