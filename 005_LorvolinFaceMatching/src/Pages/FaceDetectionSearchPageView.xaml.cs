@@ -14,19 +14,13 @@ using Genetec.Sdk.Workspace;
 
 using Lorvolin.FaceMatching.Utilitys;
 using Lorvolin.FaceMatching.UserControls;
-using Lorvolin.FaceMatching.UserControls.UCRTAlarmParts;
-using HttpServer;
-using Lorvolin.FaceMatching.Entities;
-using Lorvolin.FaceMatching.Entities.RtAlarmQuery;
-using Lorvolin.FaceMatching.Entities.eventlog;
+using static Lorvolin.FaceMatching.UserControls.UCRTAlarmParts;
 using System.IO.Pipes;
 using System.Security.Principal;
 
 
-using Lorvolin.FaceMatching.ReceiveAlarm.Enums;
 using Drawing = System.Drawing;
 using Timer = System.Threading.Timer;
-using Lorvolin.FaceMatching.Pages.Interface;
 
 
 namespace Lorvolin.FaceMatching.Pages
@@ -785,6 +779,7 @@ namespace Lorvolin.FaceMatching.Pages
             uCSimilarityPanel1.uCPageControlerV61.btnPageNext.Click += new RoutedEventHandler(SimilarityPanel_BtnPageNext_Click);
             uCSimilarityPanel1.uCPageControlerV61.btnPagePrev.Click += new RoutedEventHandler(SimilarityPanel_BtnPagePrev_Click);
             uCCameraTreeView1._tree.cmb_FaceUnit.SelectionChanged += new SelectionChangedEventHandler(Cmb_FaceUnit_SelectionChanged);
+            uCCameraTreeView1._tree.CameraDoubleClickEvent += TreeCamera_CameraDoubleClickEvent;
         }
 
         // 選択された顔認証サーバのバージョンに応じてページャを切り替える
