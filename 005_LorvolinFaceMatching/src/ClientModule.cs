@@ -23,6 +23,11 @@ namespace Lorvolin.FaceMatching
         /// </summary>
         private static readonly Type[] PageTypes =
         {
+            typeof(FaceDetectionSearchPage),
+            typeof(FaceMatchingEventSearchPage),
+            typeof(AgeReportPage),
+            typeof(WaitingTimeReportPage),
+            typeof(KnowWhoSearchPage),
             typeof(FaceMatchingPage),
         };
 
