@@ -46,11 +46,11 @@ namespace FaceMatching.Tests
             CommonUtil.SetCategoryFile();
             CommonUtil.CategoryList.Clear();
 
-            StartOptions options = Start("-a 127.0.0.1,10.0.0.2 -p 8080,81 -k key1,key2 -s -d " + Detail + " -x Night Operator");
+            StartOptions options = Start("-a 127.0.0.1,127.0.0.12 -p 8080,81 -k key1,key2 -s -d " + Detail + " -x Night Operator");
 
             XmlConfig.ServerInfo second = (XmlConfig.ServerInfo)XmlConfig.GetServer("2");
             Assert.Equal(2, XmlConfig.GetAllServer().Count);
-            Assert.Equal("10.0.0.2", second.IpAddr);
+            Assert.Equal("127.0.0.12", second.IpAddr);
             Assert.Equal("81", second.Port);
             // no passphrase can be had, so the keys stay as the plug-in could send them
             Assert.Equal("key2", second.EncryptionKey);
@@ -66,10 +66,10 @@ namespace FaceMatching.Tests
         }
 
         [Theory]
-        [InlineData("-a 10.0.0.1 -p 80 -z -d " + Detail, 1)]
-        [InlineData("-a 10.0.0.1 -p 80 -d " + Detail + " -u http://10.0.0.1/face.jpg -o result.txt -r 1,2,3,4", 0)]
-        [InlineData("-a 10.0.0.1 -p 80 -d " + Detail + " -i 0011:20260101:0", 2)]
-        [InlineData("-a 10.0.0.1 -p 80 -d " + Detail + " -f temp.bmp -i 0011:20260101:0 -e 1,2,3,4,5,6 -r 1,2,3,4", 3)]
+        [InlineData("-a 127.0.0.11 -p 80 -z -d " + Detail, 1)]
+        [InlineData("-a 127.0.0.11 -p 80 -d " + Detail + " -u http://127.0.0.11/face.jpg -o result.txt -r 1,2,3,4", 0)]
+        [InlineData("-a 127.0.0.11 -p 80 -d " + Detail + " -i 0011:20260101:0", 2)]
+        [InlineData("-a 127.0.0.11 -p 80 -d " + Detail + " -f temp.bmp -i 0011:20260101:0 -e 1,2,3,4,5,6 -r 1,2,3,4", 3)]
         public void ImageAndPersonOptionsChooseTheRegistrationClass(string commandLine, int screenClass)
         {
             StartOptions options = StartOptions.Parse(commandLine.Split(' '));
@@ -85,9 +85,9 @@ namespace FaceMatching.Tests
             Assert.Empty(XmlConfig.GetAllServer());
             Assert.Empty(CommonUtil.CategoryList);
 
-            Start("-a 10.0.0.1,10.0.0.2 -p 80,80 -k k1,k2 -n {10.0.0.2,10.0.0.9}");
+            Start("-a 127.0.0.11,127.0.0.12 -p 80,80 -k k1,k2 -n {127.0.0.12,127.0.0.19}");
             Assert.Null(((XmlConfig.ServerInfo)XmlConfig.GetServer("1")).FMNodeList);
-            Assert.Equal(new[] { "10.0.0.9" }, ((XmlConfig.ServerInfo)XmlConfig.GetServer("2")).FMNodeList);
+            Assert.Equal(new[] { "127.0.0.19" }, ((XmlConfig.ServerInfo)XmlConfig.GetServer("2")).FMNodeList);
         }
 
         private sealed class StandIn : IDisposable
