@@ -101,10 +101,6 @@ namespace Genetec.Sdk.Workspace.Modules
         public virtual void Load()
         {
         }
-
-        public virtual void Unload()
-        {
-        }
     }
 }
 
@@ -206,10 +202,6 @@ namespace Genetec.Sdk.Workspace.Pages
     /// </summary>
     public abstract class ConfigPage : DependencyObject
     {
-        protected ConfigPage()
-        {
-        }
-
         public object View { get; protected set; }
 
         public Workspace Workspace { get; private set; }
