@@ -103,14 +103,8 @@ namespace Genetec.Sdk.Media.Export
         /// </summary>
         public List<string> ExportFileList { get; } = new List<string>();
 
-        /// <summary>
-        /// Camera whose video is exported.
-        /// </summary>
-        public Guid Camera { get; private set; }
-
         public void Initialize(IEngine sdk, Guid camera)
         {
-            Camera = camera;
         }
 
         /// <summary>

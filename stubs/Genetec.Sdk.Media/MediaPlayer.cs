@@ -1,6 +1,6 @@
 // Stand-in for the host SDK's media assembly (Genetec.Sdk.Media), which cannot be had: the video
-// player control the views place in XAML. There is no video here: the player keeps its camera,
-// position, speed and state, reports each new position through FrameRendered and each change of
+// player control the views place in XAML. There is no video here: the player keeps its
+// position, speed and view size, reports each new position through FrameRendered and each change of
 // state through PlayerStateChanged, and a snapshot is a blank picture of the view size.
 using System;
 using System.Drawing;
@@ -23,11 +23,6 @@ namespace Genetec.Sdk.Media
 
         public event EventHandler<PlayerStateChangedEventArgs> PlayerStateChanged;
 
-        /// <summary>
-        /// Camera being played.
-        /// </summary>
-        public Guid Camera { get; private set; }
-
         public PlaySpeed PlaySpeed { get; set; }
 
         public System.Windows.Size ViewSize { get; set; }
@@ -46,7 +41,6 @@ namespace Genetec.Sdk.Media
 
         public void Initialize(IEngine sdk, Guid camera)
         {
-            Camera = camera;
             OnStateChanged();
         }
 
