@@ -1,23 +1,11 @@
-// Stand-in for the behaviours library (System.Windows.Interactivity), which no registry here serves: a behaviour
-// is attached to one element, which it keeps as AssociatedObject, and detached again. Only the members the
-// project calls.
+// Stand-in for the behaviours library (System.Windows.Interactivity), which no registry here serves: the base
+// of a behaviour, which works on the element it is attached to (AssociatedObject). Nothing in the project
+// attaches one, so no attaching is offered. Only the members the project calls.
 namespace System.Windows.Interactivity
 {
     public abstract class Behavior<T> : DependencyObject where T : DependencyObject
     {
-        protected T AssociatedObject { get; private set; }
-
-        public void Attach(T element)
-        {
-            AssociatedObject = element;
-            OnAttached();
-        }
-
-        public void Detach()
-        {
-            OnDetaching();
-            AssociatedObject = null;
-        }
+        protected T AssociatedObject { get; }
 
         protected virtual void OnAttached() { }
 
