@@ -14,15 +14,12 @@ namespace Lib_FaceTracking
     }
 
     /// <summary>
-    /// Time stamp of the frame handed to ExecDetect.
+    /// Time stamp of the frame handed to ExecDetect; the stand-in does not use it.
     /// </summary>
     public class CMCTTime_ex : IDisposable
     {
-        private DateTime time;
-
         public void GetTime()
         {
-            time = DateTime.Now;
         }
 
         public void Dispose()
@@ -65,15 +62,13 @@ namespace Lib_FaceTracking
     }
 
     /// <summary>
-    /// Face tracker: Init with the settings file, ExecDetect per frame, Exit at the end.
+    /// Face tracker: Init with the settings file (the stand-in needs no settings), ExecDetect per frame,
+    /// Exit at the end.
     /// </summary>
     public class CMultiCameraTracking_ex
     {
-        private string iniPath;
-
         public int Init(string iniPath)
         {
-            this.iniPath = iniPath;
             return 0;
         }
 
