@@ -288,9 +288,7 @@ namespace FaceMatchingServer
         private string AesKey()
         {
             if (string.IsNullOrEmpty(store.EncryptionKey)) return null;
-            byte[] hash = store.Sha256Key
-                ? SHA256.Create().ComputeHash(Encoding.UTF8.GetBytes(store.EncryptionKey)).Take(16).ToArray()
-                : MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(store.EncryptionKey));
+            byte[] hash = MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(store.EncryptionKey));
             return string.Concat(hash.Select(b => b.ToString("x2")));
         }
 

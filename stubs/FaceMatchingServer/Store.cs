@@ -13,10 +13,8 @@ namespace FaceMatchingServer
         public string InterfaceVersion { get; set; } = "6.1";
         /// <summary>svr_version of get_server_info_5_0, "model Vn.nn"; left out when null.</summary>
         public string ServerVersion { get; set; }
-        /// <summary>The server's encryption key; null or empty = no encryption (encrypt_value 0).</summary>
+        /// <summary>The server's encryption key; null or empty = no encryption (encrypt_value 0). The AES key is its MD5 in hex.</summary>
         public string EncryptionKey { get; set; }
-        /// <summary>True: the AES key is the first 16 bytes of SHA-256 of EncryptionKey in hex; false: MD5 in hex.</summary>
-        public bool Sha256Key { get; set; }
         /// <summary>system_info entries, e.g. unregist.detection, face.person-search, rtalarm.maxregist.</summary>
         public Dictionary<string, string> SystemInfo { get; } = new Dictionary<string, string>();
         /// <summary>FM search node addresses ("host:port"), answered for node_type "1".</summary>
