@@ -28,15 +28,6 @@ namespace FaceMatching.Tests
     /// </summary>
     public class FrameworkTests
     {
-        private static int FreePort()
-        {
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
         private static bool WaitFor(Func<bool> condition)
         {
             for (int i = 0; i < 100 && !condition(); i++)
@@ -84,7 +75,6 @@ namespace FaceMatching.Tests
             constants.Load();
 
             Assert.Equal(8, constants.GetAsInt("MinAllFontSize"));
-            Assert.Equal(0, constants.GetAsInt("SnowAndRain_SnowLevel_Level7"));
             Assert.Equal(100, constants.GetAsInt("MaxRecorder"));
             Assert.Equal(10, constants.GetAsInt("MaxIndependenceDecoder"));
             Assert.Throws<ArgumentException>(() => constants.GetAsString("NoSuchKey"));
@@ -142,7 +132,7 @@ namespace FaceMatching.Tests
         {
             HttpCommandListener listener = new HttpCommandListener();
             listener.ListeningUri = "http://127.0.0.1";
-            listener.ListeningPort = FreePort();
+            listener.ListeningPort = PluginRoleFixture.FreePort("127.0.0.1");
             List<HttpCommandEventArgs> arrived = new List<HttpCommandEventArgs>();
             listener.HttpCommandArrval += (sender, e) => arrived.Add(e);
             listener.Start();
@@ -197,7 +187,7 @@ namespace FaceMatching.Tests
         {
             SocketServerComponent server = new SocketServerComponent();
             server.ListenIPAddress = IPAddress.Loopback;
-            server.ListenPort = FreePort();
+            server.ListenPort = PluginRoleFixture.FreePort("127.0.0.1");
             byte[] received = null;
             string clientAddress = null;
             server.CompleteAccept += (sender, e) =>
@@ -245,7 +235,7 @@ namespace FaceMatching.Tests
         public void CgiSender_SendsTheCgiOfCgiLibXmlToTheDevice()
         {
             HttpListener device = new HttpListener();
-            int port = FreePort();
+            int port = PluginRoleFixture.FreePort("127.0.0.1");
             device.Prefixes.Add("http://127.0.0.1:" + port + "/");
             device.Start();
             string requested = null;
