@@ -30,9 +30,6 @@ namespace Genetec.Sdk.Workspace
     /// </summary>
     public class Workspace
     {
-        private readonly List<PageExtension> m_pageExtensions = new List<PageExtension>();
-        private readonly List<ConfigPage> m_configPages = new List<ConfigPage>();
-
         public IEngine Sdk { get; set; }
 
         public ApplicationType ApplicationType { get; set; }
@@ -42,18 +39,12 @@ namespace Genetec.Sdk.Workspace
         /// <summary>
         /// Page groups and page launchers registered by the modules.
         /// </summary>
-        public IList<PageExtension> PageExtensions
-        {
-            get { return m_pageExtensions.AsReadOnly(); }
-        }
+        public List<PageExtension> PageExtensions { get; } = new List<PageExtension>();
 
         /// <summary>
         /// Config pages registered by the modules.
         /// </summary>
-        public IList<ConfigPage> ConfigPages
-        {
-            get { return m_configPages.AsReadOnly(); }
-        }
+        public List<ConfigPage> ConfigPages { get; } = new List<ConfigPage>();
 
         /// <summary>
         /// Registers a page group or page launcher and initializes it with this workspace.
@@ -61,7 +52,7 @@ namespace Genetec.Sdk.Workspace
         public void Register(PageExtension extension)
         {
             extension.Initialize(this);
-            m_pageExtensions.Add(extension);
+            PageExtensions.Add(extension);
         }
 
         /// <summary>
@@ -70,7 +61,7 @@ namespace Genetec.Sdk.Workspace
         public void Register(ConfigPage configPage)
         {
             configPage.Initialize(this);
-            m_configPages.Add(configPage);
+            ConfigPages.Add(configPage);
         }
     }
 
