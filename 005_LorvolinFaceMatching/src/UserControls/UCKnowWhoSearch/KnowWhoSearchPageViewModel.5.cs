@@ -3,14 +3,13 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
-using System.Windows.Input;
 using Lorvolin.FaceMatching.Utilitys;
 
 namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
 {
     /// <summary>
     /// 人照会検索ページのビューモデル: the surface the page and its views use (server list, display settings,
-    /// events and commands).
+    /// events).
     /// </summary>
     public partial class KnowWhoSearchPageViewModel : NotifyPropertyChangedBase
     {
@@ -33,7 +32,6 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
         public event EventHandler<PersonImageEventArgs> KnowWhoTabSelectEvent;
 
         private string _strErrorMessage = "";
-        private ICommand[] _commands = new ICommand[11];
 
         /// <summary>
         /// 人照会サーバーを設定する: each unit gets its display settings from the server (option); units whose
@@ -76,12 +74,6 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
             }
         }
 
-        /// <summary>検索条件パネル</summary>
-        public KnowWhoSearchInfoPanel SearchPanel
-        {
-            get { return _objSearchPanel; }
-        }
-
         /// <summary>検索結果パネル</summary>
         public KnowWhoResultPanel ResultPanel
         {
@@ -119,46 +111,10 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
             set { _intSummer = value; RaisePropertyChanged("Summer"); }
         }
 
-        public Visibility HtmlOutVisibility
-        {
-            get { return _visHtmlOut; }
-            set { _visHtmlOut = value; RaisePropertyChanged("HtmlOutVisibility"); }
-        }
-
         public Visibility ListHtmlOutVisibility
         {
             get { return _visListHtmlOut; }
             set { _visListHtmlOut = value; RaisePropertyChanged("ListHtmlOutVisibility"); }
-        }
-
-        public Visibility ParsonRegistVisibility
-        {
-            get { return _visParsonRegist; }
-            set { _visParsonRegist = value; RaisePropertyChanged("ParsonRegistVisibility"); }
-        }
-
-        public ICommand SetFaceImageFromListCommand { get { return Command(0, SetFaceImageFromListExecute, SetFaceImageFromListCanExecute); } }
-        public ICommand SetFaceImageFromSnapCommand { get { return Command(1, SetFaceImageFromSnapExecute, SetFaceImageFromSnapCanExecute); } }
-        public ICommand ShowDtlCommand { get { return Command(2, ShowDtlEventExecute, ShowDtlEventCanExecute); } }
-        public ICommand OutPutHtmlCommand { get { return Command(3, OutPutHtmlExecute, OutPutHtmlCanExecute); } }
-        public ICommand ListOutPutHtmlCommand { get { return Command(4, ListOutPutHtmlExecute, null); } }
-        public ICommand SetFaceFilterCommand { get { return Command(5, SetFaceFilterEventExecute, SetFaceFilterEventCanExecute); } }
-        public ICommand NewRegistCommand { get { return Command(6, NewRegistEventExecute, SetFaceFilterEventCanExecute); } }
-        public ICommand AddRegistCommand { get { return Command(7, AddRegistEventExecute, SetFaceFilterEventCanExecute); } }
-        public ICommand SetFilter1ByOtherTabCommand { get { return Command(8, SetFilter1ByOtherTabEventExecute, SetFilterByOtherTabEventCanExecute); } }
-        public ICommand SetFilter2ByOtherTabCommand { get { return Command(9, SetFilter2ByOtherTabEventExecute, SetFilterByOtherTabEventCanExecute); } }
-        public ICommand QuickSearchCommand { get { return Command(10, QuickSearchEventExecute, SetFilterByOtherTabEventCanExecute); } }
-
-        /// <summary>
-        /// The command of slot index, made once on first use.
-        /// </summary>
-        private ICommand Command(int index, Action<object> execute, Func<object, bool> canExecute)
-        {
-            if (_commands[index] == null)
-            {
-                _commands[index] = new DelegateCommand() { ExecuteHandler = execute, CanExecuteHandler = canExecute };
-            }
-            return _commands[index];
         }
     }
 }
