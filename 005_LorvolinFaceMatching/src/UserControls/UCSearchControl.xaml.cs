@@ -26,8 +26,6 @@ namespace Lorvolin.FaceMatching.UserControls
         /// <summary>年齢の選択変更時(err_flag を更新した後)</summary>
         public event SearchControlAgeCheck SearchControlAgeCheckEvent;
 
-        private IEngine _sdk = null;
-
         public UCSearchControl()
         {
             InitializeComponent();
@@ -54,9 +52,11 @@ namespace Lorvolin.FaceMatching.UserControls
             _img2.ContextMenu.Items.Add(MenuDelete2);
         }
 
+        /// <summary>
+        /// ページの初期化で呼ばれる (この検索条件はエンジンを使わない)
+        /// </summary>
         public void Initialize(IEngine sdk)
         {
-            _sdk = sdk;
         }
 
         /// <summary>
