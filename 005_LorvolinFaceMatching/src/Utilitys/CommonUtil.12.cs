@@ -27,7 +27,7 @@ namespace Lorvolin.FaceMatching.Utilitys
         public static void GetServerInfo(Lorvolin.FMGenetec.Sdk.IEngine asmSdk, out int ifVersion, out bool installedArea)
         {
             var units = asmSdk == null ? null : asmSdk.GetEntity(Lorvolin.FMGenetec.Sdk.Entities.EntityType.FMUnit);
-            ifVersion = units == null || units.Count == 0 ? 0
+            ifVersion = units == null ? 0
                 : units.OfType<Lorvolin.FMGenetec.Sdk.Entities.FMUnit>().Select(u => u.InterfaceVersion).DefaultIfEmpty(0).Min();
             installedArea = IsEnableArea(asmSdk);
         }

@@ -6,7 +6,6 @@ namespace Lorvolin.FaceMatching.Utilitys
     /// </summary>
     public static class CompatModelCategory
     {
-        public const int Trial = 0;
         public const int Unregistered = 1;
         public const int AppLicense = 2;
         public const int Advanced = 3;

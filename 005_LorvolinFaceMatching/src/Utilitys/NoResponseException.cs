@@ -8,8 +8,5 @@ namespace Lorvolin.FaceMatching.Utilitys
     /// </summary>
     public class NoResponseException : Exception
     {
-        public NoResponseException(string message) : base(message) { }
-
-        public NoResponseException(string message, Exception inner) : base(message, inner) { }
     }
 }
