@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using Lib_CFaceDetect;
+using System.Windows.Interactivity;
 using System.Drawing;
 using PersonRegist.Properties;
 using System.Dynamic;

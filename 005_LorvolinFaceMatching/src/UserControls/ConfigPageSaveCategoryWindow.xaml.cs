@@ -13,6 +13,7 @@ using WinMedia = System.Windows.Media;
 using HRESULT = System.Int32;
 
 using Lorvolin.FaceMatching.Utilitys;
+using Lorvolin.FaceMatching.Pages.Configuration;
 using System.Collections.Concurrent;
 
 namespace Lorvolin.FaceMatching.UserControls

@@ -9,6 +9,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Interactivity;
 
 namespace Lorvolin.FaceMatching.UserControls
 {

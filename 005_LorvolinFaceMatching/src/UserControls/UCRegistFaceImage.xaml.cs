@@ -17,6 +17,7 @@ using Lorvolin.FaceMatching.Properties;
 using Lorvolin.FaceMatching.Utilitys;
 using Rectangle = System.Drawing.Rectangle;
 using Image = System.Windows.Controls.Image;
+using ASM970.control.GUI.FMPanel.AreaRegist;
 using A9EKM_SME_XT02;
 
 

@@ -10,6 +10,7 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
     using Lorvolin.FaceMatching.Utilitys;
     using Lorvolin.FaceMatching.Properties;
     using System.Data.SqlTypes;
+    using Lorvolin.FaceMatching.Dialogs;
     using static Lorvolin.FaceMatching.Utilitys.BetweenThreadVariable;
     
     /// <summary>
