@@ -1,5 +1,6 @@
 #region Using Directives
 
+using System.Deployment.Application;
 using System.Resources;
 using System.Windows;
 using System.Windows.Controls;
