@@ -318,8 +318,8 @@ namespace Lorvolin.FaceMatching.Dialogs
                         // This assumes the engine passed to the constructor is a clsEngine; any
                         // other IEngine makes the cast null and the call throws, which lands in
                         // the catch as Cancel.
-                        var engine = _sdk as clsEngine;
-                        engine.SetupAreaData(areaList);
+                        var clsEngine = _sdk as clsEngine;
+                        clsEngine.SetupAreaData(areaList);
                     }
                 }
                 catch (Exception Ex)
