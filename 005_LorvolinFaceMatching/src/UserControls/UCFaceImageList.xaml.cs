@@ -344,7 +344,6 @@ namespace Lorvolin.FaceMatching.UserControls
                 // refresh the ListBox, so ItemsSource is cleared first to force a rebind.
                 FaceImageList.ItemsSource = null;
                 //リストの作成
-                int i = 0;
                 foreach (PersonData resInfo in resList)
                 {
                     CautionFace model = new CautionFace();
