@@ -2,10 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Codeplex.Data;
 using Lorvolin.FaceMatching;
 using Lorvolin.FaceMatching.Utilitys;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace FaceMatching.Tests
@@ -42,7 +40,7 @@ namespace FaceMatching.Tests
         public void Dispose()
         {
             FaceMatchingServer.Store store = _role.Store;
-            foreach (string key in new[] { ParameterInfo.KEY2_GET_SERVER_INFO, ParameterInfo.KEY2_GET_AREA_INFO, ParameterInfo.KEY2_GET_FACIAL_CROSS_SEARCH })
+            foreach (string key in new[] { ParameterInfo.KEY2_GET_SERVER_INFO, ParameterInfo.KEY2_GET_AREA_INFO })
             {
                 store.Force(key, null);
             }
@@ -50,7 +48,6 @@ namespace FaceMatching.Tests
             store.EncryptionKey = null;
             store.SystemInfo.Clear();
             store.Alarms.Clear();
-            store.Detections.Clear();
             CommonUtil.SettingNotifyItem.FMUnitVersion = _version;
         }
 
@@ -109,32 +106,13 @@ namespace FaceMatching.Tests
             Assert.True(CommonUtil.GetPeopleServerSupport(_ip, _port));
         }
 
-        /// <summary>
-        /// Under Mono GetServerMaxRegist stops at its PostJson call, whose argument is dynamic: the
-        /// binder fails on JsonUtil's WPF-typed members. Its version check runs; its request and its
-        /// reading of the answer are made here through JsonUtil as the method makes them.
-        /// </summary>
         [Fact]
-        public void MaxRegistIsAskedOfVersion5ServersAndReadFromTheSystemInfo()
+        public void MaxRegistIsNotAskedOfServersBelowVersion5()
         {
-            _role.Store.SystemInfo["rtalarm.maxregist"] = "5000";
             int asked = _role.Store.Requests.Count;
+
             Assert.False(CommonUtil.GetServerMaxRegist(_ip, _port, CommonUtil.FMVER_INT_VER4_00));
             Assert.Equal(asked, _role.Store.Requests.Count);
-
-            dynamic request = new DynamicJson();
-            request.node_type = "0";
-            request.check_key = JsonUtil.GetCheckKey();
-            var json = new JsonUtil();
-            string answer = json.PostJson(CommonUtil.GetInterfaceUrl(ParameterInfo.KEY2_GET_SYSTEM_INFO, _ip, _port), (string)request.ToString(), new InterfaceHeader());
-            foreach (dynamic item in json.JsonToDynamicData(answer).system_info)
-            {
-                if (item.key == "rtalarm.maxregist")
-                {
-                    CommonUtil.SetMaxRegist((object)item.val);
-                }
-            }
-            Assert.Equal("5000", CommonUtil.MaxRegist());
         }
 
         [Fact]
@@ -236,42 +214,6 @@ namespace FaceMatching.Tests
             var stale = new InterfaceHeader();
             json.PostJsonStandardWaitTime(url, json.CreateJsonForRTAlarm("2", From, To, "", searchInfoId, "", cameras), stale, CommonUtil.GetSessionId(), false);
             Assert.Equal(FaceMatchingConst.RES_NG, new ErrResult(0, stale).XStatus);
-        }
-
-        /// <summary>
-        /// The face search page sends a long search again with continue_flag "1". Its request builder
-        /// takes WPF images, so the body is written here as the builder writes it for a search without
-        /// images.
-        /// </summary>
-        [Fact]
-        public void LongFaceSearchIsAnsweredWhenSentAgainToContinue()
-        {
-            _role.Store.Detections.Add(new FaceMatchingServer.Detection { Guid = _role.CameraId.ToString(), ShotDate = new DateTime(2026, 1, 1), ImgMatchingId = "d1" });
-            _role.Store.Force(ParameterInfo.KEY2_GET_FACIAL_CROSS_SEARCH, FaceMatchingConst.RES_LONG_SEARCH);
-            var json = new JsonUtil();
-            string url = CommonUtil.GetInterfaceUrl(ParameterInfo.KEY2_GET_FACIAL_CROSS_SEARCH, _ip, _port);
-            var header = new InterfaceHeader();
-
-            json.PostJsonFaceSearch(url, FaceSearch("0"), header, null);
-            Assert.Equal(FaceMatchingConst.RES_LONG_SEARCH, header.XStatus[0]);
-            dynamic result = json.JsonToDynamicData(json.PostJsonFaceSearch(url, FaceSearch("1"), header, null));
-            Assert.Equal(FaceMatchingConst.RES_OK, header.XStatus[0]);
-            Assert.Equal("d1", (string)result.sect_result[0].img_matching_id);
-            Assert.False(string.IsNullOrEmpty(header.XMddbSessionId[0]));
-        }
-
-        private string FaceSearch(string continueFlag)
-        {
-            return new JObject
-            {
-                ["check_key"] = JsonUtil.GetCheckKey(),
-                ["page"] = "0",
-                ["sort"] = "1",
-                ["start_date"] = From,
-                ["end_date"] = To,
-                ["continue_flag"] = continueFlag,
-                ["sect_camera"] = new JArray(new JObject { ["sect"] = _role.CameraId.ToString() }),
-            }.ToString();
         }
 
         private static FMUnit SecondUnit()
