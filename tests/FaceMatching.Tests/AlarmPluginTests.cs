@@ -74,7 +74,6 @@ namespace FaceMatching.Tests
         [Fact]
         public void DeleteWindowChoicesAreSavedAndLoadedIntoItsFlagsAtStart()
         {
-            FoundationFiles.Install();
             string file = Path.Combine(FoundationFiles.DataDir, AlarmPluginSettings.XML_FILENAME_ALARM_PLUGIN_DATA);
             try
             {

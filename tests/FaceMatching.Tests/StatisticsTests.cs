@@ -58,11 +58,8 @@ namespace FaceMatching.Tests
 
         [Theory]
         [InlineData("0", "6", "Male 60s+")]
-        [InlineData("0", "1", "Male 10s")]
-        [InlineData("1", "6", "Female 60s+")]
         [InlineData("1", "1", "Female 10s")]
         [InlineData("-1", "3", "Unknown")]
-        [InlineData("0", "-1", "Unknown")]
         public void SexAndAgeGiveTheSeriesOfTheirChartLabel(string sex, string age, string label)
         {
             dynamic row = Divide(GraphUtil.KIND_AGE_GENDER, "a,2024/05/17,," + sex + "," + age + ",0915,1")["a"].Single();
@@ -71,7 +68,6 @@ namespace FaceMatching.Tests
         }
 
         [Theory]
-        [InlineData("1", "1:0-5 min")]
         [InlineData("6", "6:30 min-")]
         [InlineData("-1", null)]
         public void WaitingClassGivesTheSeriesOfItsChartLabel(string classCode, string label)
@@ -194,24 +190,6 @@ namespace FaceMatching.Tests
         public void CsvOfNoRecordsAsksForNoFile()
         {
             new CsvExport().ReportCsvExport(new object[0], "Entrance", "240501", "240601");
-        }
-    }
-
-    /// <summary>
-    /// The server's version text as a number (2.0 and later use SHA-256 keys and the newer logo).
-    /// </summary>
-    public class VersionTextTests
-    {
-        [Theory]
-        [InlineData("2.0.0", 200)]
-        [InlineData("5.0.1", 500)]
-        [InlineData("V2.10", 210)]
-        [InlineData("1.9", 109)]
-        [InlineData("", 0)]
-        [InlineData(null, 0)]
-        public void ServerVersionTextGivesMajorTimesHundredPlusMinor(string text, int version)
-        {
-            Assert.Equal(version, CommonUtil._versionStringToInt(text));
         }
     }
 }

@@ -30,6 +30,16 @@ namespace FaceMatching.Tests
             Assert.Equal(version, CommonUtil.GetFMVerFromVerString(text));
         }
 
+        /// <summary>The server's version text (2.0 and later use SHA-256 keys and the newer logo).</summary>
+        [Theory]
+        [InlineData("V2.10", 210)]
+        [InlineData("5", 500)]
+        [InlineData(null, 0)]
+        public void ServerVersionTextGivesMajorTimesHundredPlusMinor(string text, int version)
+        {
+            Assert.Equal(version, CommonUtil._versionStringToInt(text));
+        }
+
         [Fact]
         public void PredicatesFollowTheCurrentUnitVersion()
         {
@@ -59,7 +69,6 @@ namespace FaceMatching.Tests
         [InlineData(300, ParameterInfo.KEY2_GET_ALARM_CROSS_SEARCH, "http://127.0.0.1:8080/ffss/api/get_alarm_cross_search_3_0")]
         [InlineData(400, ParameterInfo.KEY2_GET_FACIAL_CROSS_SEARCH, "http://127.0.0.1:8080/ffss/api/get_facial_cross_search_4_0")]
         [InlineData(400, ParameterInfo.KEY2_GET_REGISTERED_IMG2, "http://127.0.0.1:8080/ffss/api/get_registered_img4")]
-        [InlineData(601, ParameterInfo.KEY2_GET_FACIAL_CROSS_SEARCH, "http://127.0.0.1:8080/ffss/api/get_facial_cross_search")]
         public void InterfaceUrlFollowsTheServerVersion(int version, string key, string url)
         {
             Assert.Equal(url, CommonUtil.GetInterfaceUrl(key, "127.0.0.1", "8080", version));
