@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Lorvolin.FaceMatching.Utilitys;
 using PersonRegist;
@@ -13,6 +14,8 @@ namespace FaceMatching.Tests
     public class PersonRegistTests : IDisposable
     {
         private const string Detail = "7,1600,25,1,0,20,1,85,1,80,1,1,256,256,24,0,0,1,1,1,1,1";
+        /// <summary>The role's categories, which the options replace.</summary>
+        private readonly SortedList<int, string> _categories = new SortedList<int, string>(CommonUtil.CategoryList);
 
         public PersonRegistTests()
         {
@@ -23,6 +26,7 @@ namespace FaceMatching.Tests
         {
             XmlConfig.Clear();
             CommonUtil.OperationUserName = null;
+            CommonUtil.CategoryList = _categories;
             File.Delete(Path.Combine(Path.GetTempPath(), "FaceMatchingCategory.txt"));
         }
 
