@@ -20,6 +20,8 @@ namespace FaceMatching.Tests
         public PersonRegistTests()
         {
             FoundationFiles.Install();
+            // PersonRegist.exe starts with no servers
+            XmlConfig.Clear();
         }
 
         public void Dispose()
