@@ -281,7 +281,6 @@ namespace PersonRegist
                     JsonUtil js = new JsonUtil();
 
                     bool error = false;
-                    string jsonStr = "";
                     string responseJsonStr = "";
                     InterfaceHeader header = new InterfaceHeader();
                     // Servers are contacted only when the check returns SERVER_OK. Otherwise
@@ -289,81 +288,12 @@ namespace PersonRegist
                     var apiExit = CheckConnectionServer(header);
                     if (apiExit == SERVER_STATUS.SERVER_OK)
                     {
-                        string str = null;
                         // The older request numbers a new face with the slot that ends newRtAlarmMatchingInfoId.
                         string json2Str = js.CreateJsonForRegistImg2(saveCount.ToString(), retList, int.Parse(newRtAlarmMatchingInfoId.Substring(newRtAlarmMatchingInfoId.LastIndexOf(':') + 1)));
                         string json4Str = js.CreateJsonForRegistImg4(saveCount.ToString(), retList);
                         string json5Str = js.CreateJsonForRegistImg5(saveCount.ToString(), retList);
                         string json6Str = js.CreateJsonForRegistImg6(saveCount.ToString(), retList);
-                        // FMUnitVersion is overwritten with each server's version while posting,
-                        // so the value from before the loop is saved here and restored after the
-                        // last server.
-                        int backup = CommonUtil.SettingNotifyItem.FMUnitVersion;
-                        error = false;
-                        jsonStr = "";
-                        responseJsonStr = "";
-                        foreach (XmlConfig.ServerInfo si in XmlConfig.GetAllServer())
-                        {
-                            // A server that reports version 0 is skipped and receives no request.
-                            int version = CommonUtil.GetServerVersion(si.IpAddr, si.Port);
-                            if (version != 0)
-                            {
-                                CommonUtil.SettingNotifyItem.FMUnitVersion = version;
-                                // The payload is chosen by version band: 650 gets json6Str, 550
-                                // gets json5Str, 450 gets json4Str and 399 gets json2Str. All four
-                                // are built once from the same retList before the loop.
-                                if (version >= 600)
-                                {
-                                    str = json6Str;
-                                }
-                                else if (version >= 500)
-                                {
-                                    str = json5Str;
-                                }
-                                else if (version >= 400)
-                                {
-                                    str = json4Str;
-                                }
-                                else
-                                {
-                                    str = json2Str;
-                                }
-
-                                string url = CommonUtil.GetInterfaceUrl(ParameterInfo.KEY2_REGISTER_IMG2, si.IpAddr, si.Port);
-                                InterfaceHeader header2 = new InterfaceHeader();
-                                jsonStr = js.PostJson(url, str, header2);
-                                if (FaceMatchingConst.RES_NG == header2.XStatus[0])
-                                {
-                                    // A rejecting server sets error and copies its status and
-                                    // error code into header. A later rejection overwrites an
-                                    // earlier one, so only the last is shown.
-                                    error = true;
-                                    try
-                                    {
-                                        if (header2.XStatus != null)
-                                        {
-                                            header.XStatus = new string[] { header2.XStatus[0] };
-                                        }
-                                        if (header2.XErrorCode != null)
-                                        {
-                                            header.XErrorCode = new string[] { header2.XErrorCode[0] };
-                                        }
-                                    }
-                                    catch { }
-                                }
-                                else
-                                {
-                                    // Only the first successful response is kept. It supplies the
-                                    // id and registration date used to rebuild personData below,
-                                    // and later successful responses are dropped.
-                                    if (responseJsonStr == "")
-                                    {
-                                        responseJsonStr = jsonStr;
-                                    }
-                                }
-                            }
-                        }
-                        CommonUtil.SettingNotifyItem.FMUnitVersion = backup;
+                        responseJsonStr = RegistServers.Post(json2Str, json4Str, json5Str, json6Str, header, out error);
                     }
 
                     // A non-empty response means at least one server accepted. Even if others

@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using FaceMatchingServer;
 using Lorvolin.FaceMatching.Utilitys;
 using PersonRegist;
 using Xunit;
@@ -8,7 +12,8 @@ using Xunit;
 namespace FaceMatching.Tests
 {
     /// <summary>
-    /// PersonRegist.exe without its window (WPF): the options the plug-in starts it with.
+    /// PersonRegist.exe without its window (WPF): the options the plug-in starts it with, and the registration posted to
+    /// every server by interface version, against server stand-ins.
     /// </summary>
     [Collection("Foundation")]
     public class PersonRegistTests : IDisposable
@@ -89,6 +94,80 @@ namespace FaceMatching.Tests
             Start("-a 127.0.0.11,127.0.0.12 -p 80,80 -k k1,k2 -n {127.0.0.12,127.0.0.19}");
             Assert.Null(((XmlConfig.ServerInfo)XmlConfig.GetServer("1")).FMNodeList);
             Assert.Equal(new[] { "127.0.0.19" }, ((XmlConfig.ServerInfo)XmlConfig.GetServer("2")).FMNodeList);
+        }
+
+        private sealed class StandIn : IDisposable
+        {
+            public readonly Store Store;
+            public readonly Server Server;
+            public readonly string Port;
+
+            public StandIn(string interfaceVersion)
+            {
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                Port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
+                listener.Stop();
+                Store = new Store { InterfaceVersion = interfaceVersion };
+                Server = new Server(Store, Path.Combine(FoundationFiles.OutputDir, "ParameterInfo.ini"));
+                Server.Start(int.Parse(Port));
+            }
+
+            public void Dispose()
+            {
+                Server.Dispose();
+            }
+        }
+
+        private static string Regist(string id)
+        {
+            return "{\"data_count\":\"1\",\"check_key\":\"k\",\"sect_regist\":[{\"matching_list_id\":\"" + id +
+                "\",\"last_name\":\"Doe\",\"registration_status\":\"0\",\"faces\":[]}]}";
+        }
+
+        private static string PostToAll(params StandIn[] servers)
+        {
+            Start("-a " + string.Join(",", servers.Select(s => "127.0.0.1")) + " -p " + string.Join(",", servers.Select(s => s.Port)));
+            return RegistServers.Post(Regist("v2"), Regist("v4"), Regist("v5"), Regist("v6"), new InterfaceHeader(), out bool error);
+        }
+
+        [Fact]
+        public void EachServerGetsTheRegistrationOfItsInterfaceVersion()
+        {
+            using (StandIn v3 = new StandIn("3.0"), v4 = new StandIn("4.0"), v5 = new StandIn("5.0"), v61 = new StandIn("6.1"))
+            {
+                int saved = CommonUtil.SettingNotifyItem.FMUnitVersion;
+                string answer = PostToAll(v3, v4, v5, v61);
+
+                Assert.Equal("v2", v3.Store.People.Single().MatchingListId);
+                Assert.Equal("v4", v4.Store.People.Single().MatchingListId);
+                Assert.Equal("v5", v5.Store.People.Single().MatchingListId);
+                Assert.Equal("v6", v61.Store.People.Single().MatchingListId);
+                Assert.Contains("registration_date", answer);
+                Assert.Equal(saved, CommonUtil.SettingNotifyItem.FMUnitVersion);
+            }
+        }
+
+        [Fact]
+        public void RefusingServerIsReportedAndUnreachableVersionIsSkipped()
+        {
+            using (StandIn refusing = new StandIn("6.1"), silent = new StandIn("6.1"), accepting = new StandIn("5.0"))
+            {
+                refusing.Store.Force("register_img2", "-1", "0601");
+                silent.Store.Force("get_server_info", "-1");
+                Start("-a 127.0.0.1,127.0.0.1,127.0.0.1 -p " + refusing.Port + "," + silent.Port + "," + accepting.Port);
+                var header = new InterfaceHeader();
+
+                string answer = RegistServers.Post(Regist("v2"), Regist("v4"), Regist("v5"), Regist("v6"), header, out bool error);
+
+                Assert.True(error);
+                Assert.Equal("-1", header.XStatus[0]);
+                Assert.Equal("0601", header.XErrorCode[0]);
+                Assert.Contains("\"v5\"", answer);
+                Assert.Empty(refusing.Store.People);
+                Assert.DoesNotContain(silent.Store.Requests, r => r.Key == "register_img2");
+                Assert.Equal("v5", accepting.Store.People.Single().MatchingListId);
+            }
         }
     }
 }
