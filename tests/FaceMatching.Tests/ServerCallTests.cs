@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Lorvolin.FaceMatching;
 using Lorvolin.FaceMatching.Utilitys;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace FaceMatching.Tests
@@ -40,7 +41,7 @@ namespace FaceMatching.Tests
         public void Dispose()
         {
             FaceMatchingServer.Store store = _role.Store;
-            foreach (string key in new[] { ParameterInfo.KEY2_GET_SERVER_INFO, ParameterInfo.KEY2_GET_AREA_INFO })
+            foreach (string key in new[] { ParameterInfo.KEY2_GET_SERVER_INFO, ParameterInfo.KEY2_GET_AREA_INFO, ParameterInfo.KEY2_GET_FACIAL_CROSS_SEARCH })
             {
                 store.Force(key, null);
             }
@@ -48,6 +49,7 @@ namespace FaceMatching.Tests
             store.EncryptionKey = null;
             store.SystemInfo.Clear();
             store.Alarms.Clear();
+            store.Detections.Clear();
             CommonUtil.SettingNotifyItem.FMUnitVersion = _version;
         }
 
@@ -214,6 +216,42 @@ namespace FaceMatching.Tests
             var stale = new InterfaceHeader();
             json.PostJsonStandardWaitTime(url, json.CreateJsonForRTAlarm("2", From, To, "", searchInfoId, "", cameras), stale, CommonUtil.GetSessionId(), false);
             Assert.Equal(FaceMatchingConst.RES_NG, new ErrResult(0, stale).XStatus);
+        }
+
+        /// <summary>
+        /// The face search page sends a long search again with continue_flag "1". Its request builder
+        /// takes WPF images, so the body is written here as the builder writes it for a search without
+        /// images.
+        /// </summary>
+        [Fact]
+        public void LongFaceSearchIsAnsweredWhenSentAgainToContinue()
+        {
+            _role.Store.Detections.Add(new FaceMatchingServer.Detection { Guid = _role.CameraId.ToString(), ShotDate = new DateTime(2026, 1, 1), ImgMatchingId = "d1" });
+            _role.Store.Force(ParameterInfo.KEY2_GET_FACIAL_CROSS_SEARCH, FaceMatchingConst.RES_LONG_SEARCH);
+            var json = new JsonUtil();
+            string url = CommonUtil.GetInterfaceUrl(ParameterInfo.KEY2_GET_FACIAL_CROSS_SEARCH, _ip, _port);
+            var header = new InterfaceHeader();
+
+            json.PostJsonFaceSearch(url, FaceSearch("0"), header, null);
+            Assert.Equal(FaceMatchingConst.RES_LONG_SEARCH, header.XStatus[0]);
+            dynamic result = json.JsonToDynamicData(json.PostJsonFaceSearch(url, FaceSearch("1"), header, null));
+            Assert.Equal(FaceMatchingConst.RES_OK, header.XStatus[0]);
+            Assert.Equal("d1", (string)result.sect_result[0].img_matching_id);
+            Assert.False(string.IsNullOrEmpty(header.XMddbSessionId[0]));
+        }
+
+        private string FaceSearch(string continueFlag)
+        {
+            return new JObject
+            {
+                ["check_key"] = JsonUtil.GetCheckKey(),
+                ["page"] = "0",
+                ["sort"] = "1",
+                ["start_date"] = From,
+                ["end_date"] = To,
+                ["continue_flag"] = continueFlag,
+                ["sect_camera"] = new JArray(new JObject { ["sect"] = _role.CameraId.ToString() }),
+            }.ToString();
         }
 
         private static FMUnit SecondUnit()
