@@ -1170,6 +1170,8 @@ namespace Lorvolin.FaceMatching.Pages
 
                 //検索ダイアログを起動
                 _objSrchDialogManager.ShowDialog();
+                // The search has ended (the dialog is modal): the result actions are asked again whether they can run.
+                _objViewModel.RaiseCanExecuteChanged();
 
                 //スレッド間情報取得
                 BetweenThreadVariable.CheckException();

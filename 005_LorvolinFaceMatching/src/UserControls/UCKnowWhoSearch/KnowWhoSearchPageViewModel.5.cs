@@ -3,13 +3,14 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows;
+using System.Windows.Input;
 using Lorvolin.FaceMatching.Utilitys;
 
 namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
 {
     /// <summary>
     /// 人照会検索ページのビューモデル: the surface the page and its views use (server list, display settings,
-    /// events).
+    /// events and commands).
     /// </summary>
     public partial class KnowWhoSearchPageViewModel : NotifyPropertyChangedBase
     {
@@ -32,6 +33,14 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
         public event EventHandler<PersonImageEventArgs> KnowWhoTabSelectEvent;
 
         private string _strErrorMessage = "";
+        private ICommand _cmdSetFaceImageFromList, _cmdSetFaceImageFromSnap, _cmdShowDtl, _cmdOutPutHtml, _cmdListOutPutHtml,
+            _cmdSetFaceFilter, _cmdNewRegist, _cmdAddRegist, _cmdSetFilter1ByOtherTab, _cmdSetFilter2ByOtherTab, _cmdQuickSearch;
+
+        public KnowWhoSearchPageViewModel()
+        {
+            // The selection-dependent commands are asked again when another result is selected.
+            _objResultPanel.PropertyChanged += (o, e) => { if (e.PropertyName == "SelectedItem") RaiseCanExecuteChanged(); };
+        }
 
         /// <summary>
         /// 人照会サーバーを設定する: each unit gets its display settings from the server (option); units whose
@@ -71,7 +80,14 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
                     _objSearchPanel.KnowWhoSearchSetting = GetServerSetting(typeof(KnowWhoSearchSetting), value) as KnowWhoSearchSetting;
                 }
                 RaisePropertyChanged("SelectedServer");
+                RaiseCanExecuteChanged();
             }
+        }
+
+        /// <summary>検索条件パネル</summary>
+        public KnowWhoSearchInfoPanel SearchPanel
+        {
+            get { return _objSearchPanel; }
         }
 
         /// <summary>検索結果パネル</summary>
@@ -111,10 +127,48 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
             set { _intSummer = value; RaisePropertyChanged("Summer"); }
         }
 
+        public Visibility HtmlOutVisibility
+        {
+            get { return _visHtmlOut; }
+            set { _visHtmlOut = value; RaisePropertyChanged("HtmlOutVisibility"); }
+        }
+
         public Visibility ListHtmlOutVisibility
         {
             get { return _visListHtmlOut; }
             set { _visListHtmlOut = value; RaisePropertyChanged("ListHtmlOutVisibility"); }
+        }
+
+        public Visibility ParsonRegistVisibility
+        {
+            get { return _visParsonRegist; }
+            set { _visParsonRegist = value; RaisePropertyChanged("ParsonRegistVisibility"); }
+        }
+
+        // One command per Execute of .4, each made once on first read.
+        public ICommand SetFaceImageFromListCommand { get { return _cmdSetFaceImageFromList ?? (_cmdSetFaceImageFromList = new DelegateCommand() { ExecuteHandler = SetFaceImageFromListExecute, CanExecuteHandler = SetFaceImageFromListCanExecute }); } }
+        public ICommand SetFaceImageFromSnapCommand { get { return _cmdSetFaceImageFromSnap ?? (_cmdSetFaceImageFromSnap = new DelegateCommand() { ExecuteHandler = SetFaceImageFromSnapExecute, CanExecuteHandler = SetFaceImageFromSnapCanExecute }); } }
+        public ICommand ShowDtlCommand { get { return _cmdShowDtl ?? (_cmdShowDtl = new DelegateCommand() { ExecuteHandler = ShowDtlEventExecute, CanExecuteHandler = ShowDtlEventCanExecute }); } }
+        public ICommand OutPutHtmlCommand { get { return _cmdOutPutHtml ?? (_cmdOutPutHtml = new DelegateCommand() { ExecuteHandler = OutPutHtmlExecute, CanExecuteHandler = OutPutHtmlCanExecute }); } }
+        public ICommand ListOutPutHtmlCommand { get { return _cmdListOutPutHtml ?? (_cmdListOutPutHtml = new DelegateCommand() { ExecuteHandler = ListOutPutHtmlExecute }); } }
+        public ICommand SetFaceFilterCommand { get { return _cmdSetFaceFilter ?? (_cmdSetFaceFilter = new DelegateCommand() { ExecuteHandler = SetFaceFilterEventExecute, CanExecuteHandler = SetFaceFilterEventCanExecute }); } }
+        public ICommand NewRegistCommand { get { return _cmdNewRegist ?? (_cmdNewRegist = new DelegateCommand() { ExecuteHandler = NewRegistEventExecute, CanExecuteHandler = SetFaceFilterEventCanExecute }); } }
+        public ICommand AddRegistCommand { get { return _cmdAddRegist ?? (_cmdAddRegist = new DelegateCommand() { ExecuteHandler = AddRegistEventExecute, CanExecuteHandler = SetFaceFilterEventCanExecute }); } }
+        public ICommand SetFilter1ByOtherTabCommand { get { return _cmdSetFilter1ByOtherTab ?? (_cmdSetFilter1ByOtherTab = new DelegateCommand() { ExecuteHandler = SetFilter1ByOtherTabEventExecute, CanExecuteHandler = SetFilterByOtherTabEventCanExecute }); } }
+        public ICommand SetFilter2ByOtherTabCommand { get { return _cmdSetFilter2ByOtherTab ?? (_cmdSetFilter2ByOtherTab = new DelegateCommand() { ExecuteHandler = SetFilter2ByOtherTabEventExecute, CanExecuteHandler = SetFilterByOtherTabEventCanExecute }); } }
+        public ICommand QuickSearchCommand { get { return _cmdQuickSearch ?? (_cmdQuickSearch = new DelegateCommand() { ExecuteHandler = QuickSearchEventExecute, CanExecuteHandler = SetFilterByOtherTabEventCanExecute }); } }
+
+        /// <summary>
+        /// Bound controls ask each command's CanExecute again (it reads the server list, the selected result and
+        /// whether a search or fetch is running).
+        /// </summary>
+        public void RaiseCanExecuteChanged()
+        {
+            foreach (ICommand cmd in new[] { _cmdSetFaceImageFromList, _cmdSetFaceImageFromSnap, _cmdShowDtl, _cmdOutPutHtml, _cmdListOutPutHtml,
+                _cmdSetFaceFilter, _cmdNewRegist, _cmdAddRegist, _cmdSetFilter1ByOtherTab, _cmdSetFilter2ByOtherTab, _cmdQuickSearch })
+            {
+                (cmd as DelegateCommand)?.RaiseCanExecuteChanged();
+            }
         }
     }
 }
