@@ -1,6 +1,6 @@
 // Stand-in for the face-matching server (broker and search nodes), which cannot be had: the endpoint table,
-// and the server information, camera, area, statistics and image endpoints, answered from the Store it is
-// given, with no canned answers.
+// and the server information, camera, area, category, statistics and image endpoints, answered from the Store
+// it is given, with no canned answers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,6 +22,7 @@ namespace FaceMatchingServer
                 ["get_camera_cross_serach"] = CameraList,
                 ["get_area_info"] = AreaInfo,
                 ["register_area_info"] = RegisterAreaInfo,
+                ["register_category"] = RegisterCategory,
                 ["get_statistics_cross_search"] = (req, s) => Statistics(req, store.AgeStatistics),
                 ["get_time_statistics"] = (req, s) => Statistics(req, store.TimeStatistics),
                 ["get_thumbnail_broker"] = Thumbnail,
@@ -153,6 +154,28 @@ namespace FaceMatchingServer
                 cameraResults.Add(new JObject { ["registration_result"] = area == null ? "1" : "0" });
             }
             return Ok(new JObject { ["sect_area_result"] = areaResults, ["sect_linked_camera_result"] = cameraResults });
+        }
+
+        /// <summary>
+        /// sect_category (category_id, category_name, category_color) replaces the store's categories; a request whose
+        /// data_count is not the number of entries sent, or with an entry with no category_id, is refused (NG).
+        /// </summary>
+        private Reply RegisterCategory(JObject req, string session)
+        {
+            var items = req["sect_category"] as JArray;
+            if (items == null || Number(Text(req, "data_count")) != items.Count
+                || items.Any(c => string.IsNullOrEmpty(Text((JObject)c, "category_id"))))
+            {
+                return Ng();
+            }
+            store.Categories.Clear();
+            store.Categories.AddRange(items.Cast<JObject>().Select(c => new Category
+            {
+                Id = Text(c, "category_id"),
+                Name = Text(c, "category_name"),
+                Color = Text(c, "category_color"),
+            }));
+            return Ok(new JObject());
         }
 
         /// <summary>The records of the cameras asked for, from start_date for range months.</summary>

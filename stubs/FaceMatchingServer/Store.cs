@@ -21,6 +21,8 @@ namespace FaceMatchingServer
         public List<string> Nodes { get; } = new List<string>();
         public List<Camera> Cameras { get; } = new List<Camera>();
         public List<Area> Areas { get; } = new List<Area>();
+        /// <summary>The categories the client last synced (register_category).</summary>
+        public List<Category> Categories { get; } = new List<Category>();
         public List<Detection> Detections { get; } = new List<Detection>();
         public List<Alarm> Alarms { get; } = new List<Alarm>();
         /// <summary>Registered people (the matching list).</summary>
@@ -71,6 +73,14 @@ namespace FaceMatchingServer
         /// <summary>0 unregistered, 1 registered, 2 both.</summary>
         public int DetectStatus { get; set; }
         public List<string> Cameras { get; } = new List<string>();
+    }
+
+    public class Category
+    {
+        public string Id { get; set; }
+        public string Name { get; set; }
+        /// <summary>The colour as the client keeps it (an ARGB number as text).</summary>
+        public string Color { get; set; }
     }
 
     /// <summary>One face detected by a camera (a face-search hit).</summary>
