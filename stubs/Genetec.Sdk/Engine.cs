@@ -1,7 +1,7 @@
 // Stand-in for the host's SDK (Genetec.Sdk), which cannot be had: the host program loads the
 // plug-ins and hands them its engine. This is a plain in-memory engine: the caller adds the
 // entities (roles, cameras, units ...), and lookups and queries answer from them. Only the members
-// the project calls, plus the two the caller needs to fill it (AddEntity, LogOn).
+// the project calls, plus the few the caller needs to fill and drive it (AddEntity, LogOn, RaiseEvent).
 using System;
 using System.Collections.Generic;
 using Genetec.Sdk.Entities;
@@ -88,6 +88,14 @@ namespace Genetec.Sdk
         {
             LoggedUser = new User { Name = userName };
             LoggedOn?.Invoke(this, new LoggedOnEventArgs());
+        }
+
+        /// <summary>
+        /// Raises EventReceived, as the host does when an event reaches the client.
+        /// </summary>
+        public void RaiseEvent(EventType eventType)
+        {
+            EventReceived?.Invoke(this, new EventReceivedEventArgs(eventType));
         }
     }
 
