@@ -240,6 +240,34 @@ namespace FaceMatching.Tests
             Assert.False(string.IsNullOrEmpty(header.XMddbSessionId[0]));
         }
 
+        /// <summary>The configuration page's category sync: up to max categories go to each server; NG fails it.</summary>
+        [Fact]
+        public void CategorySyncSendsTheCategoriesToEachServer()
+        {
+            var servers = new SortedList<int, FaceMatchingConfigDetailV4>
+            {
+                { 0, new FaceMatchingConfigDetailV4 { ServerIPAddress = _ip, ServerPort = _port } },
+            };
+            var categories = new SortedList<int, FaceCategoryDetail>
+            {
+                { 1, new FaceCategoryDetail { CateID = "1", CateName = "VIP", CateColor = "-65536" } },
+                { 2, new FaceCategoryDetail { CateID = "2", CateName = "Staff", CateColor = "-16776961" } },
+            };
+
+            Assert.True(CommonUtil.ExecSyncCategory(servers, categories, 1));
+            Assert.Equal("VIP", _role.Store.Categories.Single().Name);
+
+            _role.Store.Force(ParameterInfo.KEY2_REGISTER_CATEGORY, FaceMatchingConst.RES_NG);
+            try
+            {
+                Assert.False(CommonUtil.ExecSyncCategory(servers, categories, 2));
+            }
+            finally
+            {
+                _role.Store.Force(ParameterInfo.KEY2_REGISTER_CATEGORY, null);
+            }
+        }
+
         private string FaceSearch(string continueFlag)
         {
             return new JObject

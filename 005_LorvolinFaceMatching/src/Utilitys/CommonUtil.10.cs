@@ -484,7 +484,7 @@ namespace Lorvolin.FaceMatching.Utilitys
                     json.data_count = list.Count.ToString();
                     json.sect_category = list.ToArray();
                     InterfaceHeader header = new InterfaceHeader();
-                    new JsonUtil().PostJson(GetInterfaceUrl(ParameterInfo.KEY2_REGISTER_CATEGORY, server.ServerIPAddress, server.ServerPort), json.ToString(), header);
+                    new JsonUtil().PostJson(GetInterfaceUrl(ParameterInfo.KEY2_REGISTER_CATEGORY, server.ServerIPAddress, server.ServerPort), (string)json.ToString(), header);
                     synced &= FaceMatchingConst.RES_OK == header.XStatus[0];
                 }
                 catch (Exception ex)
