@@ -345,6 +345,50 @@ namespace Lorvolin.FaceMatching.Pages
             SetCateEnableByCheckSts();
         }
         #region TimelinePanelVideo.cs
+        // 選択中のタブの動画画面で、クリックされた検知のカメラと時刻から再生する
+        private void ThisTimePlayClick(object sender, TimelineIconContextMenuEventArgs e)
+        {
+            CommonUtil.Log("FaceMatchingEventSearchPageView", CommonUtil.Level.Debug, "TimePlay");
+            try
+            {
+                UCVideoWindow target = uCTimelineVideoPanel;
+                Canvas canvas = videoWindowCanvas;
+                FrameworkElement panel = uCTimelinePanel1;
+                if (this.IsAlarmListSelected)
+                {
+                    target = uCRTAlarmVideoPanel;
+                    canvas = videoWindowRTAlarmCanvas;
+                    panel = uCRTAlarmPanel1;
+                }
+
+                // 初回の再生のみ動画画面の大きさを決める（以後はカメラと時刻だけを変える）
+                if (target.videoDropInfo == null)
+                {
+                    target.videoDropInfo = new VideoDropInfo();
+                    canvas.Visibility = Visibility.Visible;
+                    canvas.MinHeight = canvas.Height;
+                    canvas.MinWidth = canvas.Width;
+                    target.videoDropInfo.maxHeight = panel.ActualHeight;
+                    target.videoDropInfo.maxWidth = panel.ActualWidth;
+                    target.videoDropInfo.addWidth = panel.ActualWidth / 7d;
+                    target.setVideoDropInrfo(target.videoDropInfo);
+                }
+                target.videoDropInfo.guid = e.PlayGuid;
+                target.videoDropInfo.playDateTime = e.PlayDateTime;
+                target.uCVideoControler1.PlayArchive(target.videoDropInfo);
+
+                // タブ切替・登録の前に一時停止するためのフラグ
+                if (this.IsAlarmListSelected)
+                    IsPlayRTAlarmVideo = true;
+                else
+                    IsPlayTimelineVideo = true;
+            }
+            catch (Exception ex)
+            {
+                ExceptionAfterProc.AfterProc(ex);
+                e.Handled = true;
+            }
+        }
         // ビデオ画面の最大化を行う
         private void VideoWindowMaximizationButtonClick(object sender)
         {

@@ -51,6 +51,8 @@ namespace Lorvolin.FaceMatching.Pages
         {
             InitializeComponent();
             PlaceTimeTab.IsSelected = true;
+            // HTML出力は検索結果をこの画面のGetSearchResultから取得する
+            uCRTAlarmPanel1.uCHTMLCreate1.GetSearchResult = new DelegateGetSearchResultEvent(GetSearchResult);
             uCCameraTreeView1._tree.cmb_FaceUnit.SelectionChanged += new SelectionChangedEventHandler(Cmb_FaceUnit_SelectionChanged);
             uCRtPersonSearchView1.uCRtSearchControl1.chkRegist.Checked += ChkRegist_CheckChanged;
             uCRtPersonSearchView1.uCRtSearchControl1.chkRegist.Unchecked += ChkRegist_CheckChanged;
