@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using Lorvolin.FaceMatching.Properties;
 using Lorvolin.FaceMatching.UserControls;
 using Lorvolin.FaceMatching.Utilitys;
 using Xunit;
@@ -183,7 +182,7 @@ namespace FaceMatching.Tests
             }
 
             string[] lines = Encoding.UTF8.GetString(stream.ToArray()).TrimStart('\uFEFF').Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
-            Assert.Equal(new[] { Resources.STR_07_040, "a,2024/05/17,0,2,0915,3", "a,2024/05/18,1,6,1200,1" }, lines);
+            Assert.Equal(new[] { "guid,aggregation_date,sex_code,age_code,HHMM,headcount", "a,2024/05/17,0,2,0915,3", "a,2024/05/18,1,6,1200,1" }, lines);
         }
 
         [Fact]
