@@ -10,6 +10,7 @@ namespace Lorvolin.FaceMatching.UserControls
 
         public UCVisitorRegistButton()
         {
+            textBlock1.Text = "Register visitor";
             RegistButtonClickEvent += sender =>
             {
                 if (RegistVisitorButtonClickEvent != null)
