@@ -21,7 +21,7 @@ namespace PersonRegist
         {
             InitializeComponent();
             areaSel.Initialize(true, all);
-            areaSel.SetCheckArea(set);
+            areaSel.SetCheckArea(new List<SaveArea>(set));
         }
 
         /// <summary>
