@@ -33,8 +33,7 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
         public event EventHandler<PersonImageEventArgs> KnowWhoTabSelectEvent;
 
         private string _strErrorMessage = "";
-        private ICommand _cmdSetFaceImageFromList, _cmdSetFaceImageFromSnap, _cmdShowDtl, _cmdOutPutHtml, _cmdListOutPutHtml,
-            _cmdSetFaceFilter, _cmdNewRegist, _cmdAddRegist, _cmdSetFilter1ByOtherTab, _cmdSetFilter2ByOtherTab, _cmdQuickSearch;
+        private DelegateCommand[] _commands = new DelegateCommand[11];
 
         public KnowWhoSearchPageViewModel()
         {
@@ -145,18 +144,30 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
             set { _visParsonRegist = value; RaisePropertyChanged("ParsonRegistVisibility"); }
         }
 
-        // One command per Execute of .4, each made once on first read.
-        public ICommand SetFaceImageFromListCommand { get { return _cmdSetFaceImageFromList ?? (_cmdSetFaceImageFromList = new DelegateCommand() { ExecuteHandler = SetFaceImageFromListExecute, CanExecuteHandler = SetFaceImageFromListCanExecute }); } }
-        public ICommand SetFaceImageFromSnapCommand { get { return _cmdSetFaceImageFromSnap ?? (_cmdSetFaceImageFromSnap = new DelegateCommand() { ExecuteHandler = SetFaceImageFromSnapExecute, CanExecuteHandler = SetFaceImageFromSnapCanExecute }); } }
-        public ICommand ShowDtlCommand { get { return _cmdShowDtl ?? (_cmdShowDtl = new DelegateCommand() { ExecuteHandler = ShowDtlEventExecute, CanExecuteHandler = ShowDtlEventCanExecute }); } }
-        public ICommand OutPutHtmlCommand { get { return _cmdOutPutHtml ?? (_cmdOutPutHtml = new DelegateCommand() { ExecuteHandler = OutPutHtmlExecute, CanExecuteHandler = OutPutHtmlCanExecute }); } }
-        public ICommand ListOutPutHtmlCommand { get { return _cmdListOutPutHtml ?? (_cmdListOutPutHtml = new DelegateCommand() { ExecuteHandler = ListOutPutHtmlExecute }); } }
-        public ICommand SetFaceFilterCommand { get { return _cmdSetFaceFilter ?? (_cmdSetFaceFilter = new DelegateCommand() { ExecuteHandler = SetFaceFilterEventExecute, CanExecuteHandler = SetFaceFilterEventCanExecute }); } }
-        public ICommand NewRegistCommand { get { return _cmdNewRegist ?? (_cmdNewRegist = new DelegateCommand() { ExecuteHandler = NewRegistEventExecute, CanExecuteHandler = SetFaceFilterEventCanExecute }); } }
-        public ICommand AddRegistCommand { get { return _cmdAddRegist ?? (_cmdAddRegist = new DelegateCommand() { ExecuteHandler = AddRegistEventExecute, CanExecuteHandler = SetFaceFilterEventCanExecute }); } }
-        public ICommand SetFilter1ByOtherTabCommand { get { return _cmdSetFilter1ByOtherTab ?? (_cmdSetFilter1ByOtherTab = new DelegateCommand() { ExecuteHandler = SetFilter1ByOtherTabEventExecute, CanExecuteHandler = SetFilterByOtherTabEventCanExecute }); } }
-        public ICommand SetFilter2ByOtherTabCommand { get { return _cmdSetFilter2ByOtherTab ?? (_cmdSetFilter2ByOtherTab = new DelegateCommand() { ExecuteHandler = SetFilter2ByOtherTabEventExecute, CanExecuteHandler = SetFilterByOtherTabEventCanExecute }); } }
-        public ICommand QuickSearchCommand { get { return _cmdQuickSearch ?? (_cmdQuickSearch = new DelegateCommand() { ExecuteHandler = QuickSearchEventExecute, CanExecuteHandler = SetFilterByOtherTabEventCanExecute }); } }
+        // One command per Execute of .4.
+        public ICommand SetFaceImageFromListCommand { get { return Command(0, SetFaceImageFromListExecute, SetFaceImageFromListCanExecute); } }
+        public ICommand SetFaceImageFromSnapCommand { get { return Command(1, SetFaceImageFromSnapExecute, SetFaceImageFromSnapCanExecute); } }
+        public ICommand ShowDtlCommand { get { return Command(2, ShowDtlEventExecute, ShowDtlEventCanExecute); } }
+        public ICommand OutPutHtmlCommand { get { return Command(3, OutPutHtmlExecute, OutPutHtmlCanExecute); } }
+        public ICommand ListOutPutHtmlCommand { get { return Command(4, ListOutPutHtmlExecute, null); } }
+        public ICommand SetFaceFilterCommand { get { return Command(5, SetFaceFilterEventExecute, SetFaceFilterEventCanExecute); } }
+        public ICommand NewRegistCommand { get { return Command(6, NewRegistEventExecute, SetFaceFilterEventCanExecute); } }
+        public ICommand AddRegistCommand { get { return Command(7, AddRegistEventExecute, SetFaceFilterEventCanExecute); } }
+        public ICommand SetFilter1ByOtherTabCommand { get { return Command(8, SetFilter1ByOtherTabEventExecute, SetFilterByOtherTabEventCanExecute); } }
+        public ICommand SetFilter2ByOtherTabCommand { get { return Command(9, SetFilter2ByOtherTabEventExecute, SetFilterByOtherTabEventCanExecute); } }
+        public ICommand QuickSearchCommand { get { return Command(10, QuickSearchEventExecute, SetFilterByOtherTabEventCanExecute); } }
+
+        /// <summary>
+        /// The command of slot index, made once on first use.
+        /// </summary>
+        private ICommand Command(int index, Action<object> execute, Func<object, bool> canExecute)
+        {
+            if (_commands[index] == null)
+            {
+                _commands[index] = new DelegateCommand() { ExecuteHandler = execute, CanExecuteHandler = canExecute };
+            }
+            return _commands[index];
+        }
 
         /// <summary>
         /// Bound controls ask each command's CanExecute again (it reads the server list, the selected result and
@@ -164,10 +175,9 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
         /// </summary>
         public void RaiseCanExecuteChanged()
         {
-            foreach (ICommand cmd in new[] { _cmdSetFaceImageFromList, _cmdSetFaceImageFromSnap, _cmdShowDtl, _cmdOutPutHtml, _cmdListOutPutHtml,
-                _cmdSetFaceFilter, _cmdNewRegist, _cmdAddRegist, _cmdSetFilter1ByOtherTab, _cmdSetFilter2ByOtherTab, _cmdQuickSearch })
+            foreach (DelegateCommand command in _commands)
             {
-                (cmd as DelegateCommand)?.RaiseCanExecuteChanged();
+                command?.RaiseCanExecuteChanged();
             }
         }
     }
