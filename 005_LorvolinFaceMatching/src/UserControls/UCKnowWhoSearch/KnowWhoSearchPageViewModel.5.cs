@@ -33,7 +33,17 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
         public event EventHandler<PersonImageEventArgs> KnowWhoTabSelectEvent;
 
         private string _strErrorMessage = "";
-        private DelegateCommand[] _commands = new DelegateCommand[11];
+        private ICommand _cmdSetFaceImageFromList = null;
+        private ICommand _cmdSetFaceImageFromSnap = null;
+        private ICommand _cmdShowDtl = null;
+        private ICommand _cmdOutPutHtml = null;
+        private ICommand _cmdListOutPutHtml = null;
+        private ICommand _cmdSetFaceFilter = null;
+        private ICommand _cmdNewRegist = null;
+        private ICommand _cmdAddRegist = null;
+        private ICommand _cmdSetFilter1ByOtherTab = null;
+        private ICommand _cmdSetFilter2ByOtherTab = null;
+        private ICommand _cmdQuickSearch = null;
 
         public KnowWhoSearchPageViewModel()
         {
@@ -144,29 +154,190 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
             set { _visParsonRegist = value; RaisePropertyChanged("ParsonRegistVisibility"); }
         }
 
-        // One command per Execute of .4.
-        public ICommand SetFaceImageFromListCommand { get { return Command(0, SetFaceImageFromListExecute, SetFaceImageFromListCanExecute); } }
-        public ICommand SetFaceImageFromSnapCommand { get { return Command(1, SetFaceImageFromSnapExecute, SetFaceImageFromSnapCanExecute); } }
-        public ICommand ShowDtlCommand { get { return Command(2, ShowDtlEventExecute, ShowDtlEventCanExecute); } }
-        public ICommand OutPutHtmlCommand { get { return Command(3, OutPutHtmlExecute, OutPutHtmlCanExecute); } }
-        public ICommand ListOutPutHtmlCommand { get { return Command(4, ListOutPutHtmlExecute, null); } }
-        public ICommand SetFaceFilterCommand { get { return Command(5, SetFaceFilterEventExecute, SetFaceFilterEventCanExecute); } }
-        public ICommand NewRegistCommand { get { return Command(6, NewRegistEventExecute, SetFaceFilterEventCanExecute); } }
-        public ICommand AddRegistCommand { get { return Command(7, AddRegistEventExecute, SetFaceFilterEventCanExecute); } }
-        public ICommand SetFilter1ByOtherTabCommand { get { return Command(8, SetFilter1ByOtherTabEventExecute, SetFilterByOtherTabEventCanExecute); } }
-        public ICommand SetFilter2ByOtherTabCommand { get { return Command(9, SetFilter2ByOtherTabEventExecute, SetFilterByOtherTabEventCanExecute); } }
-        public ICommand QuickSearchCommand { get { return Command(10, QuickSearchEventExecute, SetFilterByOtherTabEventCanExecute); } }
+        /// <summary>
+        /// 顔画像一覧から検索顔を設定するCommand
+        /// </summary>
+        public ICommand SetFaceImageFromListCommand
+        {
+            get
+            {
+                if (this._cmdSetFaceImageFromList == null)
+                    this._cmdSetFaceImageFromList = new DelegateCommand()
+                    {
+                        ExecuteHandler = SetFaceImageFromListExecute,
+                        CanExecuteHandler = SetFaceImageFromListCanExecute
+                    };
+                return this._cmdSetFaceImageFromList;
+            }
+        }
 
         /// <summary>
-        /// The command of slot index, made once on first use.
+        /// スナップショットから検索顔を設定するCommand
         /// </summary>
-        private ICommand Command(int index, Action<object> execute, Func<object, bool> canExecute)
+        public ICommand SetFaceImageFromSnapCommand
         {
-            if (_commands[index] == null)
+            get
             {
-                _commands[index] = new DelegateCommand() { ExecuteHandler = execute, CanExecuteHandler = canExecute };
+                if (this._cmdSetFaceImageFromSnap == null)
+                    this._cmdSetFaceImageFromSnap = new DelegateCommand()
+                    {
+                        ExecuteHandler = SetFaceImageFromSnapExecute,
+                        CanExecuteHandler = SetFaceImageFromSnapCanExecute
+                    };
+                return this._cmdSetFaceImageFromSnap;
             }
-            return _commands[index];
+        }
+
+        /// <summary>
+        /// 選択結果の詳細を表示するCommand
+        /// </summary>
+        public ICommand ShowDtlCommand
+        {
+            get
+            {
+                if (this._cmdShowDtl == null)
+                    this._cmdShowDtl = new DelegateCommand()
+                    {
+                        ExecuteHandler = ShowDtlEventExecute,
+                        CanExecuteHandler = ShowDtlEventCanExecute
+                    };
+                return this._cmdShowDtl;
+            }
+        }
+
+        /// <summary>
+        /// 選択結果をHTML出力するCommand
+        /// </summary>
+        public ICommand OutPutHtmlCommand
+        {
+            get
+            {
+                if (this._cmdOutPutHtml == null)
+                    this._cmdOutPutHtml = new DelegateCommand()
+                    {
+                        ExecuteHandler = OutPutHtmlExecute,
+                        CanExecuteHandler = OutPutHtmlCanExecute
+                    };
+                return this._cmdOutPutHtml;
+            }
+        }
+
+        /// <summary>
+        /// 結果一覧をHTML出力するCommand
+        /// </summary>
+        public ICommand ListOutPutHtmlCommand
+        {
+            get
+            {
+                if (this._cmdListOutPutHtml == null)
+                    this._cmdListOutPutHtml = new DelegateCommand()
+                    {
+                        ExecuteHandler = ListOutPutHtmlExecute
+                    };
+                return this._cmdListOutPutHtml;
+            }
+        }
+
+        /// <summary>
+        /// 選択結果を顔検索の条件にするCommand
+        /// </summary>
+        public ICommand SetFaceFilterCommand
+        {
+            get
+            {
+                if (this._cmdSetFaceFilter == null)
+                    this._cmdSetFaceFilter = new DelegateCommand()
+                    {
+                        ExecuteHandler = SetFaceFilterEventExecute,
+                        CanExecuteHandler = SetFaceFilterEventCanExecute
+                    };
+                return this._cmdSetFaceFilter;
+            }
+        }
+
+        /// <summary>
+        /// 選択結果の顔を新規登録するCommand
+        /// </summary>
+        public ICommand NewRegistCommand
+        {
+            get
+            {
+                if (this._cmdNewRegist == null)
+                    this._cmdNewRegist = new DelegateCommand()
+                    {
+                        ExecuteHandler = NewRegistEventExecute,
+                        CanExecuteHandler = SetFaceFilterEventCanExecute
+                    };
+                return this._cmdNewRegist;
+            }
+        }
+
+        /// <summary>
+        /// 選択結果の顔を追加登録するCommand
+        /// </summary>
+        public ICommand AddRegistCommand
+        {
+            get
+            {
+                if (this._cmdAddRegist == null)
+                    this._cmdAddRegist = new DelegateCommand()
+                    {
+                        ExecuteHandler = AddRegistEventExecute,
+                        CanExecuteHandler = SetFaceFilterEventCanExecute
+                    };
+                return this._cmdAddRegist;
+            }
+        }
+
+        /// <summary>
+        /// 他タブの顔を検索顔1に設定するCommand
+        /// </summary>
+        public ICommand SetFilter1ByOtherTabCommand
+        {
+            get
+            {
+                if (this._cmdSetFilter1ByOtherTab == null)
+                    this._cmdSetFilter1ByOtherTab = new DelegateCommand()
+                    {
+                        ExecuteHandler = SetFilter1ByOtherTabEventExecute,
+                        CanExecuteHandler = SetFilterByOtherTabEventCanExecute
+                    };
+                return this._cmdSetFilter1ByOtherTab;
+            }
+        }
+
+        /// <summary>
+        /// 他タブの顔を検索顔2に設定するCommand
+        /// </summary>
+        public ICommand SetFilter2ByOtherTabCommand
+        {
+            get
+            {
+                if (this._cmdSetFilter2ByOtherTab == null)
+                    this._cmdSetFilter2ByOtherTab = new DelegateCommand()
+                    {
+                        ExecuteHandler = SetFilter2ByOtherTabEventExecute,
+                        CanExecuteHandler = SetFilterByOtherTabEventCanExecute
+                    };
+                return this._cmdSetFilter2ByOtherTab;
+            }
+        }
+
+        /// <summary>
+        /// 他タブの顔でそのまま検索するCommand
+        /// </summary>
+        public ICommand QuickSearchCommand
+        {
+            get
+            {
+                if (this._cmdQuickSearch == null)
+                    this._cmdQuickSearch = new DelegateCommand()
+                    {
+                        ExecuteHandler = QuickSearchEventExecute,
+                        CanExecuteHandler = SetFilterByOtherTabEventCanExecute
+                    };
+                return this._cmdQuickSearch;
+            }
         }
 
         /// <summary>
@@ -175,10 +346,17 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
         /// </summary>
         public void RaiseCanExecuteChanged()
         {
-            foreach (DelegateCommand command in _commands)
-            {
-                command?.RaiseCanExecuteChanged();
-            }
+            ((DelegateCommand)this.SetFaceImageFromListCommand).RaiseCanExecuteChanged();
+            ((DelegateCommand)this.SetFaceImageFromSnapCommand).RaiseCanExecuteChanged();
+            ((DelegateCommand)this.ShowDtlCommand).RaiseCanExecuteChanged();
+            ((DelegateCommand)this.OutPutHtmlCommand).RaiseCanExecuteChanged();
+            ((DelegateCommand)this.ListOutPutHtmlCommand).RaiseCanExecuteChanged();
+            ((DelegateCommand)this.SetFaceFilterCommand).RaiseCanExecuteChanged();
+            ((DelegateCommand)this.NewRegistCommand).RaiseCanExecuteChanged();
+            ((DelegateCommand)this.AddRegistCommand).RaiseCanExecuteChanged();
+            ((DelegateCommand)this.SetFilter1ByOtherTabCommand).RaiseCanExecuteChanged();
+            ((DelegateCommand)this.SetFilter2ByOtherTabCommand).RaiseCanExecuteChanged();
+            ((DelegateCommand)this.QuickSearchCommand).RaiseCanExecuteChanged();
         }
     }
 }
