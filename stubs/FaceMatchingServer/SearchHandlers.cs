@@ -56,7 +56,7 @@ namespace FaceMatchingServer
                 double threshold;
                 double.TryParse(Text(req, "degree_of_similarity"), NumberStyles.Float, CultureInfo.InvariantCulture, out threshold);
                 IEnumerable<Detection> hits = store.Detections.Where(d => Has(cameras, d.Guid) && Within(d.ShotDate, from, to)
-                    && (string.IsNullOrEmpty(sex) || d.Sex == sex) && InAges(d.Age, lower, upper) && (!byFace || d.Similarity >= threshold));
+                    && Equal(d.Sex, sex) && InAges(d.Age, lower, upper) && (!byFace || d.Similarity >= threshold));
                 hits = Text(req, "sort") == "0" ? hits.OrderByDescending(d => d.Similarity) : hits.OrderByDescending(d => d.ShotDate);
                 return hits.Select(d =>
                 {
@@ -120,12 +120,12 @@ namespace FaceMatchingServer
                 bool withDeleted = Text(req, "notification_status") == "2";
                 return store.Alarms
                     .Where(a => Has(cameras, a.Guid) && Within(a.EventTime, from, to)
-                        && (string.IsNullOrEmpty(user) || a.UserId == user)
-                        && (string.IsNullOrEmpty(detect) || a.DetectStatus == detect)
+                        && Equal(a.UserId, user)
+                        && Equal(a.DetectStatus, detect)
                         && (withDeleted || a.NotificationStatus != "1"))
                     .OrderByDescending(a => a.EventTime)
                     .Select(AlarmRow)
-                    .Where(row => string.IsNullOrEmpty(category) || (string)row["category"] == category)
+                    .Where(row => Equal((string)row["category"], category))
                     .ToList();
             });
         }

@@ -59,16 +59,11 @@ namespace FaceMatchingServer
             new Thread(Listen) { IsBackground = true }.Start();
         }
 
-        public void Stop()
+        public void Dispose()
         {
             if (listener == null) return;
             listener.Close();
             listener = null;
-        }
-
-        public void Dispose()
-        {
-            Stop();
         }
 
         private void Listen()
