@@ -9,9 +9,6 @@ namespace FaceMatching.Tests
     /// </summary>
     internal static class FoundationFiles
     {
-        private static readonly object Lock = new object();
-        private static bool _installed;
-
         public static string DataDir
         {
             get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "LorvolinASE231"); }
@@ -27,18 +24,10 @@ namespace FaceMatching.Tests
 
         public static void Install()
         {
-            lock (Lock)
+            Directory.CreateDirectory(DataDir);
+            foreach (string file in Directory.GetFiles(Path.Combine(OutputDir, "LorvolinASE231"), "*.xml"))
             {
-                if (_installed)
-                {
-                    return;
-                }
-                Directory.CreateDirectory(DataDir);
-                foreach (string file in Directory.GetFiles(Path.Combine(OutputDir, "LorvolinASE231"), "*.xml"))
-                {
-                    File.Copy(file, Path.Combine(DataDir, Path.GetFileName(file)), true);
-                }
-                _installed = true;
+                File.Copy(file, Path.Combine(DataDir, Path.GetFileName(file)), true);
             }
         }
     }

@@ -14,7 +14,6 @@ namespace FaceMatching.Tests
     {
         public JsonRequestTests()
         {
-            FoundationFiles.Install();
             JsonUtil.SetCheckKey("127.0.0.1");
         }
 

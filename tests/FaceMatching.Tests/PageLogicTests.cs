@@ -21,6 +21,10 @@ namespace FaceMatching.Tests
         public PageLogicTests(PluginRoleFixture role)
         {
             _role = role;
+        }
+
+        static PageLogicTests()
+        {
             MonoResources.Install();
         }
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using FaceMatchingServer;
 using Lorvolin.FaceMatching.Utilitys;
 using PersonRegist;
@@ -24,7 +22,6 @@ namespace FaceMatching.Tests
 
         public PersonRegistTests()
         {
-            FoundationFiles.Install();
             // PersonRegist.exe starts with no servers
             XmlConfig.Clear();
         }
@@ -104,12 +101,9 @@ namespace FaceMatching.Tests
 
             public StandIn(string interfaceVersion)
             {
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                Port = ((IPEndPoint)listener.LocalEndpoint).Port.ToString();
-                listener.Stop();
+                Port = PluginRoleFixture.FreePort("127.0.0.1").ToString();
                 Store = new Store { InterfaceVersion = interfaceVersion };
-                Server = new Server(Store, Path.Combine(FoundationFiles.OutputDir, "ParameterInfo.ini"));
+                Server = new Server(Store, PluginRoleFixture.IniPath);
                 Server.Start(int.Parse(Port));
             }
 
@@ -125,10 +119,10 @@ namespace FaceMatching.Tests
                 "\",\"last_name\":\"Doe\",\"registration_status\":\"0\",\"faces\":[]}]}";
         }
 
-        private static string PostToAll(params StandIn[] servers)
+        private static string PostToAll(InterfaceHeader header, out bool error, params StandIn[] servers)
         {
             Start("-a " + string.Join(",", servers.Select(s => "127.0.0.1")) + " -p " + string.Join(",", servers.Select(s => s.Port)));
-            return RegistServers.Post(Regist("v2"), Regist("v4"), Regist("v5"), Regist("v6"), new InterfaceHeader(), out bool error);
+            return RegistServers.Post(Regist("v2"), Regist("v4"), Regist("v5"), Regist("v6"), header, out error);
         }
 
         [Fact]
@@ -137,7 +131,7 @@ namespace FaceMatching.Tests
             using (StandIn v3 = new StandIn("3.0"), v4 = new StandIn("4.0"), v5 = new StandIn("5.0"), v61 = new StandIn("6.1"))
             {
                 int saved = CommonUtil.SettingNotifyItem.FMUnitVersion;
-                string answer = PostToAll(v3, v4, v5, v61);
+                string answer = PostToAll(new InterfaceHeader(), out bool error, v3, v4, v5, v61);
 
                 Assert.Equal("v2", v3.Store.People.Single().MatchingListId);
                 Assert.Equal("v4", v4.Store.People.Single().MatchingListId);
@@ -155,10 +149,9 @@ namespace FaceMatching.Tests
             {
                 refusing.Store.Force("register_img2", "-1", "0601");
                 silent.Store.Force("get_server_info", "-1");
-                Start("-a 127.0.0.1,127.0.0.1,127.0.0.1 -p " + refusing.Port + "," + silent.Port + "," + accepting.Port);
                 var header = new InterfaceHeader();
 
-                string answer = RegistServers.Post(Regist("v2"), Regist("v4"), Regist("v5"), Regist("v6"), header, out bool error);
+                string answer = PostToAll(header, out bool error, refusing, silent, accepting);
 
                 Assert.True(error);
                 Assert.Equal("-1", header.XStatus[0]);

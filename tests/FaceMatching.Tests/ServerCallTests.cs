@@ -41,7 +41,7 @@ namespace FaceMatching.Tests
         public void Dispose()
         {
             FaceMatchingServer.Store store = _role.Store;
-            foreach (string key in new[] { ParameterInfo.KEY2_GET_SERVER_INFO, ParameterInfo.KEY2_GET_AREA_INFO, ParameterInfo.KEY2_GET_FACIAL_CROSS_SEARCH })
+            foreach (string key in new[] { ParameterInfo.KEY2_GET_SERVER_INFO, ParameterInfo.KEY2_GET_AREA_INFO, ParameterInfo.KEY2_GET_FACIAL_CROSS_SEARCH, ParameterInfo.KEY2_REGISTER_CATEGORY })
             {
                 store.Force(key, null);
             }
@@ -258,14 +258,7 @@ namespace FaceMatching.Tests
             Assert.Equal("VIP", _role.Store.Categories.Single().Name);
 
             _role.Store.Force(ParameterInfo.KEY2_REGISTER_CATEGORY, FaceMatchingConst.RES_NG);
-            try
-            {
-                Assert.False(CommonUtil.ExecSyncCategory(servers, categories, 2));
-            }
-            finally
-            {
-                _role.Store.Force(ParameterInfo.KEY2_REGISTER_CATEGORY, null);
-            }
+            Assert.False(CommonUtil.ExecSyncCategory(servers, categories, 2));
         }
 
         private string FaceSearch(string continueFlag)

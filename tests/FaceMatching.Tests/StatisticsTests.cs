@@ -20,7 +20,7 @@ namespace FaceMatching.Tests
     {
         private readonly GraphUtil _graph = new GraphUtil();
 
-        public StatisticsTests()
+        static StatisticsTests()
         {
             MonoResources.Install();
         }

@@ -10,11 +10,6 @@ namespace FaceMatching.Tests
     [Collection("Foundation")]
     public class VersionAndUrlTests
     {
-        public VersionAndUrlTests()
-        {
-            FoundationFiles.Install();
-        }
-
         [Theory]
         [InlineData("6.2", 602)]
         [InlineData("IF 6.1", 601)]
