@@ -22,14 +22,14 @@ namespace Lorvolin.FaceMatching.Utilitys
 
         /// <summary>
         /// 顔照合SDKのサーバー情報: the lowest interface version of its FM units (0 without units) and
-        /// whether the area function can be used (IsEnableArea).
+        /// whether the area function can be used (interface 6.00 or later).
         /// </summary>
         public static void GetServerInfo(Lorvolin.FMGenetec.Sdk.IEngine asmSdk, out int ifVersion, out bool installedArea)
         {
             var units = asmSdk == null ? null : asmSdk.GetEntity(Lorvolin.FMGenetec.Sdk.Entities.EntityType.FMUnit);
             ifVersion = units == null ? 0
                 : units.OfType<Lorvolin.FMGenetec.Sdk.Entities.FMUnit>().Select(u => u.InterfaceVersion).DefaultIfEmpty(0).Min();
-            installedArea = IsEnableArea(asmSdk);
+            installedArea = ifVersion >= FMVER_INT_VER6_00;
         }
 
         /// <summary>

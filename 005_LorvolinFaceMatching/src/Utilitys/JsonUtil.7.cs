@@ -23,21 +23,6 @@ namespace Lorvolin.FaceMatching.Utilitys
     /// </summary>
     public partial class JsonUtil
     {
-        /// <summary>
-        /// When true, server and network failures are logged at Error level, else at Debug level.
-        /// </summary>
-        private bool _errLogEnable;
-
-        public JsonUtil()
-        {
-            _errLogEnable = true;
-        }
-
-        public JsonUtil(bool errLogEnable)
-        {
-            _errLogEnable = errLogEnable;
-        }
-
         public event EventHandler ImageLoadError;
 
         /// <summary>
@@ -158,7 +143,7 @@ namespace Lorvolin.FaceMatching.Utilitys
                     if (FaceMatchingConst.RES_OK != header.XStatus[0])
                     {
                         string xErrorCode = header.XErrorCode != null ? header.XErrorCode[0] : "";
-                        CommonUtil.Log("", _errLogEnable ? CommonUtil.Level.Error : CommonUtil.Level.Debug,
+                        CommonUtil.Log("", CommonUtil.Level.Error,
                             "FaceMatchingServer ResponseError Uri = " + strUri +
                             " ," + InterfaceHeader.KEY_X_STATUS + " = " + header.XStatus[0] +
                             " ," + InterfaceHeader.KEY_X_ERROR_CODE + " = " + xErrorCode);
@@ -167,7 +152,7 @@ namespace Lorvolin.FaceMatching.Utilitys
                 catch (WebException wex)
                 {
                     header.XStatus = new string[1] { FaceMatchingConst.RES_NG };
-                    CommonUtil.Log("", _errLogEnable ? CommonUtil.Level.Error : CommonUtil.Level.Debug,
+                    CommonUtil.Log("", CommonUtil.Level.Error,
                         "FaceMatchingServer WebException Uri = " + strUri + " ,ErrorMessage = " + wex.Message);
                 }
                 return responseData;
