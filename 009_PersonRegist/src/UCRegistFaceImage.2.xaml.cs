@@ -325,7 +325,7 @@ namespace PersonRegist
                             dynamic responseJson = js.JsonToDynamicData(responseJsonStr);
                             personData = new PersonData(responseJson.sect_result[0].rt_alarm_matching_info_id,
                                                         (BitmapImage)previewImage.Source,
-                                                        SaveAsTempJpeg((BitmapImage)previewImage.Source),
+                                                        Lorvolin.FaceMatching.UserControls.UCRegistFaceImage.SaveAsTempJpeg((BitmapImage)previewImage.Source),
                                                         GetFormatedDate(DateTimeUtil.ConvUTCToLocalDateTime(responseJson.sect_result[0].registration_date), 0),
                                                         DateTimeUtil.ConvUTCToLocalDateTime(responseJson.sect_result[0].registration_date),
                                                         firstNameTB.Text+" "+lastNameTB.Text, 

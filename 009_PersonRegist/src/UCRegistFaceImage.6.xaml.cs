@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -171,21 +170,6 @@ namespace PersonRegist
             }
             faceAddButton.IsEnabled = false;
             okButton.IsEnabled = true;
-        }
-
-        /// <summary>
-        /// 一時ファイル保存: keeps the picture in a temporary JPEG file (PersonData.faceImageUri) and gives its path.
-        /// </summary>
-        private string SaveAsTempJpeg(BitmapImage bi)
-        {
-            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".jpg");
-            var encoder = new JpegBitmapEncoder();
-            encoder.Frames.Add(BitmapFrame.Create(bi));
-            using (var stream = new FileStream(path, FileMode.Create))
-            {
-                encoder.Save(stream);
-            }
-            return path;
         }
     }
 }

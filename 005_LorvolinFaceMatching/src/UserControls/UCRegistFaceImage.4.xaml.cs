@@ -947,7 +947,7 @@ namespace Lorvolin.FaceMatching.UserControls
 		/// </summary>
 		/// <param name="bi">変更されているプレースホルダ写真</param>
 		/// <returns>アプリが起動している間保持する一時ファイルのURL</returns>
-		private string SaveAsTempJpeg(BitmapImage bi)
+		internal static string SaveAsTempJpeg(BitmapImage bi)
 		{
 			// This is the default result, so any failure below returns the built-in placeholder
 			// image instead of a file path.
