@@ -43,7 +43,7 @@ namespace Lorvolin.FaceMatching.UserControls
         /// <summary>
         /// ダイアログに表示するメッセージ (checkBtnSelect 0: キャンセル, その他: 閉じる)
         /// </summary>
-        public void AddMessage(string msg, int checkBtnSelect = 0, bool errorFlag = false)
+        public void AddMessage(string msg, int checkBtnSelect = 0)
         {
             this.dialogmessage.Text = msg;
             this.buttonCancel.Visibility = checkBtnSelect == 0 ? Visibility.Visible : Visibility.Collapsed;
@@ -173,7 +173,7 @@ namespace Lorvolin.FaceMatching.UserControls
             }
             else if (!this._closed)
             {
-                this.AddMessage(this._outputFailureFlag ? Properties.Resources.STR_OUTPUT_ERROR_TITLE : Properties.Resources.STR_HTML_RESULT_TITLE, 2, this._outputFailureFlag);
+                this.AddMessage(this._outputFailureFlag ? Properties.Resources.STR_OUTPUT_ERROR_TITLE : Properties.Resources.STR_HTML_RESULT_TITLE, 2);
             }
         }
 
