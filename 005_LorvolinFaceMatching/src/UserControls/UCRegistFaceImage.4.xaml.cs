@@ -1042,7 +1042,18 @@ namespace Lorvolin.FaceMatching.UserControls
 		/// <returns>有効期限日時</returns>
 		private DateTime getExpireDateTime()
 		{
-			return calendorExpireDate.GetDateTime();
+			System.Windows.Forms.DateTimePicker datePicker = calendorExpireDate.SrhDate.Child as System.Windows.Forms.DateTimePicker;
+			System.Windows.Forms.DateTimePicker timePicker = calendorExpireDate.SrhTime.Child as System.Windows.Forms.DateTimePicker;
+			if (datePicker != null && timePicker != null)
+			{
+				DateTime date = datePicker.Value;
+				DateTime time = timePicker.Value;
+				// The date comes from one picker and the time from the other. Seconds are kept and
+				// milliseconds are dropped.
+				return new DateTime(date.Year, date.Month, date.Day, time.Hour, time.Minute, time.Second);
+			}
+			else
+				return DateTime.MinValue;
 		}
 
 		#endregion
