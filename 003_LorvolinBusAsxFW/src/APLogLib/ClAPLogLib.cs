@@ -148,8 +148,8 @@ namespace Lorvolin.Bus.Asx.FW.APLogLib
             {
                 lock (_lock)
                 {
-                    // The settings, the path and the file name are read once, on the first write,
-                    // and stay fixed for the life of the process.
+                    // The settings, the path and the file name are read on the first write, and
+                    // again on the next write after a rotation that failed before reopening.
                     if (null == _logStream)
                     {
                         _eachFileSize = ApLogManager.Instance.GetAsInt("ApLogSize");
@@ -232,6 +232,7 @@ namespace Lorvolin.Bus.Asx.FW.APLogLib
                         // ファイルを閉じ、リネームしてから新規ログファイルを開く
                         _fileSize = 0;
                         _logStream.Close();
+                        _logStream = null;
 
                         // At most one old file is deleted per rotation, and only when the
                         // rotated-file count has reached ApLogFileNumber, so the count stays
