@@ -428,11 +428,10 @@ namespace Lorvolin.Bus.Asx.FW.CgiLib
 				
             if (timeout.Length != 0)
             {
-                // The magnification goes through its string form and Int32.Parse, so a fractional
-                // value such as 1.5 formats as "1.5" and throws FormatException. Only whole-number
-                // factors work, for example timeout="5000" with 2 gives 10000 ms. The retry wait
+                // The configured timeout is multiplied by the magnification and truncated to whole
+                // ms, for example timeout="5000" with 1.5 gives 7500 ms. The retry wait
                 // is not scaled.
-                _timeout = Int32.Parse(timeout, null) * Int32.Parse(magnification.ToString((IFormatProvider)null), null);
+                _timeout = (int)(Int32.Parse(timeout, null) * (double)magnification);
             }
             if (retry_frequency.Length != 0)
             {
@@ -625,12 +624,11 @@ namespace Lorvolin.Bus.Asx.FW.CgiLib
             {
                 //辞書の設定分も追加
                 bool first = false;
-                // The separator logic assumes args == null means "no query yet", but a non-null
-                // empty args array with no configured params skips the "?", so the first override
-                // is appended as "&k=v" straight after the URL. Despite the comments, overrides
+                // The "?" is added here only when no configured params have started the query and
+                // an override follows it (or args is null). Despite the comments, overrides
                 // are always appended as extra pairs and never replace configured params of the
                 // same name.
-                if ((paramDataCollection.Count == 0) && (args == null))
+                if ((paramDataCollection.Count == 0) && ((args == null) || (parameters.Count > 0)))
                 {
                     //CGIのパラメータが一つもなかったら
                     first = true;
@@ -736,7 +734,7 @@ namespace Lorvolin.Bus.Asx.FW.CgiLib
 
             if (timeout.Length != 0)
             {
-                _timeout = Int32.Parse(timeout, null) * Int32.Parse(magnification.ToString((IFormatProvider)null), null);
+                _timeout = (int)(Int32.Parse(timeout, null) * (double)magnification);
             }
             if (retry_frequency.Length != 0)
             {
