@@ -424,6 +424,7 @@ namespace Lorvolin.Bus.Asx.FW.CgiLib
                         HttpWebResponse res2xx = (HttpWebResponse)wex.Response;
                         //HTTPのステータスを受けとる
                         statusCode = res2xx.StatusCode;
+                        res2xx.Close();
                         //HTTPのステータスコードログ取得
                         APLog.Print("HttpConnection", APLog.LogLevel.Information, "Send() Http StatusCode:" + statusCode.ToString());
                         //[SV46]再送無し指定の場合は送信を終了します。
@@ -528,6 +529,11 @@ namespace Lorvolin.Bus.Asx.FW.CgiLib
             }
             catch (Exception ex)
             {
+                WebException wex = ex as WebException;
+                if ((wex != null) && (wex.Response != null))
+                {
+                    wex.Response.Close();
+                }
                 APLog.Print("HttpConnection", APLog.LogLevel.Information, "AsynchronousResponse() ★スレッドCGI送信応答失敗 ex=" + ex.ToString());
             }
         }

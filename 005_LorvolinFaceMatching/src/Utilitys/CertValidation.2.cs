@@ -24,6 +24,10 @@ namespace Lorvolin.FaceMatching.Utilitys
             }
             catch (WebException ex)
             {
+                if (ex.Response != null)
+                {
+                    ex.Response.Close();
+                }
                 if (ex.Status == WebExceptionStatus.ConnectFailure)
                 {
                     customSslPolicyError = (int)SslPolicyErrorsJsonCustom.HttpsConnectionRefused;

@@ -152,6 +152,10 @@ namespace Lorvolin.FaceMatching.Utilitys
                 catch (WebException wex)
                 {
                     header.XStatus = new string[1] { FaceMatchingConst.RES_NG };
+                    if (wex.Response != null)
+                    {
+                        wex.Response.Close();
+                    }
                     CommonUtil.Log("", CommonUtil.Level.Error,
                         "FaceMatchingServer WebException Uri = " + strUri + " ,ErrorMessage = " + wex.Message);
                 }

@@ -250,6 +250,10 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.Utilitys
                     {
                         response.Close();
                     }
+                    if (wex.Response != null)
+                    {
+                        wex.Response.Close();
+                    }
                     if (_errLogEnable)
                     {
                         CommonUtil.Log("", CommonUtil.Level.Error,
