@@ -114,12 +114,14 @@ namespace Lorvolin.Bus.Asx.FW.Common
             }
             catch (Exception ex)
             {
-                // An exception is logged but not rethrown, and execution falls through to return
-                // true.
+                // An exception is logged but not rethrown; the time object is released and
+                // false is returned.
                 APLog.Print("CMultiCameraTrackingAsm", APLog.LogLevel.Debug, "ExecDetectCommon() Message = " + ex.Message + ", StackTrace = " + ex.StackTrace);
+                time.Dispose();
+                return retcode;
             }
-            // Disposing the time object after the try also runs when ExecDetect threw, since the
-            // exception is caught above.
+            // The time object is disposed here on success; the catch above disposes it when
+            // ExecDetect threw.
             time.Dispose();
 
             retcode = true;
