@@ -780,6 +780,7 @@ namespace Lorvolin.Bus.Asx.FW.Common
         public string GetFileNameOfCameraIconOnMap(int id, int pantilttype, int state, string _selectFileName) {
             // The valid ranges are id 0 to 8, state 0 to 2, and pantilttype 1 to 20, 24, 200 or
             // 201. Any other value throws ArgumentException before the override name is looked at.
+            // The key rows hold ids 0 to 7 only, so id 8 without an override name throws it too.
             if (0 > id || id > 8)
                 throw new ArgumentException("id不正:" + id);
             if (0 > state || state > 2)
@@ -794,6 +795,8 @@ namespace Lorvolin.Bus.Asx.FW.Common
             {
                 return _selectFileName;
             }
+            if (id > 7)
+                throw new ArgumentException("id不正:" + id);
 
             // The rows are indexed by state (0 Normal, 1 Error, 2 Alarm) and the columns by
             // direction in the order U, D, L, R, UL, UR, DL, DR. Each entry is a key into
