@@ -209,14 +209,18 @@ namespace Lorvolin.Bus.Asx.FW.DBConnectionLib
             try
             {
                 connection.SqlConnection();
-                // On a connection failure the callback is skipped without an exception. Only the
-                // three-argument overload returns the code.
+                // On a connection failure the callback is skipped and an exception is thrown. Only
+                // the three-argument overload returns the code.
                 if (connection.ErrorCode == 0)
                 {
                     callback(connection);
                     // Commit runs only after the callback returns normally; any exception goes to
                     // the rollback path.
                     connection.Commit();
+                }
+                else
+                {
+                    throw new InvalidOperationException(@"データベースへの接続に失敗しました。ErrorCode=" + connection.ErrorCode);
                 }
             }
             catch (SqlException sqlException)
@@ -269,6 +273,10 @@ namespace Lorvolin.Bus.Asx.FW.DBConnectionLib
                 {
                     callback(connection);
                     connection.Commit();
+                }
+                else
+                {
+                    throw new InvalidOperationException(@"データベースへの接続に失敗しました。ErrorCode=" + connection.ErrorCode);
                 }
             }
             catch (SqlException sqlException)
