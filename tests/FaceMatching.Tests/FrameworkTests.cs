@@ -93,11 +93,12 @@ namespace FaceMatching.Tests
         {
             AsDateTime gmtMorning = AsDateTime.FromLocalTime(new DateTime(2006, 3, 5, 9, 10, 20), 540, false);
             Assert.Equal("2006/03/05 00:10:20", gmtMorning.GetGmtString(true));
-            Assert.Equal("2006/03/05 09:10:20", new AsDateFormatter(AsDateFormat.Yyyymmdd, true).FormatDateTime(gmtMorning));
-            Assert.Equal("Mar/05/2006 09:10", new AsDateFormatter(AsDateFormat.Mmmddyyyy, true).FormatTimeWithoutSecond(gmtMorning));
+            Assert.Equal("2006/03/05 09:10:20 AM", new AsDateFormatter(AsDateFormat.Yyyymmdd, true).FormatDateTime(gmtMorning));
+            Assert.Equal("Mar/05/2006 09:10 AM", new AsDateFormatter(AsDateFormat.Mmmddyyyy, true).FormatTimeWithoutSecond(gmtMorning));
 
             AsDateTime summerNight = new AsDateTime(new DateTime(2006, 7, 1, 22, 30, 0), 0, true);
-            Assert.Equal("01.07.2006 *11-30-00 PM", new AsDateFormatter(AsDateFormat.Ddmmyyyy, false).FormatDateTime(summerNight, ".", "-"));
+            Assert.Equal("01.07.2006 *23-30-00", new AsDateFormatter(AsDateFormat.Ddmmyyyy, false).FormatDateTime(summerNight, ".", "-"));
+            Assert.Equal("01.07.2006 *11-30-00 PM", new AsDateFormatter(AsDateFormat.Ddmmyyyy, true).FormatDateTime(summerNight, ".", "-"));
             Assert.Equal(new DateTime(2006, 7, 1, 23, 30, 0), summerNight.LocalTime);
 
             Assert.Equal(new DateTime(2006, 3, 5, 9, 10, 20, 5), AsDateTime.GetDateTimeFromString("2006/03/05 09:10:20:005", false));

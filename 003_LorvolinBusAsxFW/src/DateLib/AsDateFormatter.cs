@@ -99,7 +99,7 @@ namespace Lorvolin.Bus.Asx.FW.DateLib
 
       int hour = localTime.Hour;
       string am_pm = "";
-      if (_hour12Mode == false)
+      if (_hour12Mode)
       {
         if ((0 <= hour && hour < 12) || hour == 24)
         {
