@@ -135,6 +135,8 @@ namespace FaceMatching.Tests
             listener.ListeningUri = "http://127.0.0.1";
             listener.ListeningPort = PluginRoleFixture.FreePort("127.0.0.1");
             List<HttpCommandEventArgs> arrived = new List<HttpCommandEventArgs>();
+            // a handler that fails on camera 5 (subscribed first, so nothing is recorded for it)
+            listener.HttpCommandArrval += (sender, e) => { if (e.PosInfo[0].camereNo == 5) throw new InvalidOperationException("handler failed"); };
             listener.HttpCommandArrval += (sender, e) => arrived.Add(e);
             listener.Start();
             string url = "http://127.0.0.1:" + listener.ListeningPort;
@@ -142,6 +144,8 @@ namespace FaceMatching.Tests
             {
                 // the listener starts on its own thread
                 Assert.True(WaitFor(() => Get(url + "/cgi-bin/dispctl.cgi?screen=1&pos1=cam2") == HttpStatusCode.OK));
+                // the failing handler neither ends the listener nor keeps the reply back
+                Assert.Equal(HttpStatusCode.OK, Get(url + "/cgi-bin/dispctl?pos1=cam5"));
                 Assert.Equal(HttpStatusCode.OK, Get(url + "/cgi-bin/dispctl?pos1=cam3&pos2=off"));
                 // positions above 16 need the MultiPicture licence; a camera may show in one position only
                 Assert.Equal(HttpStatusCode.BadRequest, Get(url + "/cgi-bin/dispctl?pos17=cam1"));

@@ -374,9 +374,15 @@ namespace Lorvolin.Bus.Asx.FW.HttpCommandLib
                                 httpCommandoAnalyzer.ScreenCount, httpCommandoAnalyzer.GroupNo, httpCommandoAnalyzer.SequenceNo, httpCommandoAnalyzer.Interval);
                             // Handlers run on this listener thread, so UI work must be marshalled.
                             // The reply is sent only after the handler returns. If a handler
-                            // throws, the exception leaves this loop and listening ends without a
-                            // reply.
-                            HttpCommandArrval(this, httpCommandArrvalEventArgs);
+                            // throws, the exception is logged and the reply is still sent.
+                            try
+                            {
+                                HttpCommandArrval(this, httpCommandArrvalEventArgs);
+                            }
+                            catch (Exception ex)
+                            {
+                                APLog.Print("TRACE", APLog.LogLevel.Debug, "HttpCommandListener.DoListener() Handler Exception = " + ex.ToString());
+                            }
                         }
                     }
 
