@@ -17,6 +17,7 @@ using Lorvolin.Bus.Asx.FW.DateLib;
 using Lorvolin.Bus.Asx.FW.DBConnectionLib;
 using Lorvolin.Bus.Asx.FW.Equipments;
 using Lorvolin.Bus.Asx.FW.HttpCommandLib;
+using Lorvolin.Bus.Asx.FW.RegistryLib;
 using Lorvolin.Bus.Asx.FW.SocketLib;
 using Xunit;
 
@@ -280,6 +281,28 @@ namespace FaceMatching.Tests
             Assert.Null(equipments.FindCatalogName("ASR500", false));
             Assert.Equal("ASR500", equipments.GetEquipmentType("ASR500", "1.0B").GetInfo(EquipmentManager.ICON_TYPE));
             Assert.Throws<ArgumentException>(() => equipments.GetEquipmentType("ASR500", "0.9A"));
+        }
+
+        [Fact]
+        public void RegistryFolder_LoadsItsXmlAgain()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "RegistryLib-" + Guid.NewGuid() + ".xml");
+            File.WriteAllText(file, "<registry><key name=\"Test\" type=\"HKCU\" subkey=\"Software\\FaceMatchingTests\\None\" " +
+                "subkey64=\"Software\\FaceMatchingTests\\None\"><int_value name=\"Count\" value=\"3\" /></key></registry>");
+            string shipped = RegistryFolder.XmlPathName;
+            try
+            {
+                RegistryFolder.XmlPathName = file;
+                RegistryFolder.Instance.Load();
+                // a second load replaces the keys of the first
+                RegistryFolder.Instance.Load();
+                Assert.Equal(3, RegistryFolder.Instance.GetKey("Test").GetIntValue("Count"));
+            }
+            finally
+            {
+                RegistryFolder.XmlPathName = shipped;
+                File.Delete(file);
+            }
         }
     }
 }

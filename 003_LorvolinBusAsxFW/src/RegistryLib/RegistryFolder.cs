@@ -85,6 +85,7 @@ namespace Lorvolin.Bus.Asx.FW.RegistryLib
             _reader.Load(_fileName);
             XmlDocument reader = (XmlDocument)_reader.Clone();
             XmlNodeList keysXmlNodeList = reader.GetElementsByTagName("key");
+            Dictionary<string, RegistryKey> keys = new Dictionary<string, RegistryKey>();
 
             for (int i = 0; i < keysXmlNodeList.Count; i++)
             {
@@ -92,10 +93,11 @@ namespace Lorvolin.Bus.Asx.FW.RegistryLib
                 string key = keyXmlNode.GetAttribute("name");
                 RegistryKey rKey = new RegistryKey();
                 rKey.Load(keyXmlNode, true);
-                // A duplicate name attribute throws ArgumentException. Calling Load again on the
-                // same instance does not clear _keys, so every key would then be a duplicate.
-                _keys.Add(key, rKey);
+                // A duplicate name attribute throws ArgumentException. The keys are collected in
+                // a new dictionary that replaces _keys only after all of them have been read.
+                keys.Add(key, rKey);
             }
+            _keys = keys;
         }
 
         /// <summary>
