@@ -240,6 +240,7 @@ namespace Lorvolin.Bus.Asx.FW.SocketLib
             // サーバーが閉じる場合はデータを読み込まず、この子スレッドも終了
             if (_parentListener.IsClosing)
             {
+                _isOpen = false;
                 _client.Close();
                 return;
             }
@@ -364,6 +365,11 @@ namespace Lorvolin.Bus.Asx.FW.SocketLib
 
             // Runs on the thread that started the worker, so handlers can observe ReceiveData and
             // the error without extra marshalling when a synchronization context exists.
+            if (_asyncException == null && e.Error != null)
+            {
+                _asyncException = e.Error;
+            }
+
             if (_asyncException == null)
             {
                 if (_isOpen)
