@@ -221,6 +221,24 @@ namespace FaceMatching.Tests
             }
         }
 
+        [Fact]
+        public void SocketServerComponent_StopEndsTheRetryOnAnAddressNotYetAssigned()
+        {
+            SocketServerComponent server = new SocketServerComponent();
+            // a documentation address (TEST-NET-1) that no interface holds: the start is retried each second
+            server.ListenIPAddress = IPAddress.Parse("192.0.2.1");
+            server.ListenPort = PluginRoleFixture.FreePort("127.0.0.1");
+            server.Start();
+            object listener = typeof(SocketServerComponent).GetField("_listener", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
+            System.ComponentModel.BackgroundWorker worker = (System.ComponentModel.BackgroundWorker)listener.GetType()
+                .GetField("_listenWorker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(listener);
+            Assert.True(worker.IsBusy);
+
+            server.Stop();
+
+            Assert.True(WaitFor(() => !worker.IsBusy));
+        }
+
         private static bool TryConnect(TcpClient client, int port)
         {
             try

@@ -241,9 +241,10 @@ namespace Lorvolin.Bus.Asx.FW.SocketLib
             {
                 try
                 {
-                    if (e.Cancel == true)
+                    if (_listenWorker.CancellationPending)
                     {
                         //キャンセルされた時
+                        e.Cancel = true;
                         return;
                     }
                     _listener.Start();
