@@ -264,7 +264,8 @@ namespace Lorvolin.Bus.Asx.FW.SocketLib
                 {
                     // If the TcpListener constructor throws, _listener may still be null or may
                     // belong to an earlier run.
-                    _listener.Dispose();
+                    if (_listener != null)
+                        _listener.Dispose();
                     _listener = null;
                     throw;
                 }
