@@ -372,7 +372,7 @@ namespace Lorvolin.Bus.Asx.Gui.GuiLib
             SearchResultCollection ret;
 
             // The lock guards the drain against its own callers. The progress handler adds results
-            // without taking this lock.
+            // under the same lock.
             lock (this.equipmentResultCollectionList)
             {
                 // ID 0 (AllTargetSummary) means all devices. Results from every device are merged
@@ -573,7 +573,10 @@ namespace Lorvolin.Bus.Asx.Gui.GuiLib
             // the device ID that the event reports.
             int equipmentId = e.TargetEquipment.EquipmentId;
             this.equipmentSearchStatusList[equipmentId] = e.SearchProcessStatus;
-            this.equipmentResultCollectionList[equipmentId].Add(e.SearchResultDataList);
+            lock (this.equipmentResultCollectionList)
+            {
+                this.equipmentResultCollectionList[equipmentId].Add(e.SearchResultDataList);
+            }
         }
 
         /// <summary>
