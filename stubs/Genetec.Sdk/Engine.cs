@@ -121,16 +121,26 @@ namespace Genetec.Sdk
     }
 
     /// <summary>
-    /// Entity changes apply at once in memory, so a transaction has nothing to hold or commit.
+    /// Entity changes apply at once in memory, so a transaction has nothing to hold, commit or roll back;
+    /// it only tells whether one is open.
     /// </summary>
     public class TransactionManager
     {
+        public bool IsTransactionActive { get; private set; }
+
         public void CreateTransaction()
         {
+            IsTransactionActive = true;
         }
 
         public void CommitTransaction()
         {
+            IsTransactionActive = false;
+        }
+
+        public void RollbackTransaction()
+        {
+            IsTransactionActive = false;
         }
     }
 

@@ -392,7 +392,7 @@ namespace Lorvolin.FaceMatching.Pages.Configuration
                                     if (!string.IsNullOrEmpty(config.ServerIPAddress))
                                     {
 
-                                        // Formats V3 and older hold no extra server fields. They
+                                        // Formats V3 and older lack some server fields. They
                                         // are widened to the V4 shape with empty strings, so a
                                         // later save writes every server as V4 inside a V6
                                         // document.
@@ -402,8 +402,8 @@ namespace Lorvolin.FaceMatching.Pages.Configuration
                                             ServerIPAddress = config.ServerIPAddress,
                                             ServerPort = config.ServerPort,
                                             ServerName = config.ServerName,
-                                            KnowWhoServerName = "",
-                                            ServerEncryptionKey = "",
+                                            KnowWhoServerName = config.KnowWhoServerName,
+                                            ServerEncryptionKey = config.ServerEncryptionKey,
                                             ServerModel = "",
                                             ServerVersion = "",
                                             OperationMode = "",
@@ -809,7 +809,7 @@ namespace Lorvolin.FaceMatching.Pages.Configuration
                         configV6.CertValidation = this.CertValidation ? "1" : "0";
                         var util = Utilitys.CommonUtil.SettingNotifyItem;
                         // The shared setting is updated before the write. If serializing or the
-                        // commit fails, it can differ from what is stored.
+                        // commit fails, the reload in the catch puts it back to what is stored.
                         util.IsCertValidation = CertValidation;
 
                         xs.Serialize(sw, configV6);
@@ -826,6 +826,12 @@ namespace Lorvolin.FaceMatching.Pages.Configuration
                 catch (Exception ex)
                 {
                     //例外処理
+                    if (Workspace.Sdk.TransactionManager.IsTransactionActive)
+                    {
+                        Workspace.Sdk.TransactionManager.RollbackTransaction();
+                    }
+                    Utilitys.ExceptionAfterProc.AfterProc(ex);
+                    setDispData();
                 }
             }
         }
