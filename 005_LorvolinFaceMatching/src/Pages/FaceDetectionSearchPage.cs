@@ -59,6 +59,7 @@ namespace Lorvolin.FaceMatching.Pages
         /// <param name="e"></param>
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
+            base.OnPropertyChanged(e);
             // Every dependency property change is forwarded, not just the ones that affect tabs.
             mainView.pageTabChangeEvent();
         }

@@ -70,6 +70,7 @@ namespace Lorvolin.FaceMatching.Pages
         /// <param name="e">Provides information about the event.</param>
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
+            base.OnPropertyChanged(e);
             // AD用の検索画面が再度選択されて場合にページのサイズを変更する
             mainView.pageTabChangeEvent();
 
