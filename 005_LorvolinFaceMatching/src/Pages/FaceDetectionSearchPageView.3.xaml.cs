@@ -253,7 +253,7 @@ namespace Lorvolin.FaceMatching.Pages
             }
             else
             {
-                foreach (TreeInfo ti in cameraList)
+                foreach (TreeInfo ti in searchCondition.cameraList)
                 {
                     w_guidlist.Add(ti.guid);
                 }

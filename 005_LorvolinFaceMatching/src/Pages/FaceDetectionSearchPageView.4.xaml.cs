@@ -60,8 +60,7 @@ namespace Lorvolin.FaceMatching.Pages
             List<ThumbnailObjectClass> listThumObj = new List<ThumbnailObjectClass>();
 
             // On a fresh search every condition is read from the controls and saved. On a paging
-            // request the stored searchCondition is reused, and only the camera guids are taken
-            // from the current tree selection.
+            // request the stored searchCondition is reused, its cameras included.
             if (!searchOfSaveCond)
             {
                 foreach (TreeInfo info in ary)
@@ -171,7 +170,7 @@ namespace Lorvolin.FaceMatching.Pages
             }
             else
             {
-                foreach (TreeInfo info in ary)
+                foreach (TreeInfo info in searchCondition.cameraList)
                 {
                     g.Add(info.guid);
                 }
