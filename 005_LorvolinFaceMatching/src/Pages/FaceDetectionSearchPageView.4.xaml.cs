@@ -528,7 +528,7 @@ namespace Lorvolin.FaceMatching.Pages
                                 endIdx = addCount - 1;
                                 break;
                             case PageControlManage.E_AddType.FROM_END:
-                                startIdx = Enumerable.Count(thumObj) - addCount;
+                                startIdx = Math.Max(0, Enumerable.Count(thumObj) - addCount);
                                 break;
                             case PageControlManage.E_AddType.ADDALL:
                             default:
@@ -562,7 +562,7 @@ namespace Lorvolin.FaceMatching.Pages
                                 endIdx = addCount - 1;
                                 break;
                             case PageControlManage.E_AddType.FROM_END:
-                                startIdx = Enumerable.Count(thumObj) - addCount;
+                                startIdx = Math.Max(0, Enumerable.Count(thumObj) - addCount);
                                 break;
                             case PageControlManage.E_AddType.ADDALL:
                             default:
