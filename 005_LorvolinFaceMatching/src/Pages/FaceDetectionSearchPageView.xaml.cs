@@ -507,6 +507,12 @@ namespace Lorvolin.FaceMatching.Pages
                 SearchButton.IsEnabled = true;
                 uCFaceRegistButton1.IsEnabled = true;
 
+                if (double.IsNaN(_gridRowButtonsBaseMaxHeight))
+                {
+                    _gridRowButtonsBaseMaxHeight = gridRowButtons.MaxHeight;
+                }
+                gridRowButtons.MaxHeight = _gridRowButtonsBaseMaxHeight;
+
                 //エリア登録ボタンのレイアウト
                 if (CommonUtil.IsEnableArea(CommonUtil.GetAsmSDK()))
                 {
@@ -842,5 +848,6 @@ namespace Lorvolin.FaceMatching.Pages
         private PageControlManage _pageContMgrList = null;
         private SearchCondDatetimeSave _saveCondDttmTL = null;
         private SearchCondDatetimeSave _saveCondDttmList = null;
+        private double _gridRowButtonsBaseMaxHeight = double.NaN;
     }
 }
