@@ -33,6 +33,10 @@ namespace Lorvolin.FaceMatching.Pages
             {
                 // data_count may arrive as a string or a number, so it is normalised before the
                 // zero test; a non-numeric string throws and is wrapped below.
+                if ((object)data == null)
+                {
+                    return new ThumbnailObjectClass[0];
+                }
                 dynamic data_count = (data.data_count is string) ? int.Parse(data.data_count) : data.data_count;
                 if (data != null && data_count != 0)
                 {
