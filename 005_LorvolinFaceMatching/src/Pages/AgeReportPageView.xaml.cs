@@ -295,6 +295,8 @@ namespace Lorvolin.FaceMatching.Pages
             // Runs off the UI thread, called from SearchDialogManager, so every control read and
             // update goes through Dispatcher.Invoke.
             object ret;
+            //サーバのバージョンを保存
+            var fmUnitVersion = CommonUtil.SettingNotifyItem.FMUnitVersion;
             try
             {
                 //スレッド間共通変数初期化
@@ -310,8 +312,6 @@ namespace Lorvolin.FaceMatching.Pages
                 FMUnit fmUnit = disp.Invoke(new ObjectDelegate(uCCameraTreeView1.GetSelectedFMUnit)) as FMUnit;
                 BetweenThreadVariable.CheckException();
 
-                //サーバのバージョンを保存
-                var fmUnitVersion = CommonUtil.SettingNotifyItem.FMUnitVersion;
                 //Common共通のSettingNotifyItemを上書きしてしまうため,ここで値を取得する
                 CommonUtil.SettingNotifyItem.FMUnitVersion = CommonUtil.GetServerVersion(fmUnit.IPAddr, fmUnit.Port);
 
@@ -359,13 +359,15 @@ namespace Lorvolin.FaceMatching.Pages
 
                 object[] margs = { Lorvolin.FaceMatching.Properties.Resources.STR_01_075 + ":" + fmUnit.Name };
                 disp.Invoke(new VoidDelegateParaStr(SetMyFMUnitName), margs);
-
-                //共通のSettingNotifyItemを上書きしてしまっているため,上書きしていた場合は
-                CommonUtil.SettingNotifyItem.FMUnitVersion = fmUnitVersion;
             }
             catch (Exception e)
             {
                 throw new FaceMatchingException(e);
+            }
+            finally
+            {
+                //共通のSettingNotifyItemを上書きしてしまっているため,上書きしていた場合は
+                CommonUtil.SettingNotifyItem.FMUnitVersion = fmUnitVersion;
             }
 
             return ret;

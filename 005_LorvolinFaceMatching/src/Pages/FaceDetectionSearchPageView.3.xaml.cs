@@ -65,6 +65,7 @@ namespace Lorvolin.FaceMatching.Pages
         /// </summary>
         public object ExecProcess()
         {
+            int mode = CommonUtil.SettingNotifyItem.FMUnitVersion;
             try
             {
                 // Cross-thread error state is reset first so CheckException after each Invoke
@@ -86,7 +87,6 @@ namespace Lorvolin.FaceMatching.Pages
                 {
                     w_FmUnit = searchCondition.FMUnit;
                 }
-                int mode = CommonUtil.SettingNotifyItem.FMUnitVersion;
                 int newVer = CommonUtil.GetServerVersion(w_FmUnit.IPAddr, w_FmUnit.Port);
                 // A version of zero or below from the server falls back to the stored
                 // FMUnitVersion, so a failed version query still picks a path.
@@ -96,8 +96,8 @@ namespace Lorvolin.FaceMatching.Pages
                 }
                 DisplayFacePageControler(newVer);
                 // The stored version is set to the server's value only for the length of the
-                // search and put back to the saved value afterwards. An exception from either
-                // search path skips the restore and leaves the server's value stored.
+                // search and put back to the saved value afterwards, in the finally block, also
+                // when either search path throws.
                 CommonUtil.SettingNotifyItem.FMUnitVersion = newVer;
                 object retObj;
                 // Servers reporting 601 or above take the V61 path; anything lower, including a
@@ -110,7 +110,6 @@ namespace Lorvolin.FaceMatching.Pages
                 {
                     retObj = ExecProcessExisting();
                 }
-                CommonUtil.SettingNotifyItem.FMUnitVersion = mode;
                 return retObj;
             }
             catch (Exception ex)
@@ -118,6 +117,10 @@ namespace Lorvolin.FaceMatching.Pages
                 // Every failure, including those rethrown by CheckException, leaves this method
                 // wrapped in FaceMatchingException.
                 throw new FaceMatchingException(ex);
+            }
+            finally
+            {
+                CommonUtil.SettingNotifyItem.FMUnitVersion = mode;
             }
         }
 

@@ -33,6 +33,7 @@ namespace Lorvolin.FaceMatching.Pages
         public object ExecProcess()
         {
             dynamic objWebResult = null;
+            int fmUnitVersionBak = CommonUtil.SettingNotifyItem.FMUnitVersion;
             try
             {
                 // Clears the cross-thread error state first, so a failure left over from an
@@ -47,10 +48,9 @@ namespace Lorvolin.FaceMatching.Pages
                 BetweenThreadVariable.CheckException();
 
                 // バージョン情報の取得01
-                int fmUnitVersionBak = CommonUtil.SettingNotifyItem.FMUnitVersion;
+                fmUnitVersionBak = CommonUtil.SettingNotifyItem.FMUnitVersion;
                 // The server version is swapped into the shared setting for the duration of this
-                // search. It is put back only on the normal path at the end; the busy/NG return
-                // and any exception leave the server's version in place.
+                // search. It is put back when the search ends, on every path.
                 CommonUtil.SettingNotifyItem.FMUnitVersion = CommonUtil.GetServerVersion(funit.IPAddr, funit.Port);
 
                 string startDate = string.Empty;
@@ -221,7 +221,7 @@ namespace Lorvolin.FaceMatching.Pages
                 
                 // data_count may come back as either a string or a number, so it is normalised
                 // before being compared with zero.
-                dynamic dataCount = (objWebResult.data_count is string) ? Int32.Parse(objWebResult.data_count) : objWebResult.data_count;
+                dynamic dataCount = (objWebResult == null) ? 0 : (objWebResult.data_count is string) ? Int32.Parse(objWebResult.data_count) : objWebResult.data_count;
                 if (objWebResult != null && dataCount != 0)
                 {
                     // The session and search ids are kept only when rows were returned, so the
@@ -310,6 +310,10 @@ namespace Lorvolin.FaceMatching.Pages
                 // Every failure is rethrown wrapped as a FaceMatchingException, including an
                 // exception that is already one.
                 throw new FaceMatchingException(ex);
+            }
+            finally
+            {
+                CommonUtil.SettingNotifyItem.FMUnitVersion = fmUnitVersionBak;
             }
             return objWebResult;
         }

@@ -23,6 +23,7 @@ namespace Lorvolin.FaceMatching.UserControls
         /// </summary>
         public void LoadPerson(RegisteredImgCond cond = null, int page = 0)
         {
+            int keepVersion = CommonUtil.SettingNotifyItem.FMUnitVersion;
             try
             {
                 ArrayList personalArr = new ArrayList();
@@ -31,10 +32,7 @@ namespace Lorvolin.FaceMatching.UserControls
                 XmlConfig.ServerInfo serverInfo = XmlConfig.GetBrokerNode();
 
                 // The global FMUnitVersion is switched to the live server's version for this call
-                // and put back near the end. On an exception the restore is skipped and the
-                // server's value stays in place.
-                int keepVersion = CommonUtil.SettingNotifyItem.FMUnitVersion;
-
+                // and put back at the end, in the finally block, also on an exception.
                 CommonUtil.SettingNotifyItem.FMUnitVersion = CommonUtil.GetServerVersion(serverInfo.IpAddr, serverInfo.Port);
 
                 String mystring = string.Empty;
@@ -313,13 +311,15 @@ namespace Lorvolin.FaceMatching.UserControls
                 people = null;
                 query = null;
 
-                // Put back the version saved at the start.
-                CommonUtil.SettingNotifyItem.FMUnitVersion = keepVersion;
-
             }
             catch (Exception exception)
             {
                 ExceptionAfterProc.AfterProc(exception);
+            }
+            finally
+            {
+                // Put back the version saved at the start.
+                CommonUtil.SettingNotifyItem.FMUnitVersion = keepVersion;
             }
         }
 
