@@ -146,6 +146,8 @@ namespace Lorvolin.FaceMatching.UserControls
                 // Without a role, nothing is saved and the window still closes.
                 if (m_roleEntity != null)
                 {
+                    int savedId = -1;
+                    FaceCategoryDetail savedCate = null;
                     try
                     {
                         XmlSerializer serializer = new XmlSerializer(typeof(FaceMatchingConfigV6Xml));
@@ -186,6 +188,8 @@ namespace Lorvolin.FaceMatching.UserControls
                                 CateColor = color
                             };
                             // The indexer adds a new key or overwrites the existing one.
+                            savedId = cateId;
+                            m_sortList.TryGetValue(cateId, out savedCate);
                             m_sortList[cateId] = faceCate;
 
                             // The result of the sync replaces the flag passed in, and that result
@@ -217,11 +221,26 @@ namespace Lorvolin.FaceMatching.UserControls
                             m_workspace.Sdk.TransactionManager.CommitTransaction();
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        if (savedId != -1)
+                        {
+                            if (savedCate != null) m_sortList[savedId] = savedCate;
+                            else m_sortList.Remove(savedId);
+                        }
+                        if (m_workspace.Sdk.TransactionManager.IsTransactionActive)
+                        {
+                            m_workspace.Sdk.TransactionManager.RollbackTransaction();
+                        }
+                        UCDialog errDlg = new UCDialog();
+                        errDlg.AddMessage(ex.Message, false);
+                        errDlg.SetBtnName(Properties.Resources.STR_01_045);
+                        errDlg.ExcIconVisibility(Visibility.Visible);
+                        errDlg.ShowDialog();
+                        return;
                     }
                 }
-                // The window closes after a save attempt even when an exception was swallowed.
+                // The window closes after a successful save; on an error it stays open.
                 Close();
             }
         }
