@@ -437,9 +437,9 @@ namespace Lorvolin.FaceMatching.UserControls
                 {
                     FaceMatchingConfigDetailV4 server = keyValuePair.Value;
                     // An entry's model is looked up only when it has no stored model and it is the
-                    // entry being edited (selectedIndex is not -1 and its key equals
-                    // selectedIndex). Other entries keep whatever model they already hold.
-                    if (string.IsNullOrEmpty(server.ServerModel) && (!flag1 && keyValuePair.Key == selectedIndex))
+                    // entry being edited (selectedIndex is not -1 and its key equals the key at
+                    // position selectedIndex). Other entries keep whatever model they already hold.
+                    if (string.IsNullOrEmpty(server.ServerModel) && (!flag1 && keyValuePair.Key == m_sortList.Keys[selectedIndex]))
                     {
                         string ver = string.Empty;
                         string serverModel = string.Empty;
@@ -458,8 +458,8 @@ namespace Lorvolin.FaceMatching.UserControls
                                 // and restored right after. This keeps the version stored by Check
                                 // for the dialog's own server.
                                 CommonUtil.SettingNotifyItem.FMUnitVersion = ifVer;
-                                ver = CommonUtil.GetASFServerVersion(ServerIPAddress1.Text, ServerPort1.Text);
-                                unReged = CommonUtil.GetServerUnRegistered(ServerIPAddress1.Text, ServerPort1.Text);
+                                ver = CommonUtil.GetASFServerVersion(svrIPAddress, svrPort);
+                                unReged = CommonUtil.GetServerUnRegistered(svrIPAddress, svrPort);
                                 CommonUtil.SettingNotifyItem.FMUnitVersion = save;
 
                                 serverModel = this.GetASFModelByIFVer(ifVer);
@@ -667,6 +667,8 @@ namespace Lorvolin.FaceMatching.UserControls
 
             if (null != m_roleEntity)
             {
+                int savedId = -1;
+                FaceMatchingConfigDetailV4 savedInfo = null;
                 try
                 {
                     //ConfigXMLオブジェクト生成
@@ -724,6 +726,8 @@ namespace Lorvolin.FaceMatching.UserControls
 
                         // The indexer replaces the value at an existing key or adds a new pair, so
                         // the same line handles both editing and registering.
+                        savedId = serverId;
+                        m_sortList.TryGetValue(serverId, out savedInfo);
                         m_sortList[serverId] = configInfo;
                         m_SyncCategoryToASF = CommonUtil.ExecSyncCategory(m_sortList, m_sortCateList, 10);
 
@@ -746,8 +750,8 @@ namespace Lorvolin.FaceMatching.UserControls
                         serializer.Serialize(textWriter, input);
 
                         // SpecificConfiguration is written inside an SDK transaction so that it is
-                        // committed to the role. Any exception in this block is swallowed and the
-                        // window closes anyway.
+                        // committed to the role. Any exception in this block puts the list entry
+                        // back, rolls back an open transaction and keeps the window open.
                         m_workspace.Sdk.TransactionManager.CreateTransaction();
                         //XMLデータの書き出し
                         m_roleEntity.SpecificConfiguration = textWriter.ToString();
@@ -756,6 +760,17 @@ namespace Lorvolin.FaceMatching.UserControls
                 }
                 catch (Exception)
                 {
+                    if (savedId != -1)
+                    {
+                        if (savedInfo != null) m_sortList[savedId] = savedInfo;
+                        else m_sortList.Remove(savedId);
+                    }
+                    if (m_workspace.Sdk.TransactionManager.IsTransactionActive)
+                    {
+                        m_workspace.Sdk.TransactionManager.RollbackTransaction();
+                    }
+                    labelStatus.Text = Properties.Resources.STR_09_037;
+                    return;
                 }
             }
             //画面クローズ
