@@ -271,7 +271,8 @@ namespace Lorvolin.FaceMatching.UserControls {
         private SaveFileDialog _sfd;
         private StringBuilder _dialogMsg = new StringBuilder(string.Empty);
         /// <summary>
-        /// This lock is shared by the worker's row loop and buttonCancel_Click.
+        /// This lock is shared by the worker's header step, row loop and final write, and
+        /// buttonCancel_Click.
         /// </summary>
         private Object _lockobj = new Object();
 
@@ -458,10 +459,10 @@ namespace Lorvolin.FaceMatching.UserControls {
                     string fileName = Path.GetFileName(_sfd.FileName);
 
                     //空き容量判定
-                    DriveInfo driveInformation = new DriveInfo(_outputFilePath);
+                    DriveInfo driveInformation = _outputFilePath.StartsWith(@"\\") ? null : new DriveInfo(_outputFilePath);
                     // Bytes are converted to MiB. At 50 MiB or less the run stops before anything
                     // is created; for example, 52,428,800 free bytes gives exactly 50 and fails.
-                    float availableSpace = driveInformation.AvailableFreeSpace / 1024.0f / 1024.0f;
+                    float availableSpace = driveInformation == null ? float.MaxValue : driveInformation.AvailableFreeSpace / 1024.0f / 1024.0f;
                     if (availableSpace <= 50) {
                         _errorMessage = Properties.Resources.STR_FILE_WRITE_ERROR;
                         _outputFailureFlag = true;
@@ -703,13 +704,13 @@ namespace Lorvolin.FaceMatching.UserControls {
             WordChangeCSV("H_SEARCHRESULTAREANAME", WebUtility.HtmlEncode(resultData.AreaName), ref changeLine);
 
             WordChangeCSV("H_SEARCHRESULTCAMERANAME", WebUtility.HtmlEncode(resultData.CameraName), ref changeLine);
-            string dctFaceImagePath = ImageDownLoad(resultData.DCTFaceImagePath);
-            if (dctFaceImagePath == null) {
+            string dctFaceImagePath = resultData.DCTFaceImagePath == null ? null : ImageDownLoad(resultData.DCTFaceImagePath);
+            if (resultData.DCTFaceImagePath != null && dctFaceImagePath == null) {
                 _errorMessage = Properties.Resources.STR_FILE_NOT_FOUND_ERROR;
                 _outputFailureFlag = true;
                 return null;
             }
-            WordChange("H_SEARCHFACEIMAGE", dctFaceImagePath.Replace("\\", "/"), ref changeLine);
+            WordChange("H_SEARCHFACEIMAGE", dctFaceImagePath == null ? null : dctFaceImagePath.Replace("\\", "/"), ref changeLine);
             WordChange("H_SEARCHRESULTSIMILARITY", resultData.Similarity, ref changeLine);
 
             return changeLine;
@@ -1167,7 +1168,10 @@ namespace Lorvolin.FaceMatching.UserControls {
                 }
 
                 //見出し情報
-                string html = WriteLine(allLine, now);
+                string html = null;
+                lock (_lockobj) {
+                    html = WriteLine(allLine, now);
+                }
                 if (html == null) {
                     return;
                 }
@@ -1202,7 +1206,12 @@ namespace Lorvolin.FaceMatching.UserControls {
                 }
 
                 //書き込み
-                _writeHTMLFile.WriteLine(lineArray[0] + htmlDataResult.ToString() + loopArray[1]);
+                lock (_lockobj) {
+                    if (_outputCancelFlag) {
+                        return;
+                    }
+                    _writeHTMLFile.WriteLine(lineArray[0] + htmlDataResult.ToString() + loopArray[1]);
+                }
 
                 CommonUtil.Log("FaceOutputDialog", CommonUtil.Level.Debug, "HTML出力終了");
             } catch (UnauthorizedAccessException ex) {
@@ -1556,8 +1565,9 @@ namespace Lorvolin.FaceMatching.UserControls {
         #region UIイベント
 
         /// <summary>
-        /// The lock keeps cleanup from running while the worker is building a row. The worker sees
-        /// the flag at the next row, and its callback then deletes again and closes the window.
+        /// The lock keeps cleanup from running while the worker builds the header, a row or the
+        /// final write. The worker sees the flag at the next row or before the final write, and
+        /// its callback then deletes again and closes the window.
         /// </summary>
         public void buttonCancel_Click(object sender, RoutedEventArgs e) {
             lock (_lockobj) {

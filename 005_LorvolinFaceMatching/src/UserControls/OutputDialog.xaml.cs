@@ -524,10 +524,10 @@ namespace Lorvolin.FaceMatching.UserControls
 
                     // _outputFilePath was set by _sfd_FileOk, which runs before ShowDialog returns
                     // OK.
-                    var drive = new DriveInfo(_outputFilePath);
+                    var drive = _outputFilePath.StartsWith(@"\\") ? null : new DriveInfo(_outputFilePath);
                     // This converts bytes to megabytes: 52,428,800 bytes / 1024 / 1024 = 50, which
-                    // is already refused below.
-                    var megabyte = drive.AvailableFreeSpace / 1024f / 1024f;
+                    // is already refused below. A network path has no drive and is not checked.
+                    var megabyte = drive == null ? float.MaxValue : drive.AvailableFreeSpace / 1024f / 1024f;
 
                     // This fails before any folder or file is created. CallbackMethod then shows
                     // the error modally while _outputThread is still null.
@@ -566,7 +566,7 @@ namespace Lorvolin.FaceMatching.UserControls
                             }
 
                             //検知顔画像のパス
-                            if (item.matchingFace.UriSource != null && !string.IsNullOrEmpty(item.matchingFace.UriSource.AbsoluteUri))
+                            if (item.matchingFace != null && item.matchingFace.UriSource != null && !string.IsNullOrEmpty(item.matchingFace.UriSource.AbsoluteUri))
                             {
                                 resultItem.DCTFaceImagePath = item.matchingFace.UriSource.AbsoluteUri;
                             }
@@ -576,7 +576,7 @@ namespace Lorvolin.FaceMatching.UserControls
                             }
 
                             //登録顔画像のパス
-                            if (item.registeredFace.UriSource != null && !string.IsNullOrEmpty(item.registeredFace.UriSource.AbsoluteUri))
+                            if (item.registeredFace != null && item.registeredFace.UriSource != null && !string.IsNullOrEmpty(item.registeredFace.UriSource.AbsoluteUri))
                             {
                                 resultItem.REGFaceImagePath = item.registeredFace.UriSource.AbsoluteUri;
                             }
@@ -896,10 +896,10 @@ namespace Lorvolin.FaceMatching.UserControls
             WordChangeCSV("H_SEARCHRESULTCAMERANAME", System.Net.WebUtility.HtmlEncode(resultData.CameraName), ref target);
 
             //顔画像1
-            string getDCTFacePath = ImageDownLoad(resultData.DCTFaceImagePath);
-            // This is null only when the image folder is missing; a failed download returns the
-            // fallback path.
-            if (getDCTFacePath == null)
+            // A row without an image URL shows "-"; otherwise null means the image folder is
+            // missing, since a failed download returns the fallback path.
+            string getDCTFacePath = string.IsNullOrEmpty(resultData.DCTFaceImagePath) ? null : ImageDownLoad(resultData.DCTFaceImagePath);
+            if (!string.IsNullOrEmpty(resultData.DCTFaceImagePath) && getDCTFacePath == null)
             {
                 _errorMessage = Properties.Resources.STR_FILE_NOT_FOUND_ERROR;
                 _outputFailureFlag = true;
@@ -907,18 +907,18 @@ namespace Lorvolin.FaceMatching.UserControls
                 return null;
             }
 
-            WordChange("H_SEARCHFACEIMAGE", getDCTFacePath.Replace(@"\", "/"), ref target);
+            WordChange("H_SEARCHFACEIMAGE", getDCTFacePath == null ? null : getDCTFacePath.Replace(@"\", "/"), ref target);
 
             //顔画像2
-            string getREGFacePath = ImageDownLoad(resultData.REGFaceImagePath);
-            if (getREGFacePath == null)
+            string getREGFacePath = string.IsNullOrEmpty(resultData.REGFaceImagePath) ? null : ImageDownLoad(resultData.REGFaceImagePath);
+            if (!string.IsNullOrEmpty(resultData.REGFaceImagePath) && getREGFacePath == null)
             {
                 _errorMessage = Properties.Resources.STR_FILE_NOT_FOUND_ERROR;
                 _outputFailureFlag = true;
 
                 return null;
             }
-            WordChange("H_ENTRYFACEIMAGE", getREGFacePath.Replace(@"\", "/"), ref target);
+            WordChange("H_ENTRYFACEIMAGE", getREGFacePath == null ? null : getREGFacePath.Replace(@"\", "/"), ref target);
 
             if (resultData.Unregist)
             {
@@ -1461,10 +1461,13 @@ namespace Lorvolin.FaceMatching.UserControls
                     return;//CallBackMethodへ
                 }
 
-                // WriteLine runs outside _lockobj, so a cancel can delete the image folder while
-                // the header is built. The Directory.Exists checks in SaveBitmap and ImageDownLoad
-                // then return null, and a null here means the error fields are already set.
-                string firsthalf = WriteLine(html, date);//置き換えるべきところを置き換えた文章line
+                // WriteLine runs inside _lockobj, like each row, so a cancel waits for the header.
+                // A null here means the error fields are already set.
+                string firsthalf = null;
+                lock (_lockobj)
+                {
+                    firsthalf = WriteLine(html, date);//置き換えるべきところを置き換えた文章line
+                }
                 if (firsthalf == null)
                 {
                     return;
@@ -1510,9 +1513,17 @@ namespace Lorvolin.FaceMatching.UserControls
                     }
                 }
 
-                // The document reaches disk only here, in one write. Every earlier return leaves
-                // an empty file, which the cleanup in CallbackMethod removes.
-                _writeHTMLFile.WriteLine(tempfirst[0] + linenew.ToString() + templast[1]);
+                // The document reaches disk only here, in one write, under the lock and only if no
+                // cancel has closed the writer. Every earlier return leaves an empty file, which
+                // the cleanup in CallbackMethod removes.
+                lock (_lockobj)
+                {
+                    if (_outputCancelFlag)
+                    {
+                        return;
+                    }
+                    _writeHTMLFile.WriteLine(tempfirst[0] + linenew.ToString() + templast[1]);
+                }
 
                 CommonUtil.Log("FaceMatching", CommonUtil.Level.Debug, "HTML出力終了");
 
