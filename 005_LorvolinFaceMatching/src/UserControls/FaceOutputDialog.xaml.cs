@@ -1015,7 +1015,9 @@ namespace Lorvolin.FaceMatching.UserControls {
                 BitmapEncoder encoder = new BmpBitmapEncoder();
                 encoder.Frames.Add(BitmapFrame.Create(bitmapImage));
                 encoder.Save(ms);
-                bitmap = new Bitmap(ms);
+                using (Bitmap streamBitmap = new Bitmap(ms)) {
+                    bitmap = new Bitmap(streamBitmap);
+                }
 
                 ms.Close();
                 if (ms != null) {

@@ -331,6 +331,7 @@ namespace Lorvolin.FaceMatching.UserControls
 				this._outputCancelFlag = false;
 				this._outputFailureFlag = false;
 				this._getImageFlag = true;
+				this._getImagePathList.Clear();
 				this._outputFlag = true;
 				this.progressBar.Value = 0d;
 				this._strDayFormat = strDayFormat;
@@ -1040,7 +1041,10 @@ namespace Lorvolin.FaceMatching.UserControls
 				BitmapEncoder encoder = new BmpBitmapEncoder();
 				encoder.Frames.Add(BitmapFrame.Create(bitmapImage));
 				encoder.Save(stream);
-				bitmap = new DrawingBitmap(stream);
+				using (DrawingBitmap streamBitmap = new DrawingBitmap(stream))
+				{
+					bitmap = new DrawingBitmap(streamBitmap);
+				}
 				stream.Close();
 
 				if (stream != null)

@@ -1302,7 +1302,10 @@ namespace Lorvolin.FaceMatching.UserControls
                 encoder.Frames.Add(BitmapFrame.Create(bitmapImage));
 
                 encoder.Save(stream);
-                returnBitmap = new System.Drawing.Bitmap(stream);
+                using (System.Drawing.Bitmap streamBitmap = new System.Drawing.Bitmap(stream))
+                {
+                    returnBitmap = new System.Drawing.Bitmap(streamBitmap);
+                }
 
                 stream.Close();
 
