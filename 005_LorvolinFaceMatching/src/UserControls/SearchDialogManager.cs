@@ -349,6 +349,13 @@ namespace Lorvolin.FaceMatching.UserControls
             }
             catch (Exception ex)
             {
+                //キャンセルによるスレッド中断はエラーとして扱わない
+                // ExecProcess wraps the abort in FaceMatchingException, so the thread state is
+                // checked rather than the exception type.
+                if ((Thread.CurrentThread.ThreadState & ThreadState.AbortRequested) != 0)
+                {
+                    return;
+                }
                 BetweenThreadVariable.IsException = true;
                 BetweenThreadVariable.Exception = new FaceMatchingException(ex);
                 //処理中ダイアログ閉じるように指定
