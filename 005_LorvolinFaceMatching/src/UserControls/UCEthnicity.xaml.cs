@@ -19,7 +19,7 @@ namespace Lorvolin.FaceMatching.UserControls
         /// 人種
         /// </summary>
         public static readonly DependencyProperty EthnicityComboProperty =
-        DependencyProperty.Register("EthnicityCombo", typeof(string), typeof(UCTimeLineIcon),
+        DependencyProperty.Register("EthnicityCombo", typeof(string), typeof(UCEthnicity),
         new UIPropertyMetadata("0"));
 
 

@@ -77,7 +77,7 @@ namespace Lorvolin.FaceMatching.UserControls
         }
 
         public static readonly DependencyProperty CurrentPageProperty = DependencyProperty.Register(
-            "CurrentPage", typeof(string), typeof(UCSimilarityPanel), new UIPropertyMetadata("1"));
+            "CurrentPage", typeof(string), typeof(UCPageControler), new UIPropertyMetadata("1"));
 
         public string CurrentPage
         {
