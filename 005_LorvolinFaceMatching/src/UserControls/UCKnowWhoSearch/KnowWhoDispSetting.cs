@@ -577,7 +577,7 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
                         // Moves the caret back by the number of characters removed. Example:
                         // "ab-c|" with the caret at 4 becomes "abc", so the caret goes to 4 - (4 -
                         // 3) = 3, just after the "c".
-                        index = index - (tb.Text.Length - str.Length);
+                        index = Math.Max(0, index - (tb.Text.Length - str.Length));
 
                         tb.Text = str;
                         tb.CaretIndex = index;
