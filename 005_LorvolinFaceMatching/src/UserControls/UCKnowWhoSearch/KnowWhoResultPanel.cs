@@ -294,6 +294,7 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
                         // A new collection is always assigned, even when the old one was null or
                         // empty, so SetKnowWhoResult can always Add to it.
                         this.KnowWhoDataList = new ObservableCollection<KnowWhoData>();
+                        SelectedItem = null;
                     }
                     catch (Exception ex)
                     {
