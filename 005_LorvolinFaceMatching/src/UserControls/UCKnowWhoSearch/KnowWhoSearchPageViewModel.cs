@@ -34,6 +34,7 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
             {
                 _isThreading = true;
             }
+            int nPreFMUnitVersion = CommonUtil.SettingNotifyItem.FMUnitVersion;
             try
             {
                 // Clears any exception left from an earlier run so that CheckException below only
@@ -46,9 +47,9 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
                 FMUnit obj = _objSelectedServer;
 
                 // The global FMUnitVersion is switched to the selected server's version for the
-                // duration of the search and restored near the end. It is not restored on the
-                // busy/NG return or when an exception is thrown.
-                int nPreFMUnitVersion = CommonUtil.SettingNotifyItem.FMUnitVersion;
+                // duration of the search and restored near the end. The finally block also
+                // restores it on the busy/NG return or when an exception is thrown.
+                nPreFMUnitVersion = CommonUtil.SettingNotifyItem.FMUnitVersion;
                 CommonUtil.SettingNotifyItem.FMUnitVersion = CommonUtil.GetServerVersion(obj.IPAddr, obj.Port);
 
                 JsonUtil jsonUtil = new JsonUtil();
@@ -121,7 +122,7 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
 
                 // The over-100 warning applies only to text-only searches. When a face image is
                 // sent, the count is not checked.
-                if (objSearchInfo.SendFace1 == null && objSearchInfo.SendFace2 == null)
+                if (data != null && objSearchInfo.SendFace1 == null && objSearchInfo.SendFace2 == null)
                 {
                     // As an example, a data_count of "250" sets ErrorMessage to STR_09_104 with
                     // "100" filled in. The data is still returned and shown.
@@ -133,9 +134,13 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
                 }
 
                 // data_count may arrive as a string or as a number, so it is normalised before
-                // comparing it with zero.
+                // comparing it with zero; a null reply counts as zero.
                 dynamic objDataCount;
-                if (data.data_count is string)
+                if (data == null)
+                {
+                    objDataCount = 0;
+                }
+                else if (data.data_count is string)
                 {
                     objDataCount = int.Parse(data.data_count);
                 }
@@ -253,6 +258,7 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
             }
             finally
             {
+                CommonUtil.SettingNotifyItem.FMUnitVersion = nPreFMUnitVersion;
                 _isThreading = false;
             }
 
