@@ -62,8 +62,7 @@ namespace Lorvolin.FaceMatching.UserControls
                 {
                     TreeInfo cameraInfo = null;
                     // The camera is matched by guid. If no camera matches, cameraInfo stays null
-                    // and reading dispName further on throws, which aborts the whole panel through
-                    // the catch.
+                    // and the row is shown with an empty camera name.
                     foreach (TreeInfo camItem in cameraList)
                     {
                         if (camItem.guid == items.guid)
@@ -136,7 +135,7 @@ namespace Lorvolin.FaceMatching.UserControls
                         items.age,
                         items.sex,
                         items.race,
-                        cameraInfo.dispName,
+                        cameraInfo != null ? cameraInfo.dispName : "",
                         items.category,
                         items.area,
                         items.detect_status,
