@@ -834,9 +834,9 @@ namespace Lorvolin.FaceMatching.UserControls
 
                             VideoDropInfo vInfo = new VideoDropInfo();
                             vInfo.guid = currentItem.guid;
-                            // The displayed timestamp text is parsed with the current culture. It
-                            // must be readable in the format set by UpdateDateTime.
-                            vInfo.playDateTime = DateTime.Parse(currentItem.timestamp);
+                            // The stored timestamp value is used directly, so the display format
+                            // set by UpdateDateTime does not affect it.
+                            vInfo.playDateTime = currentItem.timestampDatetime;
                             dropInfo.V_info = vInfo;
 
                             PersonDropInfo pInfo = new PersonDropInfo();
