@@ -106,7 +106,7 @@ namespace Lorvolin.FaceMatching.UserControls
                 {
                     // A page past the end is clamped to the start of the last page. For example,
                     // with 10 per page, 25 items and page 5, the offset becomes 20. With exactly
-                    // 30 items it becomes 30, which gives an empty page.
+                    // 30 items it becomes 20, the start of the last page.
                     int pageindex = page * ItemCountPerPage;
 
                     if (pageindex < TotalItemCount)
@@ -114,7 +114,7 @@ namespace Lorvolin.FaceMatching.UserControls
                     }
                     else
                     {
-                        pageindex = TotalItemCount / ItemCountPerPage * ItemCountPerPage;
+                        pageindex = (TotalItemCount - 1) / ItemCountPerPage * ItemCountPerPage;
                     }
                     // The page request always uses type "1", whatever the server version, unlike
                     // the count request above.
