@@ -185,6 +185,25 @@ namespace Lorvolin.FaceMatching.UserControls
             try
             {
                 RefferPersonData Item = (RefferPersonData)uCRegistFaceSelectList1.registerListview.SelectedItem;
+                // With no row selected, for example after a page change reloads the list, the
+                // details of a face taken from the list are cleared, as on a new search.
+                if (Item == null)
+                {
+                    if (!m_blnSelectImageFromSnap)
+                    {
+                        selectBorder.Visibility = Visibility.Hidden;
+                        selectImage.Source = null;
+                        textBox1.Text = string.Empty;
+                        textBox2.Text = string.Empty;
+                        textBox3.Text = string.Empty;
+                        manRaddioButton.IsChecked = false;
+                        womanRaddioButton.IsChecked = false;
+                        unknownRaddioButton.IsChecked = false;
+                        okButton.IsEnabled = false;
+                        uCRegistFaceSelectList1.mnu_FaceToSearchTarget.IsEnabled = false;
+                    }
+                    return;
+                }
 
                 selectBorder.Visibility = Visibility.Visible;
                 selectBorder.BorderBrush = Brushes.Lime;
