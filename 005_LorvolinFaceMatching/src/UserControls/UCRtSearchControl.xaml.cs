@@ -225,7 +225,7 @@ namespace Lorvolin.FaceMatching.UserControls
                     genderText.Text = tmpStr = null;
                     ageText.Text = tmpStr = null;
                     explain.Text = tmpStr = null;
-                    explain.ToolTip = explain;
+                    explain.ToolTip = remarks;
                     f_flg = false;
                     MenuDelete1.IsEnabled = false;
                 }
