@@ -191,7 +191,7 @@ namespace Lorvolin.FaceMatching.UserControls
                 if (files != null)
                 {
                     //パスの拡張子を取得し、jpg,png,bmpの場合APIにかけます
-                    if (Path.GetExtension(files[0]) == ".jpg" || Path.GetExtension(files[0]) == ".png" || Path.GetExtension(files[0]) == ".bmp")
+                    if (Path.GetExtension(files[0]).ToLowerInvariant() == ".jpg" || Path.GetExtension(files[0]).ToLowerInvariant() == ".png" || Path.GetExtension(files[0]).ToLowerInvariant() == ".bmp")
                     {
                         //テキストボックスを初期化し値を設定します
                         this.dialogTB.Clear();
@@ -355,6 +355,8 @@ namespace Lorvolin.FaceMatching.UserControls
                 // 表示初期値設定
                 this.previewImage.Source = new BitmapImage(new Uri("/Lorvolin.FaceMatching;Component/Resources/gender_unknown_2.png", UriKind.Relative));
                 this.previewBorder.BorderBrush = null;
+                this.s_flg = false;
+                this.okButton.IsEnabled = false;
 
                 // The result array is sized to MCT_MAX_DETECT_NUM and filled with instances before
                 // the call, since ExecDetect writes into it and reports the count in face_num.
@@ -398,7 +400,7 @@ namespace Lorvolin.FaceMatching.UserControls
                 }
 
                 // 画像を取得して配列へ格納
-                BitmapFrame tmpFrame = BitmapFrame.Create(new Uri(fileName, UriKind.Relative));
+                BitmapFrame tmpFrame = BitmapFrame.Create(new Uri(fileName, UriKind.RelativeOrAbsolute));
                 this.images = new ImageSource[len];
                 this.borders = new Border[len];
                 
@@ -631,6 +633,7 @@ namespace Lorvolin.FaceMatching.UserControls
                     this.s_flg = true;
 
                     initializesStatus();
+                    this.okButton.IsEnabled = true;
                     // The empty slots are rebuilt because initializesStatus clears every list
                     // item.
                     for (int i = 0; i < MinPictureNum; i++)
