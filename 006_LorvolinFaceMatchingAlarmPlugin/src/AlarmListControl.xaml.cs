@@ -387,8 +387,8 @@ namespace Lorvolin.FaceMatching.AlarmPlugin
             foreach ( var alarmData in guidArray )
             {
 
-                // Every alarm passed the camera filter in DispData, but if GetCameraEntity returns
-                // null, camera.Name throws and the whole rebuild stops.
+                // Every alarm passed the camera filter in DispData; if GetCameraEntity returns null
+                // all the same, the row is shown without a camera name.
                 Entity camera = GenetecSdkUtil.GetCameraEntity( Sdk, alarmData.guid );
 
                 AlarmStackPanel sp_total = new AlarmStackPanel( 110, 640, Orientation.Horizontal );
@@ -433,7 +433,7 @@ namespace Lorvolin.FaceMatching.AlarmPlugin
 
                 camera_name.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
                 camera_name.TextWrapping = System.Windows.TextWrapping.Wrap;
-                camera_name.Text = camera.Name;
+                camera_name.Text = camera != null ? camera.Name : null;
 
                 camera_sp.Children.Add( camera_name );
 

@@ -494,12 +494,14 @@ namespace Lorvolin.FaceMatching.UserControls {
                             DateTime d = DateTime.Parse(tnObj.s_shot_date, System.Globalization.CultureInfo.InvariantCulture);
                             sr.DateTime = DateTimeToString(d, _strDayFormat, culture);
 
+                            // A camera that cannot be resolved leaves the name and the area null,
+                            // which the report shows as "-".
                             Camera camera = (Camera)GenetecSdkUtil.GetCameraEntity(_sdk, tnObj.keyGUID);
-                            sr.CameraName = camera.Name;
+                            sr.CameraName = camera != null ? camera.Name : null;
 
                             // The area column is filled only when areas are enabled. Otherwise
                             // AreaName stays null.
-                            if (CommonUtil.IsEnableArea(CommonUtil.GetAsmSDK())) {
+                            if (camera != null && CommonUtil.IsEnableArea(CommonUtil.GetAsmSDK())) {
                                 sr.AreaName = GetCamAreaName(camera.Guid);
                             }
 

@@ -180,9 +180,9 @@ namespace Lorvolin.FaceMatching.UserControls
                         icon.GetTime = item.d_shot_date.ToString(GetTimeFormat());
                         icon.d_shotDate = item.d_shot_date;
                         // The cast assumes keyGUID resolves to a camera. If the lookup returns
-                        // null, reading Name throws, and the whole page fails in the catch below.
+                        // null, the icon gets no tooltip.
                         Genetec.Sdk.Entities.Camera camera = (Genetec.Sdk.Entities.Camera)Utilitys.GenetecSdkUtil.GetCameraEntity(this.Sdk, item.keyGUID);
-                        icon.ToolTip = camera.Name;
+                        icon.ToolTip = camera != null ? camera.Name : null;
                         // A leading asterisk on the time marks a shot taken during daylight saving
                         // time.
                         if (item.summertime)
@@ -269,6 +269,10 @@ namespace Lorvolin.FaceMatching.UserControls
                 }
                 else
                 {
+                    // The previous search's thumbnails are dropped, so they are not shown as
+                    // results of this one.
+                    p.DisplayItems = null;
+                    p.ThumbnailList.ItemsSource = null;
                     p.searchedFlg = true;
                     this.uCPageControler1.MaxPageValue = 0m;
                     this.uCPageControler1.textDataCount.Content = "0";
@@ -309,11 +313,13 @@ namespace Lorvolin.FaceMatching.UserControls
 
                 UCSimilarityParts p = this.uCSimilarityParts1;
                 UCTimeLineIcon[] current = (UCTimeLineIcon[])p.ThumbnailList.ItemsSource;
-                UCTimeLineIcon[] next = p.SimilarityChange(p.DisplayItems, simixInput, ethsCmbInput);
+                // Before any search and after ClearPanel there are no items to filter, and the list
+                // stays empty.
+                UCTimeLineIcon[] next = p.DisplayItems == null ? null : p.SimilarityChange(p.DisplayItems, simixInput, ethsCmbInput);
                 // ItemsSource is only replaced when the filtered sequence differs, which avoids
                 // rebuilding the list, and losing the scroll position, when the filter change has
                 // no effect.
-                if (!System.Linq.Enumerable.SequenceEqual(current, next))
+                if (current == null || next == null || !System.Linq.Enumerable.SequenceEqual(current, next))
                 {
                     p.ThumbnailList.ItemsSource = next;
                 }
