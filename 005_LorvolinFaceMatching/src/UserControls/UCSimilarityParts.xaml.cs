@@ -83,7 +83,7 @@ namespace Lorvolin.FaceMatching.UserControls
                               (data.Similarity == "-" || Double.Parse(data.Similarity) >= Double.Parse(similarity)) && int.Parse(data.EthnicityCode) == int.Parse(ethnicity) :
                               data.Similarity == "-" || Double.Parse(data.Similarity, CultureInfo.InvariantCulture) >= Double.Parse(similarity, CultureInfo.InvariantCulture)
 
-                        orderby data.Similarity descending, data.shotDate descending
+                        orderby (data.Similarity == "-" ? Double.MinValue : Double.Parse(data.Similarity, CultureInfo.InvariantCulture)) descending, data.shotDate descending
                         select data;
             }
             catch (Exception err)
