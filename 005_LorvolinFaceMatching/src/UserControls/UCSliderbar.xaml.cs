@@ -188,7 +188,7 @@ namespace Lorvolin.FaceMatching.UserControls
         /// </summary>
         public static readonly DependencyProperty SliderSimilarityProperty =
         DependencyProperty.Register(
-        "SliderSimilarity", typeof(string), typeof(UCTimeLineIcon),
+        "SliderSimilarity", typeof(string), typeof(UCSliderbar),
         new UIPropertyMetadata("0.00"));
 
         #region 警戒度合の値
