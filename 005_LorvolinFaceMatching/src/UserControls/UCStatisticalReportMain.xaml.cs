@@ -76,7 +76,7 @@ namespace Lorvolin.FaceMatching.UserControls
                     chartParam.WomenButtonMode = this.parentControl.ParentChartParam.WomenButtonMode;
                     chartParam.StackButtonMode = this.parentControl.ParentChartParam.StackButtonMode;
                     chartParam.RatioChartKind = this.parentControl.ParentChartParam.RatioChartKind;
-                    this.SetAgeVisibleKind(chartParts);                                 // 年齢別の表示・非表示種別を設定
+                    this.SetAgeVisibleKind(chartParts, chartParam);                     // 年齢別の表示・非表示種別を設定
                     this.SetRadioButton(chartParam);                                    // ラジオボタン初期設定
 
                 }
@@ -88,12 +88,29 @@ namespace Lorvolin.FaceMatching.UserControls
                 // This must be cleared before the index is set below. Setting SelectedIndex can
                 // raise SelectionChanged, which redraws with the current ChartParam.
                 ChartParam.ColumnChartFlg = false;
+                // The calendar must be set up before the index is set and before UpdateView,
+                // because the titles and charts read CalendarDate, which is filled there.
+                this.SetReportCalendar(chartParam, selectedDate, selectedMonth);
                 // If the index equals ChartParam.ChartKind, the selection handler skips its
                 // redraw. The explicit UpdateView below covers that case.
                 this.reportCombo.SelectedIndex = this.parentControl.ParentChartParam.ChartKind;
-                // The calendar must be set up before UpdateView, because the titles and charts
-                // read CalendarDate, which is filled there.
-                this.SetReportCalendar(chartParam, selectedDate, selectedMonth);
+                if (reportKind == ChartParameter.MODE_AGEANDGENDER)
+                {
+                    // ラジオボタンを保存済みの表示種別に合わせる
+                    int ratioKind = this.parentControl.ParentChartParam.RatioChartKind;
+                    if (ratioKind == 0)
+                    {
+                        this.titleRadioButton.IsChecked = true;
+                    }
+                    else if (ratioKind == 1)
+                    {
+                        this.countingRadioButton.IsChecked = true;
+                    }
+                    else if (ratioKind == 2)
+                    {
+                        this.ratioRadioButton.IsChecked = true;
+                    }
+                }
 
                 this.ColumnChangeFlag = true;
                 this.UpdateView(graphData, chartParam, this.ColumnChangeFlag);
@@ -821,6 +838,13 @@ namespace Lorvolin.FaceMatching.UserControls
                 Dictionary<int, bool> visibleKind = new Dictionary<int, bool>();
                 System.Windows.Controls.CheckBox[] checkBox = new System.Windows.Controls.CheckBox[columnChartSet.Count];
                 int count = 0;
+                if (this.WaitingCheckBox != null)
+                {
+                    foreach (System.Windows.Controls.CheckBox oldCheck in this.WaitingCheckBox)
+                    {
+                        this.waitingChBoxPanel.Children.Remove(oldCheck);
+                    }
+                }
                 // The checkboxes are built from the column set in reverse key order, so the first
                 // checkbox in the panel stands for the last entry. With three entries, checkbox 0
                 // shows the text of key 2 and checkbox 2 shows key 0.
@@ -1036,6 +1060,7 @@ namespace Lorvolin.FaceMatching.UserControls
                     this.stackButton.Visibility = Visibility.Hidden;
                     // チェックON
                     this.ratioButton.IsChecked = true;
+                    this.stackButton.IsChecked = false;
                     this.parentControl.ParentChartParam.StackButtonMode = false;
                     // 性別毎ラジオボタンの値を見て、
                     // Visibilityを切り替える
@@ -1048,8 +1073,9 @@ namespace Lorvolin.FaceMatching.UserControls
                             // チェックON
                             this.totalButton.IsChecked = true;
                             this.parentControl.ParentChartParam.GenderButtonMode = false;
-                            // genderButton was not unchecked here, so its IsChecked value is what
+                            // genderButton is unchecked here, so its IsChecked value is what
                             // ends up in ChartParam.GenderButtonMode.
+                            this.genderButton.IsChecked = false;
                             ChartParam.GenderButtonMode = (bool)this.genderButton.IsChecked;
 
                         }
@@ -1100,6 +1126,7 @@ namespace Lorvolin.FaceMatching.UserControls
 
                     // チェックON
                     this.totalButton.IsChecked = true;
+                    this.genderButton.IsChecked = false;
                     this.parentControl.ParentChartParam.GenderButtonMode = false;
 
                 }
