@@ -171,9 +171,9 @@ namespace Lorvolin.FaceMatching.UserControls
                                         parentControl.ParentChartParam.UnknownButtonMode = (bool)statisticalReport.unknownCheck.IsChecked;
                                         parentControl.ParentChartParam.StackButtonMode = (bool)statisticalReport.stackButton.IsChecked;
                                         parentControl.ParentChartParam.GenderButtonMode = (bool)statisticalReport.genderButton.IsChecked;
-                                        if (statisticalReport.titleRadioButton.IsChecked == true) parentControl.ParentChartParam.RatioChartKind = 1;
-                                        else if (statisticalReport.countingRadioButton.IsChecked == true) parentControl.ParentChartParam.RatioChartKind = 2;
-                                        else if (statisticalReport.ratioRadioButton.IsChecked == true) parentControl.ParentChartParam.RatioChartKind = 0;
+                                        if (statisticalReport.titleRadioButton.IsChecked == true) parentControl.ParentChartParam.RatioChartKind = 0;
+                                        else if (statisticalReport.countingRadioButton.IsChecked == true) parentControl.ParentChartParam.RatioChartKind = 1;
+                                        else if (statisticalReport.ratioRadioButton.IsChecked == true) parentControl.ParentChartParam.RatioChartKind = 2;
                                         
                                         //パラメータの初期化
                                         SetChartParamFromParent(ChartParam);
@@ -395,6 +395,7 @@ namespace Lorvolin.FaceMatching.UserControls
                 else
                 {
                     statisticalReport.ratioButton.IsChecked = true;
+                    statisticalReport.stackButton.IsChecked = false;
                     if (statisticalReport.ratioButton.Visibility == Visibility.Hidden)
                     {
                         statisticalReport.ratioButton.Visibility = Visibility.Visible;
@@ -462,6 +463,7 @@ namespace Lorvolin.FaceMatching.UserControls
                     else
                     {
                         statisticalReport.totalButton.IsChecked = true;
+                        statisticalReport.genderButton.IsChecked = false;
                         if (statisticalReport.totalButton.Visibility == Visibility.Hidden)
                         {
                             statisticalReport.totalButton.Visibility = Visibility.Visible;
