@@ -175,6 +175,7 @@ namespace Lorvolin.FaceMatching.UserControls
                     ScrollViewer scrollViewer = GetScrollViewer(this.pictureList);
                     if (scrollViewer != null)
                     {
+                        scrollViewer.PreviewMouseLeftButtonDown -= new System.Windows.Input.MouseButtonEventHandler(this.scrollLabel_PreviewMouseLeftButtonDown);
                         scrollViewer.PreviewMouseLeftButtonDown += new System.Windows.Input.MouseButtonEventHandler(this.scrollLabel_PreviewMouseLeftButtonDown);
                     }
                 }
