@@ -228,9 +228,10 @@ namespace Lorvolin.FaceMatching.UserControls
                 this.orgCameraList = CameraList;
 
                 // The originals are stored before the null check, so a null list also clears
-                // orgItemDataList. saveDataList still keeps the icons from the previous call.
+                // orgItemDataList. saveDataList is cleared as well.
                 if (ItemDataList == null)
                 {
+                    saveDataList = null;
                     return;
                 }
 
@@ -380,6 +381,7 @@ namespace Lorvolin.FaceMatching.UserControls
                 this.nowDispItemDataList = itemDataList;
                 if (itemDataList == null)
                 {
+                    ClearPanel();
                     return;
                 }
 
@@ -541,18 +543,18 @@ namespace Lorvolin.FaceMatching.UserControls
 
                     if (!firstRow)
                     {
-                        // pan is added to headList here and again after the loop, so the same
-                        // StackPanel instance appears twice in HeaderList.ItemsSource when data
-                        // exists. SetListDateTimeFormat and SetPicSize then visit its labels
-                        // twice, which leaves the result the same because both writes are
-                        // idempotent.
+                        // pan is added to headList here once. After the loop it is added only
+                        // when no row had data, so it appears once in HeaderList.ItemsSource.
                         headList.Add(pan);
                         firstRow = true;
                     }
                 }
                 // 最終行のダミー
                 pan.Children.Add(CreateDummyLabel(40, 50, false));
-                headList.Add(pan);
+                if (!firstRow)
+                {
+                    headList.Add(pan);
+                }
 
                 uCTimelineParts1.List.ItemsSource = dataList;
                 uCTimelineParts1.HeaderList.ItemsSource = headList;
