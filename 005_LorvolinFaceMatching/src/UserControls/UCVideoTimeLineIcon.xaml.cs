@@ -161,7 +161,7 @@ namespace Lorvolin.FaceMatching.UserControls
                 if (!this.m_isDragging &&
             e.LeftButton == MouseButtonState.Pressed)
                 {
-                    Point position = e.GetPosition(sender as UserControl);
+                    Point position = e.GetPosition(null);
 
                     // A drag starts only after the pointer passes the system's minimum drag
                     // distance on either axis. This keeps an ordinary click or right-click from
