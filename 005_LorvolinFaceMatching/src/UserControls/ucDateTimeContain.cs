@@ -17,7 +17,7 @@ namespace Lorvolin.FaceMatching.UserControls
         /// <summary>時刻型</summary>
         protected const int TIME_TYPE = 0;
         /// <summary>ユーザー用日時フォーマット</summary>
-        protected string m_strDayFormat = "yyy/MM/dd HH:mm:ss";
+        protected string m_strDayFormat = "yyyy/MM/dd HH:mm:ss";
         /// <summary>言語型</summary>
         protected int m_intLangtype = LANG_TYPE;
         /// <summary>日付型</summary>
@@ -65,8 +65,7 @@ namespace Lorvolin.FaceMatching.UserControls
         {
             //フォーマットをもとに日時変換する
             String sformat = m_strDayFormat;
-            // The format holds "yyy" (three y), so a year is read and written without zero-padding
-            // to four digits.
+            // The format holds "yyyy" (four y), so a year is read and written as four digits.
             String sculture = null;
             DateTime dt = DateTime.Now;
 
