@@ -187,6 +187,8 @@ namespace FaceMatching.Tests
                 Assert.Equal(new[] { SecondAddress }, nodes);
                 Assert.True(CameraInfo.GetServerCameraInfo(unit, out cameras));
                 Assert.Equal(new[] { _role.CameraId }, cameras);
+                Assert.True(CommonUtil.GetFMNodeList(unit, out nodes));
+                Assert.Equal(new[] { SecondAddress }, nodes);
             }
         }
 

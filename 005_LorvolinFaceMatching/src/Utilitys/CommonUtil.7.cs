@@ -33,6 +33,7 @@ namespace Lorvolin.FaceMatching.Utilitys
             if (m_fmNodeList.ContainsKey(fmunit.IPAddr))
             {
                 fmNodeInfo = m_fmNodeList[fmunit.IPAddr];
+                bReturn = true;
             }
             else
             {
@@ -94,8 +95,7 @@ namespace Lorvolin.FaceMatching.Utilitys
                 }
             }
 
-            // A cache hit returns false even though the cached list is handed back, so callers
-            // cannot use the return value alone to tell whether node addresses are available.
+            // A cache hit returns true and hands back the cached list.
             return bReturn;
         }
     }
