@@ -29,8 +29,8 @@ namespace Lorvolin.FaceMatching.Utilitys
             operationMode = string.Empty;
             serverVersion = string.Empty;
             interfaceVersion = 0;
-            // A cache hit returns false (ret is still false here); only a fresh fetch reports
-            // true, so callers cannot treat false as failure alone.
+            // A cache hit returns true with the cached values; a fresh fetch reports true
+            // unless it throws.
             if (m_moreFmUnitInfo.ContainsKey(fmunit.IPAddr))
             {
                 MoreFmUnitInfo moreFmUnitInfo = m_moreFmUnitInfo[fmunit.IPAddr];
@@ -38,7 +38,7 @@ namespace Lorvolin.FaceMatching.Utilitys
                 operationMode = moreFmUnitInfo.OperationMode;
                 serverVersion = moreFmUnitInfo.ServerVersion;
                 interfaceVersion = moreFmUnitInfo.InterfaceVersion;
-                return ret;
+                return true;
             }
             try
             {
