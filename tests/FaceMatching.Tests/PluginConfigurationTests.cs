@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -136,6 +137,16 @@ namespace FaceMatching.Tests
         {
             Assert.Equal(90, CommonUtil.GetAsInt("JpegQuality"));
             Assert.Equal(1.0f, CommonUtil.GetAsFloat("SimSrhDefValue"));
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                Assert.Equal(1.0f, CommonUtil.GetAsFloat("SimSrhDefValue"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
             Assert.False(CommonUtil.CheckXMLInDataExist("SimSrhDefValue"));
             Assert.Equal("", XmlConfig.GetConstantXmlInfo("NoSuchKey"));
             Assert.Equal("http", XmlConfig.GetXmlConfigInfo(XmlConfig.FaceMatchingConfigXmlConst.SRV_PROTCOL));

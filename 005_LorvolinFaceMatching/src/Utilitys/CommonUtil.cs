@@ -9,6 +9,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
@@ -68,11 +69,11 @@ namespace Lorvolin.FaceMatching.Utilitys
             }
 
             // Parsing uses the current culture, so the original text is tried first.
-            if(float.TryParse(strVal, out ret))
+            if(float.TryParse(strVal, NumberStyles.Float, CultureInfo.CurrentCulture, out ret))
             {
                 return ret;
             }
-            else if(float.TryParse(strValSwap, out ret))
+            else if(float.TryParse(strValSwap, NumberStyles.Float, CultureInfo.CurrentCulture, out ret))
             {
                 return ret;
             }
@@ -353,8 +354,8 @@ namespace Lorvolin.FaceMatching.Utilitys
                     try
                     {
                         // The category table and colours are cleared before parsing. A failure in
-                        // the middle therefore leaves them partly filled, while brokerInfo is
-                        // already set to a new, incomplete object.
+                        // the middle therefore leaves them partly filled, and brokerInfo is
+                        // reset to null so the next call reads the role again.
                         CategoryList.Clear();
                         AllRemoveCategoryColor();
                         brokerInfo = new FaceMatchingConfigV6Xml();
@@ -600,6 +601,7 @@ namespace Lorvolin.FaceMatching.Utilitys
                     }
                     catch(Exception ex)
                     {
+                        brokerInfo = null;
                         throw new FaceMatchingException(ex);
                     }
                 }

@@ -758,6 +758,7 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.Utilitys
                     }
                     catch (Exception ex)
                     {
+                        brokerInfo = null;
                         throw new FaceMatchingException(ex);
                     }
                 }
