@@ -37,6 +37,16 @@ namespace FaceMatching.Tests
             {
             }
             Assert.NotEqual("Jane Doe", other);
+
+            string unencrypted = null;
+            try
+            {
+                unencrypted = CryptgraphyAES.Encrypt("Jane Doe", "short key");
+            }
+            catch (Exception)
+            {
+            }
+            Assert.NotEqual("Jane Doe", unencrypted);
         }
 
         [Fact]

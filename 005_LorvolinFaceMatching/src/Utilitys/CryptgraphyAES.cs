@@ -62,7 +62,7 @@ namespace Lorvolin.FaceMatching.Utilitys
                 }
                 catch 
                 {
-                    return src;
+                    throw;
                 }
             }
             return null;
@@ -118,7 +118,7 @@ namespace Lorvolin.FaceMatching.Utilitys
                 }
                 catch
                 {
-                    return src;
+                    throw;
                 }
             }
             return null;
@@ -166,7 +166,7 @@ namespace Lorvolin.FaceMatching.Utilitys
                 }
                 catch
                 {
-                    return src;
+                    throw;
                 }
             }
             return null;
