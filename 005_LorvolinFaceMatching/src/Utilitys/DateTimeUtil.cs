@@ -145,7 +145,8 @@ namespace Lorvolin.FaceMatching.Utilitys
                 // DateTime.Parse runs before the empty check, so a null or empty argument throws
                 // here and is wrapped; the later IsNullOrEmpty test can never be false, and the
                 // default DateTime is never returned for empty input.
-                s_shot_date = DateTime.Parse(s_shot_date).ToString("yyyy-MM-ddTHH:mm:ss.fff");
+                s_shot_date = DateTime.Parse(s_shot_date, CultureInfo.CurrentCulture,
+                    DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal).ToString("yyyy-MM-ddTHH:mm:ss.fff");
 
                 if (!string.IsNullOrEmpty(s_shot_date))
                 {
