@@ -61,6 +61,7 @@ namespace Lorvolin.FaceMatching.Utilitys
 
         public BitmapImage GetImageFromBrokerSub(string imgId)
         {
+            WebResponse res = null;
             try
             {
                 //GETメッセージ
@@ -87,7 +88,7 @@ namespace Lorvolin.FaceMatching.Utilitys
                 Trace.WriteLine("Json.GetImageFromBroker() Res");
 
                 //レスポンス
-                WebResponse res = req.GetResponse();
+                res = req.GetResponse();
 
                 //ヘッダー情報を取り出す
                 WebHeaderCollection wenHeader = res.Headers;
@@ -191,11 +192,19 @@ namespace Lorvolin.FaceMatching.Utilitys
                 Trace.WriteLine("Exception :JsonUtil GetImageFromBroker " + e.InnerException);
                 return null;
             }
+            finally
+            {
+                if (res != null)
+                {
+                    res.Close();
+                }
+            }
         }
 
         public BitmapImage GetImageFromFMNodeById(string imgId, int kind, string serverAddr)
         {
             BitmapImage ret = null;
+            WebResponse res = null;
             try
             {
 
@@ -217,7 +226,7 @@ namespace Lorvolin.FaceMatching.Utilitys
                 newStream.Close();
 
                 //レスポンス
-                WebResponse res = req.GetResponse();
+                res = req.GetResponse();
 
                 //受信ストリーム取得
                 Stream resStream = res.GetResponseStream();
@@ -300,6 +309,13 @@ namespace Lorvolin.FaceMatching.Utilitys
                 // Failures here are rethrown wrapped in FaceMatchingException, not returned as
                 // null.
                 throw new FaceMatchingException(e);
+            }
+            finally
+            {
+                if (res != null)
+                {
+                    res.Close();
+                }
             }
         }
 

@@ -267,6 +267,15 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.Utilitys
                             " ,ErrorMessage = " + wex.Message);
                     }
                 }
+                finally
+                {
+                    // Closed here too, so a failure other than WebException while the body is
+                    // read (e.g. IOException) does not keep the connection.
+                    if (response != null)
+                    {
+                        response.Close();
+                    }
+                }
                 return responseData;
             }
             catch (Exception ex)
