@@ -388,6 +388,7 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.UserControls
             }
             catch (Exception ex)
             {
+                errmsg = Properties.Resources.STR_01_056;
                 ExceptionAfterProc.AfterProc(ex);
             }
             finally
@@ -406,8 +407,8 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.UserControls
                     {
                         int result = 0;
 
-                        // A non-empty error message means the server rejected the delete, so the
-                        // result is -1; exceptions caught above leave it empty and still report 0.
+                        // A non-empty error message means the server rejected the delete or an
+                        // exception was caught above, so the result is -1.
                         if (!string.IsNullOrEmpty(errmsg))
                         {
                             result = -1;
