@@ -487,11 +487,11 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.Utilitys
             float f0;
             // The original text is tried first under the current culture, and the swapped form
             // only if that fails.
-            if (float.TryParse(str, out f0))
+            if (float.TryParse(str, NumberStyles.Float, CultureInfo.CurrentCulture, out f0))
             {
                 return f0;
             }
-            if (float.TryParse(str1, out f0))
+            if (float.TryParse(str1, NumberStyles.Float, CultureInfo.CurrentCulture, out f0))
             {
                 return f0;
             }
@@ -631,8 +631,8 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.Utilitys
                 child_guid = child_enu.Current;
                 child_entity = sdk.GetEntity(child_guid);
 
-                Log("GetCamId: ", Level.Debug, child_entity.Name + "[name]");
-                Log("GetCamId: ", Level.Debug, child_entity.EntityType + "[type]");
+                Log("GetCamId: ", Level.Debug, child_entity?.Name + "[name]");
+                Log("GetCamId: ", Level.Debug, child_entity?.EntityType + "[type]");
                 Log("GetCamId: ", Level.Debug, child_guid + "[id]");
 
                 // GetEntity can return null for a GUID that cannot be resolved; such children are
@@ -718,7 +718,7 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.Utilitys
                         var TempRole = Sdk.GetEntity((System.Guid)roleRow[0]) as Role;
                         // The first role whose SubType is this plugin's identifier and which is
                         // running wins; stopped roles are ignored.
-                        if (TempRole != null & TempRole.SubType == FaceMatchingPluginDescriptor.PluginIdentifier & TempRole.RunningState == State.Running)
+                        if (TempRole != null && TempRole.SubType == FaceMatchingPluginDescriptor.PluginIdentifier && TempRole.RunningState == State.Running)
                         {
                             role = TempRole;
                             break;
@@ -825,7 +825,7 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.Utilitys
                     foreach (DataRow roleRow in result.Data.Rows)
                     {
                         var TempRole = Sdk.GetEntity((System.Guid)roleRow[0]) as Role;
-                        if (TempRole != null & TempRole.SubType == FaceMatchingPluginDescriptor.PluginIdentifier & TempRole.RunningState == State.Running)
+                        if (TempRole != null && TempRole.SubType == FaceMatchingPluginDescriptor.PluginIdentifier && TempRole.RunningState == State.Running)
                         {
                             role = TempRole;
                             break;
