@@ -54,7 +54,7 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.Utilitys
                 }
                 catch
                 {
-                    return src;
+                    throw;
                 }
             }
             return null;
@@ -102,7 +102,7 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.Utilitys
                 }
                 catch
                 {
-                    return src;
+                    throw;
                 }
             }
             return null;
@@ -148,7 +148,7 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.Utilitys
                 }
                 catch
                 {
-                    return src;
+                    throw;
                 }
             }
             return null;
