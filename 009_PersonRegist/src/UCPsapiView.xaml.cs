@@ -17,6 +17,7 @@ namespace PersonRegist
     public partial class UCPsapiView : UserControl
     {
         private UserPsapi _psapi = null;
+        private WindowsFormsHost _whost = null;
 
         /// <summary>
         /// http以外のエラー
@@ -56,6 +57,7 @@ namespace PersonRegist
                 // Error events are raised only with OnErrorEnable set to 1.
                 _psapi.OnErrorEnable = 1;
                 whost.Child = (System.Windows.Forms.Control)_psapi;
+                _whost = whost;
                 // Grid配置
                 gridBack.Children.Add(whost);
             }
@@ -77,9 +79,10 @@ namespace PersonRegist
             {
                 // The code is read by text position: the first two characters give the class ("-2"
                 // or "-3") and characters 6 to 8 give the detail; a negative code shorter than
-                // nine characters makes Substring throw.
-                string errtype = e.errorCode.ToString().Substring(0, 2);
-                int errCode = CommonUtil.GetInt(e.errorCode.ToString().Substring(6, 3));
+                // nine characters gives detail 0.
+                string codeText = e.errorCode.ToString();
+                string errtype = codeText.Substring(0, 2);
+                int errCode = codeText.Length >= 9 ? CommonUtil.GetInt(codeText.Substring(6, 3)) : 0;
 
                 // PSAPIエラー
                 if (errtype == "-2")
@@ -217,6 +220,12 @@ namespace PersonRegist
                 // The stream is stopped and closed before disposal, and the field is cleared so
                 // later calls see no player.
                 this.StopVideo();
+
+                if (_whost != null)
+                {
+                    gridBack.Children.Remove(_whost);
+                    _whost = null;
+                }
 
                 _psapi.Dispose();
                 _psapi = null;
