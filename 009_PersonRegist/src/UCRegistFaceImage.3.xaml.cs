@@ -93,6 +93,7 @@ namespace PersonRegist
 
                     // 登録画像詳細レスポンスの取得
                     personData.name = (string)response.first_name;
+                    lastNameTB.Text = (string)response.last_name;
                     personData.age = (string)response.age;
                     personData.remarks = (string)response.remarks;
                     personData.sensitivity = (string)response.threshold;

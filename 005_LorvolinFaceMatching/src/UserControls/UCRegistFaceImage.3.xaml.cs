@@ -68,7 +68,7 @@ namespace Lorvolin.FaceMatching.UserControls
                         }
                     }
 
-                    personData.name = item.first_name;
+                    personData.name = item.first_name + " " + item.last_name;
                     personData.age = item.age;
                     personData.remarks = item.remarks;
                     personData.sensitivity = item.threshold;
