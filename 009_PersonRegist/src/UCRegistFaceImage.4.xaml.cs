@@ -118,16 +118,22 @@ namespace PersonRegist {
                 dataCnt = detectMaxSize;
 
                 //検出した画像から顔を切り出してimagesに保存する
-                Bitmap tmpBitmap = new Bitmap(fileName);
+                Bitmap tmpBitmap;
+                using (Bitmap fileBitmap = new Bitmap(fileName)) {
+                    tmpBitmap = new Bitmap(fileBitmap);
+                }
                 picBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.Zoom;
+                System.Drawing.Image oldImage = picBox.Image;
                 picBox.Image = tmpBitmap;
+                if (oldImage != null)
+                    oldImage.Dispose();
 
                 // Arrays and tiles are sized to at least 5 even when fewer faces are found.
                 // dataCnt keeps the real detected count.
                 if (detectMaxSize < 5)
                     detectMaxSize = 5;
 
-                BitmapFrame tmpFrame = BitmapFrame.Create(new Uri(fileName, UriKind.Relative));
+                BitmapFrame tmpFrame = BitmapFrame.Create(new Uri(Path.GetFullPath(fileName), UriKind.Absolute), BitmapCreateOptions.IgnoreImageCache, BitmapCacheOption.OnLoad);
                 images = new ImageSource[detectMaxSize];
                 borders = new Border[detectMaxSize];
                 detectFacePoses = new System.Windows.Rect[detectMaxSize];

@@ -163,7 +163,7 @@ namespace Lorvolin.FaceMatching.UserControls
 				// 解像度維持のため、BitmapFrameから再生成
 				BitmapFrame objImageF =
 					BitmapFrame.Create(new System.Uri(fileName,
-													  UriKind.Relative));
+													  UriKind.RelativeOrAbsolute));
 
 				this.images = new ImageSource[intCount];
 				this.borders = new Border[intCount];
