@@ -117,9 +117,9 @@ namespace Lorvolin.FaceMatching.Utilitys
         /// <summary>
         /// 貼り付けテキストを検証するスタティックメソッド
         /// </summary>
-        /// <param name="qqq">コピーしたテキスト</param>
+        /// <param name="text">コピーしたテキスト</param>
         /// <returns>常にnull（貼り付けは行わない）</returns>
-        private static string ValidateValue(string qqq)
+        private static string ValidateValue(string text)
         {
             return null;
         }
