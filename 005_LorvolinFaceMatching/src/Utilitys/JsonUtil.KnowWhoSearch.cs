@@ -83,7 +83,7 @@ namespace Lorvolin.FaceMatching.Utilitys
                     {
                         // Each group string is wrapped separately, in list order. A null or empty
                         // list leaves sect_group out of the request entirely.
-                        arrayList.Add(new al<string>(str));
+                        arrayList.Add(new GroupEntry<string>(str));
                     }
 
                     // ToArray gives object[], which is written as a JSON array.

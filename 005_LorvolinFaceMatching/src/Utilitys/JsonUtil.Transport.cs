@@ -464,11 +464,11 @@ namespace Lorvolin.FaceMatching.Utilitys
     /// <summary>
     /// One entry of a JSON list: {"group": value} (sect_group of the people search).
     /// </summary>
-    public class al<T>
+    public class GroupEntry<T>
     {
         public T group { get; set; }
 
-        public al(T value)
+        public GroupEntry(T value)
         {
             group = value;
         }
