@@ -1,7 +1,7 @@
 namespace Lorvolin.FaceMatching.Utilitys
 {
     /// <summary>
-    /// CommonUtil: members that the pages and dialogs call and that were declared nowhere.
+    /// CommonUtil: the module names (ModName) and the category search switch that the pages and dialogs call.
     /// </summary>
     public static partial class CommonUtil
     {

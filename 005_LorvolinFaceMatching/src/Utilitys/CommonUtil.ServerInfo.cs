@@ -6,7 +6,8 @@ using Newtonsoft.Json.Linq;
 namespace Lorvolin.FaceMatching.Utilitys
 {
     /// <summary>
-    /// CommonUtil: the members that the user controls of part B (alarm list, registration, people search) call.
+    /// CommonUtil: the server information, the registration limit and the temporary JPEG folder that the alarm list,
+    /// registration and people-search controls call.
     /// </summary>
     public static partial class CommonUtil
     {

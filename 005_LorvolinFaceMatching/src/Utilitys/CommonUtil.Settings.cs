@@ -16,9 +16,8 @@ using Lorvolin.FaceMatching.Pages;
 namespace Lorvolin.FaceMatching.Utilitys
 {
     /// <summary>
-    /// CommonUtil: the members that the other parts call and that only the alarm plug-in's older
-    /// copy held (log, constants.xml reads, URLs, session, page GUIDs ...), and the state and
-    /// helpers that the 005 files use but declared nowhere.
+    /// CommonUtil: the log, constants.xml reads, server URLs, session, page GUIDs, categories and the
+    /// shared state and helpers that the pages, controls and the other parts use.
     /// </summary>
     public static partial class CommonUtil
     {

@@ -3,7 +3,7 @@ using System;
 namespace Lorvolin.FaceMatching.Utilitys
 {
     /// <summary>
-    /// CommonUtil: members that the user controls call and that were declared nowhere.
+    /// CommonUtil: the version-string conversion that the user controls call.
     /// </summary>
     public static partial class CommonUtil
     {

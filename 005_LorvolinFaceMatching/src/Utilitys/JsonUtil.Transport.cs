@@ -18,8 +18,7 @@ namespace Lorvolin.FaceMatching.Utilitys
 {
     /// <summary>
     /// JsonUtil: the transport (POST of a JSON body, response headers into InterfaceHeader), the
-    /// check key and the image helpers that only the alarm plug-in's older copy held, and the
-    /// members the 005 files call but declared nowhere.
+    /// check key, the MAC address and host name, and the image helpers.
     /// </summary>
     public partial class JsonUtil
     {
