@@ -48,7 +48,6 @@ namespace Lorvolin.FaceMatching.Pages
                 BetweenThreadVariable.CheckException();
 
                 // バージョン情報の取得01
-                fmUnitVersionBak = CommonUtil.SettingNotifyItem.FMUnitVersion;
                 // The server version is swapped into the shared setting for the duration of this
                 // search. It is put back when the search ends, on every path.
                 CommonUtil.SettingNotifyItem.FMUnitVersion = CommonUtil.GetServerVersion(funit.IPAddr, funit.Port);

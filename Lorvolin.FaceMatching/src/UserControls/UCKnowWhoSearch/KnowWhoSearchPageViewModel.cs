@@ -49,7 +49,6 @@ namespace Lorvolin.FaceMatching.UserControls.UCKnowWhoSearch
                 // The global FMUnitVersion is switched to the selected server's version for the
                 // duration of the search and restored near the end. The finally block also
                 // restores it on the busy/NG return or when an exception is thrown.
-                nPreFMUnitVersion = CommonUtil.SettingNotifyItem.FMUnitVersion;
                 CommonUtil.SettingNotifyItem.FMUnitVersion = CommonUtil.GetServerVersion(obj.IPAddr, obj.Port);
 
                 JsonUtil jsonUtil = new JsonUtil();
