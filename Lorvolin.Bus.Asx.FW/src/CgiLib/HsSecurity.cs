@@ -173,9 +173,9 @@ namespace Lorvolin.Bus.Asx.FW.CgiLib
                 uri += specialUri.Host;
                 uri += ":" + specialUri.Port.ToString();
                 uri += specialUri.AbsolutePath;
-                uri += specialUri.Fragment;
                 uri += ASPECIAL;
                 uri += query;
+                uri += specialUri.Fragment;
 
                 specialUri = new Uri(uri);
                 _current_encrypt = true;
@@ -207,9 +207,9 @@ namespace Lorvolin.Bus.Asx.FW.CgiLib
                     uri += specialUri.Host;
                     uri += ":" + specialUri.Port;
                     uri += specialUri.AbsolutePath;
-                    uri += specialUri.Fragment;
                     uri += ASPECIAL;
                     uri += query;
+                    uri += specialUri.Fragment;
                     return uri;
                 }
             }
