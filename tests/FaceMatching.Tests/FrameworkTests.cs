@@ -1,12 +1,15 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.IO;
+using System.IO.MemoryMappedFiles;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Threading;
 using Lorvolin.Bus.Asx.FW.APLogLib;
@@ -263,21 +266,39 @@ namespace FaceMatching.Tests
             device.Prefixes.Add("http://127.0.0.1:" + port + "/");
             device.Start();
             string requested = null;
-            device.BeginGetContext(result =>
+            AsyncCallback answer = result =>
             {
                 HttpListenerContext context = device.EndGetContext(result);
                 requested = context.Request.RawUrl;
                 context.Response.Close();
-            }, null);
+            };
+            device.BeginGetContext(answer, null);
             try
             {
                 Assert.Null(CgiSender.Instance.CallCgi(new HttpConnection("127.0.0.1", port), "DispCtl", "4", "cam1"));
                 Assert.Equal("/cgi-bin/dispctl.cgi?screen=4&pos1=cam1", requested);
+                // an override takes the place of the configured param of its name
+                device.BeginGetContext(answer, null);
+                CgiSender.Instance.CallCgi(new HttpConnection("127.0.0.1", port), "DispCtl", 1, new Dictionary<string, string> { { "screen", "9" } }, "cam1");
+                Assert.Equal("/cgi-bin/dispctl.cgi?screen=9&pos1=cam1", requested);
                 Assert.Throws<ArgumentException>(() => CgiSender.Instance.CallCgi(new HttpConnection("127.0.0.1", port), "NoSuchCgi"));
             }
             finally
             {
                 device.Close();
+            }
+
+            // a host that wants its queries encrypted gets the query before the URL's fragment
+            using (new Mutex(false, HsSecurity.MUTEX_NAME))
+            using (MemoryMappedFile shared = MemoryMappedFile.CreateNew(HsSecurity.MMF_NAME, 4096))
+            {
+                using (Stream view = shared.CreateViewStream())
+                {
+                    new BinaryFormatter().Serialize(view, new Hashtable { { "device", "\"98\"" } });
+                }
+                Uri encrypted = new HsSecurity { CryptMode = "1" }.GetUri("http://device/cgi-bin/dispctl.cgi?screen=4#top");
+                Assert.StartsWith("?ASPECIAL=", encrypted.Query);
+                Assert.Equal("#top", encrypted.Fragment);
             }
         }
 

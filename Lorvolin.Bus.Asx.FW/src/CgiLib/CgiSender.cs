@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
+using System.Linq;
 using System.Xml;
 using System.Threading;
 using System.Text;
@@ -586,6 +587,11 @@ namespace Lorvolin.Bus.Asx.FW.CgiLib
                 {
                     string name = paramDataCollection[paramLp].Name;
                     string value = paramDataCollection[paramLp].Value;
+                    // 辞書に同名のパラメータがあれば、その値で上書きする
+                    if ((parameters != null) && parameters.ContainsKey(name))
+                    {
+                        value = parameters[name];
+                    }
 
                     if (value.Length == 0)
                     {
@@ -625,9 +631,8 @@ namespace Lorvolin.Bus.Asx.FW.CgiLib
                 //辞書の設定分も追加
                 bool first = false;
                 // The "?" is added here only when no configured params have started the query and
-                // an override follows it (or args is null). Despite the comments, overrides
-                // are always appended as extra pairs and never replace configured params of the
-                // same name.
+                // an override follows it (or args is null). An override of a configured param took
+                // its place above; the other entries are appended as extra pairs.
                 if ((paramDataCollection.Count == 0) && ((args == null) || (parameters.Count > 0)))
                 {
                     //CGIのパラメータが一つもなかったら
@@ -637,6 +642,10 @@ namespace Lorvolin.Bus.Asx.FW.CgiLib
 
                 foreach (KeyValuePair<string, string> param in parameters)
                 {
+                    if (paramDataCollection.Any(data => data.Name == param.Key))
+                    {
+                        continue;
+                    }
                     //パラメータを複数指定しているんでなかったら
                     if (first == false)
                     {
