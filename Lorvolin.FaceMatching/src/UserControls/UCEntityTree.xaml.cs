@@ -558,19 +558,6 @@ namespace Lorvolin.FaceMatching.UserControls
         {
             try
             {
-                // IsCheckable is true only when at least one root is fully checked. A partial root
-                // does not enable it.
-                IsCheckable = false;
-                //カメラにチェックが1回も入っていなかったらシミュレーション動画再生ボタンをdisabledにする
-                foreach (EntityItem childItem in this.Items)
-                {
-                    if (childItem.IsChecked == true)
-                    {
-                        IsCheckable = true;
-                        break;
-                    }
-                }
-
                 //大元の場合では、子供が一つも存在しない為、
                 //存在しないルートを処理いを加える
                 if (item != null)
@@ -625,6 +612,19 @@ namespace Lorvolin.FaceMatching.UserControls
                         }
                     }
                 }
+                // IsCheckable is true only when at least one root is fully checked. A partial root
+                // does not enable it. The roots above are updated first.
+                IsCheckable = false;
+                //カメラにチェックが1回も入っていなかったらシミュレーション動画再生ボタンをdisabledにする
+                foreach (EntityItem childItem in this.Items)
+                {
+                    if (childItem.IsChecked == true)
+                    {
+                        IsCheckable = true;
+                        break;
+                    }
+                }
+
                 OnSelectionChanged();
                 //ツリーのチェックが入った時にシミュレーションボタンを使用できるように
                 //するイベント（メイン画面で以下のイベントを受けている。）
