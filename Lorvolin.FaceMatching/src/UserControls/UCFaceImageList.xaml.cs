@@ -443,6 +443,7 @@ namespace Lorvolin.FaceMatching.UserControls
                         // rt_alarm_matching_info_id equals the selection's userId.
                         if (fFace.RTImgMatchingID == resInfo.userId)
                         {
+                            fFace.IsMatching = true;
                             CommonUtil.Log("FaceMatchingMonitor", CommonUtil.Level.Debug, 
                                 "SelectCautionFace() List : Caution face RtImgMatchingID = " +
                                 fFace.RTImgMatchingID);
