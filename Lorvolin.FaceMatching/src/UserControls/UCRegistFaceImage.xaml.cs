@@ -139,6 +139,7 @@ namespace Lorvolin.FaceMatching.UserControls
         #region コンストラクタ
         public UCRegistFaceImage()
         {
+            InitializeComponent();
             uri = null;
             bFaceSelectList = false;
             bRegistProcessExitWait = true;
