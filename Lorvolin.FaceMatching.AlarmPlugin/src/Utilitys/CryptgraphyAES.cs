@@ -273,7 +273,7 @@ namespace Lorvolin.FaceMatching.AlarmPlugin.Utilitys
                         aesProvider.IV = ivBuff;
 
                         using (ICryptoTransform cryptoTransform = aesProvider.CreateDecryptor())
-                        using (CryptoStream cryptoStream = new CryptoStream(src, cryptoTransform, CryptoStreamMode.Read))
+                        using (CryptoStream cryptoStream = new CryptoStream(src, cryptoTransform, CryptoStreamMode.Read, true))
                         {
                             MemoryStream stream = new MemoryStream();
                             byte[] buf = new byte[buf_siz];

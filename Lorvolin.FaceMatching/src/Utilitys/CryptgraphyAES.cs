@@ -301,7 +301,7 @@ namespace Lorvolin.FaceMatching.Utilitys
                         aes.IV = iv;
                         using (var dec = aes.CreateDecryptor())
                         {
-                            using (var cs = new CryptoStream(src, dec, CryptoStreamMode.Read))
+                            using (var cs = new CryptoStream(src, dec, CryptoStreamMode.Read, true))
                             {
                                 MemoryStream outputStream = new MemoryStream();
                                 byte[] buf = new byte[buf_siz];
